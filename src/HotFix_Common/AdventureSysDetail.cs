@@ -1,0 +1,29 @@
+using AMF;
+using System.Collections;
+using UnityEngine;
+
+namespace HotFix_Common
+{
+    /// <summary>
+    /// Every key must be present; a missing entry makes ToString throw. Condition is the
+    /// comma-separated id list read by AdventureMapInfo.
+    /// </summary>
+    public class AdventureSysDetail
+    {
+        public int Id { get; set; }
+        public int Level { get; set; }
+        public int Sort { get; set; }
+        public int MapId { get; set; }
+        public string Condition="";
+        public string Lien = "";
+        public AdventureSysDetail(AMFObject obj)
+        {
+            Id = int.Parse(((Hashtable)obj)["id"].ToString());
+            Level = int.Parse(((Hashtable)obj)["level"].ToString());
+            Sort = int.Parse(((Hashtable)obj)["sort"].ToString());
+            MapId = int.Parse(((Hashtable)obj)["map_id"].ToString());
+            Lien = ((Hashtable)obj)["line"].ToString();
+            Condition = ((Hashtable)obj)["condition"].ToString();
+        }
+    }
+}
