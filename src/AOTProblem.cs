@@ -23,18 +23,6 @@ public class AOTProblemExample : MonoBehaviour, IReceiver
     }
 }
 
-public interface IReceiver
-{
-    //通用的泛型方法
-    void OnMessage<T>(T value);
-}
-
-public interface IManager
-{
-    //通用的泛型方法
-    void SendMessage<T>(IReceiver target, T value);
-}
-
 public class Manager : IManager
 {
     public void SendMessage<T>(IReceiver target, T value)

@@ -1,0 +1,125 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// The boot: the behaviour the boot scene holds. It loads "StartAppScene" first; when a scene
+/// loads it creates that scene's facade with the scene's canvas ("XScene" → HotFix_View.XFacade),
+/// calls the facade's OnUpdate each frame where it has one, and its OnRemove when the scene
+/// unloads. The facades that live for the whole run are created at the start.
+/// </summary>
+public class GameLauncher : MonoBehaviour
+{
+    /// <summary>Scenes whose facade is not named after them.</summary>
+    static readonly Dictionary<string, string> FacadeOfScene = new Dictionary<string, string>
+    {
+        { "mainScene", "MainFacade" },
+        { "registerGameScene", "RegisterGameFacade" },
+        { "LoadingGame1Scene", "LoadingGameFacade" },
+        { "AdventureScene", "AdventureMapFacade" },
+    };
+
+    /// <summary>The facades that live for the whole run: heartbeat, server link, SDK, purchases.</summary>
+    static readonly string[] PersistentFacades = { "HeartBeatFacade", "ServerLinkFacade", "SDKManagerFacade", "InAppPurchasingManagerFacade" };
+
+    readonly Dictionary<Scene, object> sceneFacades = new Dictionary<Scene, object>();
+    readonly List<object> persistentFacades = new List<object>();
+
+    void Awake()
+    {
+        DontDestroyOnLoad(gameObject);
+        Loom.Initialize();
+        SceneManager.sceneLoaded += OnSceneLoaded;
+        SceneManager.sceneUnloaded += OnSceneUnloaded;
+        foreach (string name in PersistentFacades)
+        {
+            GameObject canvas = new GameObject(name.Replace("Facade", "Canvas"));
+            DontDestroyOnLoad(canvas);
+            object facade = CreateFacade(name, canvas);
+            if (facade != null)
+            {
+                persistentFacades.Add(facade);
+            }
+        }
+    }
+
+    void Start()
+    {
+        SimpleLoader.LoadScene("StartAppScene");
+    }
+
+    void OnSceneLoaded(Scene scene, LoadSceneMode mode)
+    {
+        GameObject canvas = Array.Find(scene.GetRootGameObjects(), go => go.name == "Canvas");
+        string name;
+        if (!FacadeOfScene.TryGetValue(scene.name, out name))
+        {
+            name = scene.name.EndsWith("Scene") ? scene.name.Substring(0, scene.name.Length - "Scene".Length) + "Facade" : scene.name + "Facade";
+        }
+        object facade = CreateFacade(name, canvas);
+        if (facade != null)
+        {
+            sceneFacades[scene] = facade;
+        }
+    }
+
+    void OnSceneUnloaded(Scene scene)
+    {
+        if (sceneFacades.TryGetValue(scene, out object facade))
+        {
+            sceneFacades.Remove(scene);
+            Call(facade, "OnRemove");
+        }
+    }
+
+    void Update()
+    {
+        foreach (object facade in persistentFacades)
+        {
+            Call(facade, "OnUpdate");
+        }
+        foreach (object facade in new List<object>(sceneFacades.Values))
+        {
+            Call(facade, "OnUpdate");
+        }
+    }
+
+    /// <summary>The facade named, made with the canvas where its constructor takes one; null when there is no such facade.</summary>
+    static object CreateFacade(string name, GameObject canvas)
+    {
+        Type type = typeof(GameLauncher).Assembly.GetType("HotFix_View." + name);
+        if (type == null)
+        {
+            return null;
+        }
+        ConstructorInfo withCanvas = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { typeof(GameObject) }, null);
+        try
+        {
+            return withCanvas != null ? withCanvas.Invoke(new object[] { canvas }) : Activator.CreateInstance(type, true);
+        }
+        catch (TargetInvocationException e)
+        {
+            Debug.LogException(e.InnerException);
+            return null;
+        }
+    }
+
+    static void Call(object facade, string method)
+    {
+        MethodInfo m = facade.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public, null, Type.EmptyTypes, null);
+        if (m == null)
+        {
+            return;
+        }
+        try
+        {
+            m.Invoke(facade, null);
+        }
+        catch (TargetInvocationException e)
+        {
+            Debug.LogException(e.InnerException);
+        }
+    }
+}

@@ -1,0 +1,83 @@
+using System;
+using SDKBase;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// The platform SDK behind one face: sign-in, store, account and links. The platform is the
+/// setting "platform". On playit the game's own username and password form signs in, so there is
+/// no SDK (sdk is null) and the sign-in calls do nothing; the other platforms' SDKs are not part of
+/// this build.
+/// </summary>
+public class SDKManager
+{
+    public static readonly SDKManager Instance = new SDKManager();
+
+    /// <summary>The platform's SDK; null where the platform has none.</summary>
+    public PlatformSDK sdk;
+
+    /// <summary>What the SDK's sign-in returned, sent on with the account login.</summary>
+    public string SDKLoginData = "";
+
+    string uid = "";
+    string idCard;
+
+    public Platform GetPlatformId()
+    {
+        return Enum.TryParse(Settings.Get("platform", "playit"), out Platform p) ? p : Platform.playit;
+    }
+
+    public string GetPlatformName()
+    {
+        return GetPlatformId().ToString();
+    }
+
+    public string GetUID()
+    {
+        return uid;
+    }
+
+    public void SetIdCard(string idcard)
+    {
+        idCard = idcard;
+    }
+
+    public void SDKLogin(string json = null)
+    {
+        Debug.Log("SDKLogin " + GetPlatformName() + (json ?? ""));
+    }
+
+    public void SDKLoginSuccessed(object data)
+    {
+    }
+
+    public void SDKLoginGame(string guid)
+    {
+    }
+
+    public void SDKLogout()
+    {
+        uid = "";
+    }
+
+    public void SDKDeleteAccount(string account, string nickname)
+    {
+        Debug.Log("SDKDeleteAccount " + account + " " + nickname);
+    }
+
+    /// <summary>Starts the app again from its start screen.</summary>
+    public void SDKRestartApp()
+    {
+        SceneManager.LoadScene("StartAppScene");
+    }
+
+    public void SDKQuit()
+    {
+        Application.Quit();
+    }
+
+    public void LaunchAppMarket()
+    {
+        Application.OpenURL(Settings.Get("app_market_url", "http://127.0.0.1/"));
+    }
+}

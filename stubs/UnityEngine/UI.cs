@@ -1,0 +1,486 @@
+// Stand-in for Unity's UI packages (UnityEngine.Events, .EventSystems, .UI): components hold
+// their values and raise their events; nothing is drawn.
+using System;
+using System.Collections.Generic;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+
+    public abstract class UnityEventBase
+    {
+    }
+
+    public class UnityEvent : UnityEventBase
+    {
+        readonly List<UnityAction> calls = new List<UnityAction>();
+        public void AddListener(UnityAction call) => calls.Add(call);
+        public void RemoveListener(UnityAction call) => calls.Remove(call);
+        public void RemoveAllListeners() => calls.Clear();
+        public int GetPersistentEventCount() => 0;
+        public int ListenerCount => calls.Count;
+
+        public void Invoke()
+        {
+            foreach (var c in calls.ToArray()) c();
+        }
+    }
+
+    public class UnityEvent<T0> : UnityEventBase
+    {
+        readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
+        public void AddListener(UnityAction<T0> call) => calls.Add(call);
+        public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
+        public void RemoveAllListeners() => calls.Clear();
+        public int ListenerCount => calls.Count;
+
+        public void Invoke(T0 arg)
+        {
+            foreach (var c in calls.ToArray()) c(arg);
+        }
+    }
+}
+
+namespace UnityEngine.EventSystems
+{
+    public class UIBehaviour : MonoBehaviour
+    {
+    }
+
+    public class BaseEventData
+    {
+    }
+
+    public class PointerEventData : BaseEventData
+    {
+        public Vector2 position { get; set; }
+        public Vector2 delta { get; set; }
+        public GameObject pointerPress { get; set; }
+        public GameObject pointerEnter { get; set; }
+    }
+
+    public interface IEventSystemHandler
+    {
+    }
+
+    public interface IPointerClickHandler : IEventSystemHandler
+    {
+        void OnPointerClick(PointerEventData eventData);
+    }
+
+    public interface IPointerDownHandler : IEventSystemHandler
+    {
+        void OnPointerDown(PointerEventData eventData);
+    }
+
+    public interface IPointerUpHandler : IEventSystemHandler
+    {
+        void OnPointerUp(PointerEventData eventData);
+    }
+
+    public interface IPointerEnterHandler : IEventSystemHandler
+    {
+        void OnPointerEnter(PointerEventData eventData);
+    }
+
+    public interface IPointerExitHandler : IEventSystemHandler
+    {
+        void OnPointerExit(PointerEventData eventData);
+    }
+
+    public interface IBeginDragHandler : IEventSystemHandler
+    {
+        void OnBeginDrag(PointerEventData eventData);
+    }
+
+    public interface IDragHandler : IEventSystemHandler
+    {
+        void OnDrag(PointerEventData eventData);
+    }
+
+    public interface IEndDragHandler : IEventSystemHandler
+    {
+        void OnEndDrag(PointerEventData eventData);
+    }
+
+    public enum EventTriggerType
+    {
+        PointerEnter = 0,
+        PointerExit = 1,
+        PointerDown = 2,
+        PointerUp = 3,
+        PointerClick = 4,
+        Drag = 5,
+        Drop = 6,
+        Scroll = 7,
+        BeginDrag = 13,
+        EndDrag = 14
+    }
+
+    public class EventTrigger : MonoBehaviour, IPointerClickHandler, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
+    {
+        public class TriggerEvent : UnityEvent<BaseEventData>
+        {
+        }
+
+        public class Entry
+        {
+            public EventTriggerType eventID = EventTriggerType.PointerClick;
+            public TriggerEvent callback = new TriggerEvent();
+        }
+
+        public List<Entry> triggers { get; set; } = new List<Entry>();
+
+        void Raise(EventTriggerType id, BaseEventData data)
+        {
+            foreach (var e in triggers.ToArray())
+            {
+                if (e.eventID == id) e.callback.Invoke(data);
+            }
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData) => Raise(EventTriggerType.PointerClick, eventData);
+        public virtual void OnPointerDown(PointerEventData eventData) => Raise(EventTriggerType.PointerDown, eventData);
+        public virtual void OnPointerUp(PointerEventData eventData) => Raise(EventTriggerType.PointerUp, eventData);
+        public virtual void OnPointerEnter(PointerEventData eventData) => Raise(EventTriggerType.PointerEnter, eventData);
+        public virtual void OnPointerExit(PointerEventData eventData) => Raise(EventTriggerType.PointerExit, eventData);
+        public virtual void OnBeginDrag(PointerEventData eventData) => Raise(EventTriggerType.BeginDrag, eventData);
+        public virtual void OnDrag(PointerEventData eventData) => Raise(EventTriggerType.Drag, eventData);
+        public virtual void OnEndDrag(PointerEventData eventData) => Raise(EventTriggerType.EndDrag, eventData);
+    }
+
+    public class EventSystem : UIBehaviour
+    {
+        public static EventSystem current { get; set; }
+        public GameObject currentSelectedGameObject { get; set; }
+        public void SetSelectedGameObject(GameObject go) => currentSelectedGameObject = go;
+        public bool IsPointerOverGameObject() => false;
+    }
+
+    public static class ExecuteEvents
+    {
+        /// <summary>A pointer click on the object: Button, Toggle, EventTrigger and click handlers.</summary>
+        public static void Click(GameObject target)
+        {
+            var data = new PointerEventData { pointerPress = target, pointerEnter = target };
+            foreach (var h in target.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
+            foreach (var h in target.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
+            foreach (var h in target.GetComponents<IPointerClickHandler>()) h.OnPointerClick(data);
+        }
+    }
+}
+
+namespace UnityEngine.UI
+{
+    public class Graphic : UIBehaviour
+    {
+        public Color color { get; set; } = Color.white;
+        public virtual Material material { get; set; }
+        public bool raycastTarget { get; set; } = true;
+        public RectTransform rectTransform => transform as RectTransform;
+        public void SetNativeSize()
+        {
+        }
+
+        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
+        {
+        }
+    }
+
+    public class MaskableGraphic : Graphic
+    {
+    }
+
+    public enum FontStyle
+    {
+        Normal,
+        Bold,
+        Italic,
+        BoldAndItalic
+    }
+
+    public class Text : MaskableGraphic
+    {
+        public virtual string text { get; set; } = "";
+        public int fontSize { get; set; } = 14;
+        public TextAnchor alignment { get; set; }
+        public FontStyle fontStyle { get; set; }
+        public float preferredWidth => text.Length * fontSize * 0.6f;
+        public float preferredHeight => fontSize * 1.2f;
+    }
+
+    public class Image : MaskableGraphic
+    {
+        public enum Type
+        {
+            Simple,
+            Sliced,
+            Tiled,
+            Filled
+        }
+
+        public Sprite sprite { get; set; }
+        public Sprite overrideSprite { get; set; }
+        public float fillAmount { get; set; } = 1;
+        public Type type { get; set; }
+        public bool preserveAspect { get; set; }
+    }
+
+    public class RawImage : MaskableGraphic
+    {
+        public Texture texture { get; set; }
+    }
+
+    public class Selectable : UIBehaviour
+    {
+        public bool interactable { get; set; } = true;
+        public Graphic targetGraphic { get; set; }
+        public Image image => GetComponent<Image>();
+    }
+
+    public class Button : Selectable, IPointerClickHandler
+    {
+        public class ButtonClickedEvent : UnityEvent
+        {
+        }
+
+        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (isActiveAndEnabled && interactable) onClick.Invoke();
+        }
+    }
+
+    public class Toggle : Selectable, IPointerClickHandler
+    {
+        public class ToggleEvent : UnityEvent<bool>
+        {
+        }
+
+        bool value;
+        ToggleGroup toggleGroup;
+        public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
+
+        public ToggleGroup group
+        {
+            get => toggleGroup;
+            set
+            {
+                toggleGroup?.toggles.Remove(this);
+                toggleGroup = value;
+                value?.toggles.Add(this);
+            }
+        }
+
+        public bool isOn
+        {
+            get => value;
+            set
+            {
+                if (this.value == value) return;
+                this.value = value;
+                if (value && toggleGroup != null)
+                {
+                    foreach (var t in toggleGroup.toggles.ToArray())
+                    {
+                        if (t != this) t.isOn = false;
+                    }
+                }
+                onValueChanged.Invoke(value);
+            }
+        }
+
+        public void SetIsOnWithoutNotify(bool v) => value = v;
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (!isActiveAndEnabled || !interactable) return;
+            if (isOn && toggleGroup != null && !toggleGroup.allowSwitchOff) return;
+            isOn = !isOn;
+        }
+    }
+
+    public class ToggleGroup : UIBehaviour
+    {
+        internal readonly List<Toggle> toggles = new List<Toggle>();
+        public bool allowSwitchOff { get; set; }
+        public void SetAllTogglesOff()
+        {
+            foreach (var t in toggles.ToArray()) t.isOn = false;
+        }
+
+        public bool AnyTogglesOn() => toggles.Exists(t => t.isOn);
+    }
+
+    public class InputField : Selectable
+    {
+        public class OnChangeEvent : UnityEvent<string>
+        {
+        }
+
+        public class SubmitEvent : UnityEvent<string>
+        {
+        }
+
+        public enum ContentType
+        {
+            Standard,
+            Password
+        }
+
+        string value = "";
+        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
+        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
+        public ContentType contentType { get; set; }
+        public int characterLimit { get; set; }
+        public Text textComponent { get; set; }
+        public Graphic placeholder { get; set; }
+
+        public string text
+        {
+            get => value;
+            set
+            {
+                value ??= "";
+                if (this.value == value) return;
+                this.value = value;
+                onValueChanged.Invoke(value);
+            }
+        }
+
+        /// <summary>What a player's typing does: the new text, then the end of the edit.</summary>
+        public void Type(string s)
+        {
+            text = s;
+            onEndEdit.Invoke(s);
+        }
+    }
+
+    public class Scrollbar : Selectable
+    {
+        public float size { get; set; } = 1;
+        public float value { get; set; }
+        public UnityEvent<float> onValueChanged { get; set; } = new UnityEvent<float>();
+    }
+
+    public class Slider : Selectable
+    {
+        float v;
+        public float minValue { get; set; }
+        public float maxValue { get; set; } = 1;
+        public bool wholeNumbers { get; set; }
+        public UnityEvent<float> onValueChanged { get; set; } = new UnityEvent<float>();
+
+        public float value
+        {
+            get => v;
+            set
+            {
+                var n = Math.Clamp(wholeNumbers ? MathF.Round(value) : value, minValue, maxValue);
+                if (n == v) return;
+                v = n;
+                onValueChanged.Invoke(n);
+            }
+        }
+    }
+
+    public class ScrollRect : UIBehaviour
+    {
+        public RectTransform content { get; set; }
+        public RectTransform viewport { get; set; }
+        public float verticalNormalizedPosition { get; set; } = 1;
+        public float horizontalNormalizedPosition { get; set; }
+        public Vector2 normalizedPosition { get; set; }
+        public bool horizontal { get; set; } = true;
+        public bool vertical { get; set; } = true;
+        public Scrollbar verticalScrollbar { get; set; }
+        public UnityEvent<Vector2> onValueChanged { get; set; } = new UnityEvent<Vector2>();
+        public void StopMovement()
+        {
+        }
+    }
+
+    public class LayoutGroup : UIBehaviour
+    {
+        public RectOffset padding { get; set; } = new RectOffset();
+    }
+
+    public class HorizontalOrVerticalLayoutGroup : LayoutGroup
+    {
+        public float spacing { get; set; }
+    }
+
+    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
+    {
+    }
+
+    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
+    {
+    }
+
+    public class GridLayoutGroup : LayoutGroup
+    {
+        public Vector2 cellSize { get; set; }
+        public Vector2 spacing { get; set; }
+    }
+
+    public class ContentSizeFitter : UIBehaviour
+    {
+    }
+
+    public class LayoutElement : UIBehaviour
+    {
+        public float preferredWidth { get; set; }
+        public float preferredHeight { get; set; }
+    }
+
+    public static class LayoutRebuilder
+    {
+        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot)
+        {
+        }
+    }
+
+    public class CanvasScaler : UIBehaviour
+    {
+        public Vector2 referenceResolution { get; set; } = new Vector2(1920, 1080);
+        public float matchWidthOrHeight { get; set; }
+    }
+
+    public class Mask : UIBehaviour
+    {
+    }
+
+    public class RectMask2D : UIBehaviour
+    {
+    }
+}
+
+namespace UnityEngine
+{
+    public enum TextAnchor
+    {
+        UpperLeft,
+        UpperCenter,
+        UpperRight,
+        MiddleLeft,
+        MiddleCenter,
+        MiddleRight,
+        LowerLeft,
+        LowerCenter,
+        LowerRight
+    }
+
+    public class RectOffset
+    {
+        public int left { get; set; }
+        public int right { get; set; }
+        public int top { get; set; }
+        public int bottom { get; set; }
+    }
+}
