@@ -10,15 +10,18 @@ public static class VersionConfig
 /// <summary>
 /// The version check at start-up: brings the bundles up to date, then reports whether it went
 /// through and whether a new hot-fix was fetched (the setting "hotfix_updated"; no update server
-/// here).
+/// here). A fetched hot-fix is in place after the restart, so it is reported once a run.
 /// </summary>
 public class VersionMgr
 {
     public static readonly VersionMgr instance = new VersionMgr();
 
+    bool hotfixReported;
+
     public void StartCheckVersion(Action<bool, bool> callback)
     {
-        bool hotfixUpdated = Settings.Get("hotfix_updated", "false") == "true";
+        bool hotfixUpdated = !hotfixReported && Settings.Get("hotfix_updated", "false") == "true";
+        hotfixReported |= hotfixUpdated;
         SingletonAutoMono<DownloadMgr>.getInstance().StartDownload(ABManager.StartAppBundles, () => callback(true, hotfixUpdated));
     }
 }

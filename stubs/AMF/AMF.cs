@@ -15,7 +15,7 @@ using Newtonsoft.Json.Linq;
 namespace AMF
 {
     /// <summary>An AMF object: its keys and values.</summary>
-    public class AMFObject : Hashtable
+    public partial class AMFObject : Hashtable
     {
         public override string ToString() => "AMF.AMFObject";
 
@@ -50,7 +50,7 @@ namespace AMF
 
     public delegate void EventHandlerServiceError(string error, string transactionId);
 
-    public class AMFRequest
+    public partial class AMFRequest
     {
         public AMFRequest(string target, object data, string id)
         {
@@ -75,7 +75,7 @@ namespace Ucss
     using AMF;
     using UnityEngine;
 
-    public static class UCSS
+    public static partial class UCSS
     {
         static readonly ConcurrentDictionary<string, string> urls = new ConcurrentDictionary<string, string>();
         static readonly ConcurrentDictionary<string, AMFRequest> transactions = new ConcurrentDictionary<string, AMFRequest>();

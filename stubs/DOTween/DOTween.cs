@@ -16,7 +16,7 @@ namespace DG.Tweening
         OutQuart
     }
 
-    public class Tween
+    public partial class Tween
     {
         TweenCallback onComplete;
         TweenCallback onUpdate;
@@ -53,7 +53,7 @@ namespace DG.Tweening
     public delegate T DOGetter<out T>();
     public delegate void DOSetter<in T>(T value);
 
-    public static class DOTween
+    public static partial class DOTween
     {
         public static Tween To(DOGetter<Vector2> getter, DOSetter<Vector2> setter, Vector2 endValue, float duration) => new Tween(() => setter(endValue));
         public static Tween To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration) => new Tween(() => setter(endValue));
@@ -61,7 +61,7 @@ namespace DG.Tweening
         public static Tween To(DOGetter<int> getter, DOSetter<int> setter, int endValue, float duration) => new Tween(() => setter(endValue));
     }
 
-    public static class ShortcutExtensions
+    public static partial class ShortcutExtensions
     {
         public static Tween DOScale(this Transform t, Vector3 endValue, float duration) => new Tween(() => t.localScale = endValue);
         public static Tween DOMoveX(this Transform t, float endValue, float duration) => new Tween(() => t.position = new Vector3(endValue, t.position.y, t.position.z));

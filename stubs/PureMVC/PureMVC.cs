@@ -33,7 +33,7 @@ namespace PureMVC.Interfaces
 namespace PureMVC.Core
 {
     /// <summary>The one registry that every Facade shares.</summary>
-    public static class Registry
+    public static partial class Registry
     {
         internal static readonly Dictionary<string, IMediator> Mediators = new Dictionary<string, IMediator>();
         internal static readonly Dictionary<string, IProxy> Proxies = new Dictionary<string, IProxy>();
@@ -50,7 +50,7 @@ namespace PureMVC.Patterns
 {
     using PureMVC.Core;
 
-    public class Notification : INotification
+    public partial class Notification : INotification
     {
         public Notification(string name, object body = null, string type = null)
         {
@@ -64,7 +64,7 @@ namespace PureMVC.Patterns
         public string Type { get; set; }
     }
 
-    public class Facade
+    public partial class Facade
     {
         static Facade instance;
 
@@ -134,7 +134,7 @@ namespace PureMVC.Patterns
         }
     }
 
-    public class Notifier
+    public partial class Notifier
     {
         protected Facade Facade
         {
@@ -147,7 +147,7 @@ namespace PureMVC.Patterns
         }
     }
 
-    public class Mediator : Notifier, IMediator
+    public partial class Mediator : Notifier, IMediator
     {
         public const string NAME = "Mediator";
 
@@ -178,7 +178,7 @@ namespace PureMVC.Patterns
         }
     }
 
-    public class Proxy : Notifier, IProxy
+    public partial class Proxy : Notifier, IProxy
     {
         public const string NAME = "Proxy";
 

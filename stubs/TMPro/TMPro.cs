@@ -5,7 +5,7 @@ using UnityEngine.UI;
 
 namespace TMPro
 {
-    public class TMP_Text : MaskableGraphic
+    public partial class TMP_Text : MaskableGraphic
     {
         public virtual string text { get; set; } = "";
         public float fontSize { get; set; } = 14;
@@ -15,11 +15,11 @@ namespace TMPro
         public void SetText(string s) => text = s;
     }
 
-    public class TextMeshProUGUI : TMP_Text
+    public partial class TextMeshProUGUI : TMP_Text
     {
     }
 
-    public class TextMeshPro : TMP_Text
+    public partial class TextMeshPro : TMP_Text
     {
     }
 
@@ -30,13 +30,13 @@ namespace TMPro
         Right
     }
 
-    public class TMP_InputField : Selectable
+    public partial class TMP_InputField : Selectable
     {
-        public class OnChangeEvent : UnityEvent<string>
+        public partial class OnChangeEvent : UnityEvent<string>
         {
         }
 
-        public class SubmitEvent : UnityEvent<string>
+        public partial class SubmitEvent : UnityEvent<string>
         {
         }
 

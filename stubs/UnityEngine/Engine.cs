@@ -8,7 +8,7 @@ using System.Threading;
 
 namespace UnityEngine
 {
-    public static class Engine
+    public static partial class Engine
     {
         static readonly Queue<Action> posted = new Queue<Action>();
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
@@ -134,11 +134,11 @@ namespace UnityEngine
         }
     }
 
-    public class YieldInstruction
+    public partial class YieldInstruction
     {
     }
 
-    public class Coroutine : YieldInstruction
+    public partial class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
@@ -208,7 +208,7 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed partial class WaitForSeconds : YieldInstruction
     {
         internal readonly float seconds;
         internal float until;
@@ -219,7 +219,7 @@ namespace UnityEngine
         }
     }
 
-    public class WaitForSecondsRealtime : YieldInstruction
+    public partial class WaitForSecondsRealtime : YieldInstruction
     {
         internal readonly float seconds;
         internal float until;
@@ -230,11 +230,11 @@ namespace UnityEngine
         }
     }
 
-    public class WaitForEndOfFrame : YieldInstruction
+    public partial class WaitForEndOfFrame : YieldInstruction
     {
     }
 
-    public abstract class CustomYieldInstruction : IEnumerator
+    public abstract partial class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
         public object Current => null;
@@ -244,7 +244,7 @@ namespace UnityEngine
         }
     }
 
-    public class AsyncOperation : YieldInstruction
+    public partial class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }

@@ -12,7 +12,7 @@ namespace UnityEngine.SceneManagement
         Additive
     }
 
-    public class Scene
+    public partial class Scene
     {
         internal Scene(string name)
         {
@@ -30,7 +30,7 @@ namespace UnityEngine.SceneManagement
         }
     }
 
-    public static class SceneManager
+    public static partial class SceneManager
     {
         internal static readonly Scene DontDestroy = new Scene("DontDestroyOnLoad") { isLoaded = true };
         static readonly Scene boot = new Scene("Boot") { isLoaded = true };

@@ -7,7 +7,7 @@ using Newtonsoft.Json;
 
 namespace UnityEngine
 {
-    public struct Vector2
+    public partial struct Vector2
     {
         public float x, y;
 
@@ -38,7 +38,7 @@ namespace UnityEngine
         public override string ToString() => $"({x:F1}, {y:F1})";
     }
 
-    public struct Vector3
+    public partial struct Vector3
     {
         public float x, y, z;
 
@@ -73,7 +73,7 @@ namespace UnityEngine
         public override string ToString() => $"({x:F1}, {y:F1}, {z:F1})";
     }
 
-    public struct Vector4
+    public partial struct Vector4
     {
         public float x, y, z, w;
 
@@ -86,7 +86,7 @@ namespace UnityEngine
         }
     }
 
-    public struct Quaternion
+    public partial struct Quaternion
     {
         public float x, y, z, w;
 
@@ -104,7 +104,7 @@ namespace UnityEngine
         public static Quaternion Euler(Vector3 e) => Euler(e.x, e.y, e.z);
     }
 
-    public struct Rect
+    public partial struct Rect
     {
         public Rect(float x, float y, float width, float height)
         {
@@ -120,7 +120,7 @@ namespace UnityEngine
         public float height { get; set; }
     }
 
-    public struct Color
+    public partial struct Color
     {
         public float r, g, b, a;
 
@@ -148,7 +148,7 @@ namespace UnityEngine
         public override int GetHashCode() => HashCode.Combine(r, g, b, a);
     }
 
-    public struct Color32
+    public partial struct Color32
     {
         public byte r, g, b, a;
 
@@ -163,7 +163,7 @@ namespace UnityEngine
         public static implicit operator Color32(Color c) => new Color32((byte)(c.r * 255), (byte)(c.g * 255), (byte)(c.b * 255), (byte)(c.a * 255));
     }
 
-    public static class ColorUtility
+    public static partial class ColorUtility
     {
         public static bool TryParseHtmlString(string html, out Color color)
         {
@@ -184,7 +184,7 @@ namespace UnityEngine
         }
     }
 
-    public static class Mathf
+    public static partial class Mathf
     {
         public const float PI = MathF.PI;
         public static float Clamp01(float v) => Math.Clamp(v, 0f, 1f);
@@ -209,7 +209,7 @@ namespace UnityEngine
         public static float Cos(float v) => MathF.Cos(v);
     }
 
-    public static class Random
+    public static partial class Random
     {
         static readonly System.Random rng = new System.Random();
         public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
@@ -217,7 +217,7 @@ namespace UnityEngine
         public static float value => (float)rng.NextDouble();
     }
 
-    public static class Time
+    public static partial class Time
     {
         public static float deltaTime { get; internal set; }
         public static float unscaledDeltaTime => deltaTime;
@@ -228,7 +228,7 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1;
     }
 
-    public static class Debug
+    public static partial class Debug
     {
         /// <summary>Where the log goes; the host prints it to standard error.</summary>
         public static Action<string> Sink = _ => { };
@@ -242,7 +242,7 @@ namespace UnityEngine
     }
 
     /// <summary>Saved settings, kept as JSON in a file in the working folder.</summary>
-    public static class PlayerPrefs
+    public static partial class PlayerPrefs
     {
         static Dictionary<string, object> values;
 
@@ -315,7 +315,7 @@ namespace UnityEngine
         Unknown
     }
 
-    public static class Application
+    public static partial class Application
     {
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static string persistentDataPath => Engine.DataFolder;
@@ -335,26 +335,26 @@ namespace UnityEngine
         public static void OpenURL(string url) => Debug.Log("OpenURL " + url);
     }
 
-    public static class Screen
+    public static partial class Screen
     {
         public static int width => 1920;
         public static int height => 1080;
         public static int sleepTimeout { get; set; }
     }
 
-    public static class SleepTimeout
+    public static partial class SleepTimeout
     {
         public const int NeverSleep = -1;
     }
 
     /// <summary>Blank placeholder art, named as asked.</summary>
-    public class Texture : Object
+    public partial class Texture : Object
     {
         public int width => 1;
         public int height => 1;
     }
 
-    public class Texture2D : Texture
+    public partial class Texture2D : Texture
     {
         public Texture2D(int width, int height)
         {
@@ -369,7 +369,7 @@ namespace UnityEngine
         Tight
     }
 
-    public class Sprite : Object
+    public partial class Sprite : Object
     {
         public Texture2D texture { get; internal set; }
         public Rect rect => new Rect(0, 0, 1, 1);
@@ -380,12 +380,12 @@ namespace UnityEngine
         }
     }
 
-    public class Shader : Object
+    public partial class Shader : Object
     {
         public static Shader Find(string name) => new Shader { name = name };
     }
 
-    public class Material : Object
+    public partial class Material : Object
     {
         public Material(Shader shader)
         {
@@ -408,7 +408,7 @@ namespace UnityEngine
         }
     }
 
-    public class TextAsset : Object
+    public partial class TextAsset : Object
     {
         public TextAsset(string text)
         {
@@ -420,24 +420,24 @@ namespace UnityEngine
     }
 
     [AttributeUsage(AttributeTargets.Field)]
-    public class SerializeField : Attribute
+    public partial class SerializeField : Attribute
     {
     }
 
     [AttributeUsage(AttributeTargets.Field)]
-    public class HeaderAttribute : Attribute
+    public partial class HeaderAttribute : Attribute
     {
         public HeaderAttribute(string header)
         {
         }
     }
 
-    public class Canvas : Behaviour
+    public partial class Canvas : Behaviour
     {
         public int sortingOrder { get; set; }
     }
 
-    public class CanvasGroup : Behaviour
+    public partial class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1;
         public bool interactable { get; set; } = true;

@@ -11,11 +11,11 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
-    public abstract class UnityEventBase
+    public abstract partial class UnityEventBase
     {
     }
 
-    public class UnityEvent : UnityEventBase
+    public partial class UnityEvent : UnityEventBase
     {
         readonly List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) => calls.Add(call);
@@ -30,7 +30,7 @@ namespace UnityEngine.Events
         }
     }
 
-    public class UnityEvent<T0> : UnityEventBase
+    public partial class UnityEvent<T0> : UnityEventBase
     {
         readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => calls.Add(call);
@@ -47,15 +47,15 @@ namespace UnityEngine.Events
 
 namespace UnityEngine.EventSystems
 {
-    public class UIBehaviour : MonoBehaviour
+    public partial class UIBehaviour : MonoBehaviour
     {
     }
 
-    public class BaseEventData
+    public partial class BaseEventData
     {
     }
 
-    public class PointerEventData : BaseEventData
+    public partial class PointerEventData : BaseEventData
     {
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
@@ -121,13 +121,13 @@ namespace UnityEngine.EventSystems
         EndDrag = 14
     }
 
-    public class EventTrigger : MonoBehaviour, IPointerClickHandler, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
+    public partial class EventTrigger : MonoBehaviour, IPointerClickHandler, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
-        public class TriggerEvent : UnityEvent<BaseEventData>
+        public partial class TriggerEvent : UnityEvent<BaseEventData>
         {
         }
 
-        public class Entry
+        public partial class Entry
         {
             public EventTriggerType eventID = EventTriggerType.PointerClick;
             public TriggerEvent callback = new TriggerEvent();
@@ -153,7 +153,7 @@ namespace UnityEngine.EventSystems
         public virtual void OnEndDrag(PointerEventData eventData) => Raise(EventTriggerType.EndDrag, eventData);
     }
 
-    public class EventSystem : UIBehaviour
+    public partial class EventSystem : UIBehaviour
     {
         public static EventSystem current { get; set; }
         public GameObject currentSelectedGameObject { get; set; }
@@ -161,7 +161,7 @@ namespace UnityEngine.EventSystems
         public bool IsPointerOverGameObject() => false;
     }
 
-    public static class ExecuteEvents
+    public static partial class ExecuteEvents
     {
         /// <summary>A pointer click on the object: Button, Toggle, EventTrigger and click handlers.</summary>
         public static void Click(GameObject target)
@@ -176,7 +176,7 @@ namespace UnityEngine.EventSystems
 
 namespace UnityEngine.UI
 {
-    public class Graphic : UIBehaviour
+    public partial class Graphic : UIBehaviour
     {
         public Color color { get; set; } = Color.white;
         public virtual Material material { get; set; }
@@ -191,7 +191,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class MaskableGraphic : Graphic
+    public partial class MaskableGraphic : Graphic
     {
     }
 
@@ -203,7 +203,7 @@ namespace UnityEngine.UI
         BoldAndItalic
     }
 
-    public class Text : MaskableGraphic
+    public partial class Text : MaskableGraphic
     {
         public virtual string text { get; set; } = "";
         public int fontSize { get; set; } = 14;
@@ -213,7 +213,7 @@ namespace UnityEngine.UI
         public float preferredHeight => fontSize * 1.2f;
     }
 
-    public class Image : MaskableGraphic
+    public partial class Image : MaskableGraphic
     {
         public enum Type
         {
@@ -230,21 +230,21 @@ namespace UnityEngine.UI
         public bool preserveAspect { get; set; }
     }
 
-    public class RawImage : MaskableGraphic
+    public partial class RawImage : MaskableGraphic
     {
         public Texture texture { get; set; }
     }
 
-    public class Selectable : UIBehaviour
+    public partial class Selectable : UIBehaviour
     {
         public bool interactable { get; set; } = true;
         public Graphic targetGraphic { get; set; }
         public Image image => GetComponent<Image>();
     }
 
-    public class Button : Selectable, IPointerClickHandler
+    public partial class Button : Selectable, IPointerClickHandler
     {
-        public class ButtonClickedEvent : UnityEvent
+        public partial class ButtonClickedEvent : UnityEvent
         {
         }
 
@@ -256,9 +256,9 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Toggle : Selectable, IPointerClickHandler
+    public partial class Toggle : Selectable, IPointerClickHandler
     {
-        public class ToggleEvent : UnityEvent<bool>
+        public partial class ToggleEvent : UnityEvent<bool>
         {
         }
 
@@ -305,7 +305,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class ToggleGroup : UIBehaviour
+    public partial class ToggleGroup : UIBehaviour
     {
         internal readonly List<Toggle> toggles = new List<Toggle>();
         public bool allowSwitchOff { get; set; }
@@ -317,13 +317,13 @@ namespace UnityEngine.UI
         public bool AnyTogglesOn() => toggles.Exists(t => t.isOn);
     }
 
-    public class InputField : Selectable
+    public partial class InputField : Selectable
     {
-        public class OnChangeEvent : UnityEvent<string>
+        public partial class OnChangeEvent : UnityEvent<string>
         {
         }
 
-        public class SubmitEvent : UnityEvent<string>
+        public partial class SubmitEvent : UnityEvent<string>
         {
         }
 
@@ -361,14 +361,14 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Scrollbar : Selectable
+    public partial class Scrollbar : Selectable
     {
         public float size { get; set; } = 1;
         public float value { get; set; }
         public UnityEvent<float> onValueChanged { get; set; } = new UnityEvent<float>();
     }
 
-    public class Slider : Selectable
+    public partial class Slider : Selectable
     {
         float v;
         public float minValue { get; set; }
@@ -389,7 +389,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class ScrollRect : UIBehaviour
+    public partial class ScrollRect : UIBehaviour
     {
         public RectTransform content { get; set; }
         public RectTransform viewport { get; set; }
@@ -405,58 +405,58 @@ namespace UnityEngine.UI
         }
     }
 
-    public class LayoutGroup : UIBehaviour
+    public partial class LayoutGroup : UIBehaviour
     {
         public RectOffset padding { get; set; } = new RectOffset();
     }
 
-    public class HorizontalOrVerticalLayoutGroup : LayoutGroup
+    public partial class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
         public float spacing { get; set; }
     }
 
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
+    public partial class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
     {
     }
 
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
+    public partial class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
     {
     }
 
-    public class GridLayoutGroup : LayoutGroup
+    public partial class GridLayoutGroup : LayoutGroup
     {
         public Vector2 cellSize { get; set; }
         public Vector2 spacing { get; set; }
     }
 
-    public class ContentSizeFitter : UIBehaviour
+    public partial class ContentSizeFitter : UIBehaviour
     {
     }
 
-    public class LayoutElement : UIBehaviour
+    public partial class LayoutElement : UIBehaviour
     {
         public float preferredWidth { get; set; }
         public float preferredHeight { get; set; }
     }
 
-    public static class LayoutRebuilder
+    public static partial class LayoutRebuilder
     {
         public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot)
         {
         }
     }
 
-    public class CanvasScaler : UIBehaviour
+    public partial class CanvasScaler : UIBehaviour
     {
         public Vector2 referenceResolution { get; set; } = new Vector2(1920, 1080);
         public float matchWidthOrHeight { get; set; }
     }
 
-    public class Mask : UIBehaviour
+    public partial class Mask : UIBehaviour
     {
     }
 
-    public class RectMask2D : UIBehaviour
+    public partial class RectMask2D : UIBehaviour
     {
     }
 }
@@ -476,7 +476,7 @@ namespace UnityEngine
         LowerRight
     }
 
-    public class RectOffset
+    public partial class RectOffset
     {
         public int left { get; set; }
         public int right { get; set; }

@@ -1,0 +1,4 @@
+// The namespace of the client's shared hot-fix helpers, which proxies import.
+namespace Common.HotFix
+{
+}
