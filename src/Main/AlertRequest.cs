@@ -25,7 +25,9 @@ public class AlertRequest
         YES_NO,
         YesAndNo,
         Ok_Cancel,
-        BT_Submit_Cancel
+        BT_Submit_Cancel,
+        confirm,
+        confirm_and_close
     }
 
     public ButtonType AlertBtnType;

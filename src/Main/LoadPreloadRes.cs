@@ -5,11 +5,13 @@ public class LoadPreloadRes : SingletonAutoMono<LoadPreloadRes>
 {
     public Material Gray;
 
-    public void InitGrayMaterial()
+    /// <summary>Makes the material once, then runs onReady.</summary>
+    public void InitGrayMaterial(System.Action onReady = null)
     {
         if (Gray == null)
         {
             Gray = new Material(Shader.Find("UI/Gray")) { name = "Gray" };
         }
+        onReady?.Invoke();
     }
 }

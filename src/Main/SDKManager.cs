@@ -51,8 +51,30 @@ public class SDKManager
     {
     }
 
-    public void SDKLoginGame(string guid)
+    /// <summary>Tells the SDK which role entered which realm.</summary>
+    public void SDKLoginGame(string guid, int level, string roleName, string realmId, string realmName, string account)
     {
+    }
+
+    public void SDKOpenService()
+    {
+        Application.OpenURL(Settings.Get("service_url", "http://127.0.0.1/service"));
+    }
+
+    public void SDKOpenPrivacy()
+    {
+        Application.OpenURL(Settings.Get("privacy_url", "http://127.0.0.1/privacy"));
+    }
+
+    public void SDKOpenChildPrivacy()
+    {
+        Application.OpenURL(Settings.Get("child_privacy_url", "http://127.0.0.1/child_privacy"));
+    }
+
+    /// <summary>Tells the store that a paid order was delivered.</summary>
+    public void SDKCompleteOrder(string data)
+    {
+        Debug.Log("SDKCompleteOrder " + data);
     }
 
     public void SDKLogout()
