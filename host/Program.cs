@@ -159,19 +159,28 @@ public static class Player
         ExecuteEvents.Click(go);
     }
 
-    /// <summary>"PATH TEXT": the path is the longest start of it that names an input field.</summary>
+    /// <summary>
+    /// "PATH TEXT": the path is the longest start of it that names an object; where none does, the
+    /// part before the first space, looked up in its scene as the scene would hold it.
+    /// </summary>
     public static void Type(string pathAndText)
     {
         for (int i = pathAndText.Length; i > 0; i--)
         {
             if (i < pathAndText.Length && pathAndText[i] != ' ') continue;
             var go = Find(pathAndText.Substring(0, i));
-            if (go != null && go.TryGetComponent<InputField>(out var input))
+            // An object of the scene that a screen reads as typed text is its input field.
+            var input = go?.GetComponent<InputField>();
+            if (input != null)
             {
                 input.Type(i < pathAndText.Length ? pathAndText.Substring(i + 1) : "");
                 return;
             }
         }
-        throw new ArgumentException("no input field at " + pathAndText);
+        var space = pathAndText.IndexOf(' ');
+        var path = (space < 0 ? pathAndText : pathAndText.Substring(0, space)).Split('/', 3);
+        var root = path.Length == 3 ? Find(path[0] + "/" + path[1]) : null;
+        if (root == null) throw new ArgumentException("no input field at " + pathAndText);
+        root.transform.Find(path[2]).GetComponent<InputField>().Type(space < 0 ? "" : pathAndText.Substring(space + 1));
     }
 }

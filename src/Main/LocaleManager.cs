@@ -107,11 +107,11 @@ public static class LocaleManager
         return scope?[id];
     }
 
-    /// <summary>The text of id in the table's sheet (no sheet: the table's top level); the id itself when there is none.</summary>
+    /// <summary>The text of id in the table's sheet (no sheet: the table's top level); "" when there is none.</summary>
     public static string GetStringById(string table, string sheet, string id)
     {
         JToken value = Find(table, sheet, id);
-        return value == null ? id : value.ToString();
+        return value == null ? "" : value.ToString();
     }
 
     /// <summary>The texts of an entry that holds a list; null when there is none.</summary>

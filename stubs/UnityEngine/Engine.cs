@@ -30,7 +30,11 @@ namespace UnityEngine
         public static void Reset()
         {
             lock (posted) posted.Clear();
-            foreach (var go in objects.ToArray()) go.destroyed = true;
+            foreach (var go in objects.ToArray())
+            {
+                go.destroyed = true;
+                foreach (var c in go.components) c.destroyed = true;
+            }
             objects.Clear();
             behaviours.Clear();
             coroutines.Clear();

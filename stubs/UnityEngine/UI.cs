@@ -338,7 +338,15 @@ namespace UnityEngine.UI
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
         public ContentType contentType { get; set; }
         public int characterLimit { get; set; }
-        public Text textComponent { get; set; }
+        Text shown;
+
+        /// <summary>The label that shows the text: as in the engine's input field, its child "Text".</summary>
+        public Text textComponent
+        {
+            get => shown ??= gameObject.fromScene ? transform.Find("Text").GetComponent<Text>() : null;
+            set => shown = value;
+        }
+
         public Graphic placeholder { get; set; }
 
         public string text
@@ -349,6 +357,7 @@ namespace UnityEngine.UI
                 value ??= "";
                 if (this.value == value) return;
                 this.value = value;
+                if (textComponent != null) textComponent.text = value;
                 onValueChanged.Invoke(value);
             }
         }

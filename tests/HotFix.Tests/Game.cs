@@ -1,6 +1,7 @@
 using PureMVC.Core;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using Xunit;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -15,9 +16,25 @@ namespace HotFix.Tests
         public readonly string DataFolder = Path.Combine(Path.GetTempPath(), "hotfix-test-" + Guid.NewGuid().ToString("N"));
         public readonly List<string> Log = new List<string>();
 
-        public Game(bool boot = true)
+        /// <summary>The game server stand-in, when the run has one: on a free port, answering from a folder of this run.</summary>
+        public GameServer.Server Server;
+
+        public Game(bool boot = true, bool server = true)
         {
             Directory.CreateDirectory(DataFolder);
+            if (server)
+            {
+                var answers = Path.Combine(DataFolder, "answers");
+                Directory.CreateDirectory(answers);
+                foreach (var file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "answers"))) File.Copy(file, Path.Combine(answers, Path.GetFileName(file)));
+                Server = new GameServer.Server(GameServer.Server.FreePort(), answers);
+                Environment.SetEnvironmentVariable("GAME_LOGIN_URL", "http://127.0.0.1:" + Server.Port + "/");
+                // The realm the login answer names is this server.
+                Answer("account.login", Read("account.login").Replace("127.0.0.1:8100", "127.0.0.1:" + Server.Port));
+                Answer("account.loginToRealm", Read("account.loginToRealm").Replace("127.0.0.1:8100", "127.0.0.1:" + Server.Port));
+            }
+            HotFix_Common.RemoteClient.Instance.bLocalOk = false;
+            HotFix_Common.RemoteClient.Instance.LinkError = false;
             Engine.DataFolder = DataFolder;
             Engine.Reset();
             Registry.Clear();
@@ -27,12 +44,42 @@ namespace HotFix.Tests
 
         public string Show() => Player.Show();
 
+        public string Read(string command) => File.ReadAllText(Path.Combine(Server.Answers, command + ".json"));
+
+        /// <summary>Sets the whole answer the server gives a command.</summary>
+        public void Answer(string command, string json) => File.WriteAllText(Path.Combine(Server.Answers, command + ".json"), json);
+
+        /// <summary>The data of each request the server took for the command.</summary>
+        public List<Newtonsoft.Json.Linq.JObject> Sent(string command) =>
+            Server.Requests.Where(r => r.Value<string>("command") == command).Select(r => (Newtonsoft.Json.Linq.JObject)r["data"][0]).ToList();
+
+        /// <summary>Boots and waits for the login form.</summary>
+        public void ToLogin()
+        {
+            Assert.True(RunUntil(() => Show().Contains("LoginScene/Canvas/frmLogin/loginBtn")), Show());
+        }
+
+        public void Type(string path, string text) => Player.Type(path + " " + text);
+
+        public void Click(string path) => Player.Click(path);
+
+        /// <summary>Logs in from the form with the answers as they stand, to the realm screen.</summary>
+        public void LogIn()
+        {
+            ToLogin();
+            Type("LoginScene/Canvas/frmLogin/UserName", "alice");
+            Type("LoginScene/Canvas/frmLogin/Password", "secret");
+            Click("LoginScene/Canvas/frmLogin/loginBtn");
+            Assert.True(RunUntil(() => Loaded("RealmScene")), Show());
+        }
+
         public bool Loaded(string scene) => SceneManager.GetSceneByName(scene).isLoaded;
 
         public bool RunUntil(Func<bool> done, float seconds = 10) => Engine.RunUntil(done, seconds);
 
         public void Dispose()
         {
+            Server?.Dispose();
             Engine.Reset();
             Registry.Clear();
             try

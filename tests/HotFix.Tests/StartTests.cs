@@ -7,7 +7,7 @@ namespace HotFix.Tests
         [Fact]
         public void TheStartScreenClimbsToFullAndHandsOverToTheLoginForm()
         {
-            using var game = new Game();
+            using var game = new Game(server: false);
             Assert.True(game.RunUntil(() => game.Loaded("StartAppScene")));
             var seen = new List<string>();
             Assert.True(game.RunUntil(() =>
@@ -34,7 +34,7 @@ namespace HotFix.Tests
         [Fact]
         public void TheManagerDeliversAnEnumToTheReceiverThroughTheGenericPath()
         {
-            using var game = new Game(boot: false);
+            using var game = new Game(boot: false, server: false);
             var example = new UnityEngine.GameObject("example").AddComponent<Receiver>();
             UnityEngine.Engine.Frame();
             Assert.Equal(AOTProblemExample.AnyEnum.Zero, example.Received);
