@@ -35,6 +35,7 @@ namespace UnityEngine
             behaviours.Clear();
             coroutines.Clear();
             SceneManagement.SceneManager.Reset();
+            Purchasing.StoreStandIn.Reset();
             PlayerPrefs.Reload();
             Time.time = 0;
             Time.frameCount = 0;

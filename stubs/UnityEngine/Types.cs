@@ -350,13 +350,13 @@ namespace UnityEngine
     /// <summary>Blank placeholder art, named as asked.</summary>
     public partial class Texture : Object
     {
-        public int width => 1;
-        public int height => 1;
+        public int width { get; } = 1;
+        public int height { get; } = 1;
     }
 
     public partial class Texture2D : Texture
     {
-        public Texture2D(int width, int height)
+        public Texture2D(int width, int height) : base(width, height)
         {
         }
 
