@@ -21,6 +21,7 @@ namespace  HotFix_View
     public class BattleHelpMediator : Mediator
     {
         public new const string NAME = "BattleHelpMediator";
+        public const string CLOSE = "BattleHelpMediator.CLOSE";
         private GameObject _root;
 
         public BattleHelpMediator(GameObject root) : base(NAME)

@@ -1,0 +1,4 @@
+// The battle's helper namespace, which the battle screens import; what they call is declared where its callers find it.
+namespace Func_Opt
+{
+}
