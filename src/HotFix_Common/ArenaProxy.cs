@@ -17,6 +17,10 @@ namespace HotFix_Common
         public const string GET_SUM_REWARDS_SUCCESS = "GET_SUM_REWARDS_SUCCESS";
         public const string ARENA_INFO_SUCCESS = "ARENA_INFO_SUCCESS";
         public const string ARENA_GET_SEASON_RECORD_SUCCESS = "ARENA_GET_SEASON_RECORD_SUCCESS";
+        /// <summary>The troops' answer, which the arena screen takes its race buttons from.</summary>
+        public const string GET_TROOP_OK = TroopProxy.GET_TROOP_OK;
+        /// <summary>The saved setting holding the arena race chosen last (0 to 2).</summary>
+        public const string SELECT_RACE_ARENA = "SELECT_RACE_ARENA";
 
         public ArenaDetail Data { get; set; }
 

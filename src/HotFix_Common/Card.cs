@@ -31,6 +31,11 @@ namespace HotFix_Common
             inTroopAmount=0;
         }
 
+        /// <summary>A level-0 card, as a reward gives it.</summary>
+        public Card(int id, int Amount) : this(0, Amount, id)
+        {
+        }
+
         public Card(int level, int amount,int card_id)
         {
             Card_id = card_id;

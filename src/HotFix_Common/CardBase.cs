@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 
 namespace HotFix_Common
@@ -38,8 +39,10 @@ namespace HotFix_Common
         public CardType cardType { set; get; }
         public int cardColor { set; get; }
         public bool cardInList { set; get; }
-        /// <summary>Per level, what the next level asks for.</summary>
-        public JArray cardLevelList { set; get; }
+        /// <summary>The card's upgrade levels, from level 1.</summary>
+        public List<CardLevel> cardLevelList { set; get; }
+        /// <summary>The battle preview the card info screen plays for the card.</summary>
+        public string BattleView { set; get; }
 
         public string cardName
         {
@@ -60,7 +63,13 @@ namespace HotFix_Common
             cardType = (CardType)int.Parse(data["type"].ToString());
             cardColor = int.Parse(data["color"].ToString());
             cardInList = int.Parse(data["in_list"].ToString()) == 1;
-            cardLevelList = data["levels"] as JArray ?? new JArray();
+            cardLevelList = new List<CardLevel>();
+            JArray levels = data["levels"] as JArray ?? new JArray();
+            for (int i = 0; i < levels.Count; i++)
+            {
+                cardLevelList.Add(new CardLevel(cardId, i + 1, levels[i] as JObject));
+            }
+            BattleView = data.Value<string>("battle_view") ?? "";
         }
 
         public string GetName()

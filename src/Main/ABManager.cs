@@ -114,4 +114,12 @@ public class ABManager : SingletonAutoMono<ABManager>
         go.name = name;
         return go;
     }
+
+    /// <summary>The bundle of sound clips.</summary>
+    public const string Sounds = "sounds";
+
+    public AudioClip LoadAudioClip(string abName, string assetName)
+    {
+        return new AudioClip { name = assetName };
+    }
 }

@@ -59,4 +59,38 @@ public class ConfigDataUtils
     {
         return vip ? new Color(1f, 0.84f, 0f) : Color.white;
     }
+
+    PayItem[] payList;
+    object payListSource;
+
+    /// <summary>The top-up packs on sale, in shop order, from the configuration's "pay_list".</summary>
+    public PayItem[] PayList
+    {
+        get
+        {
+            object source = GetVal("pay_list");
+            if (payList == null || source != payListSource)
+            {
+                payListSource = source;
+                System.Collections.Generic.List<PayItem> items = new System.Collections.Generic.List<PayItem>();
+                if (source is IEnumerable entries)
+                {
+                    foreach (object entry in entries)
+                    {
+                        items.Add(new PayItem(entry as Hashtable));
+                    }
+                }
+                payList = items.ToArray();
+            }
+            return payList;
+        }
+    }
+
+    /// <summary>
+    /// Asks the platform's store for the packs' prices in the player's currency. The platforms
+    /// built here have no store SDK, so the configured prices stand.
+    /// </summary>
+    public void QueryProducts()
+    {
+    }
 }

@@ -102,4 +102,23 @@ public class SDKManager
     {
         Application.OpenURL(Settings.Get("app_market_url", "http://127.0.0.1/"));
     }
+
+    /// <summary>
+    /// Hands a server order to the platform's billing. Billing answers on
+    /// SDKManagerMediator.ON_PAY; the billing stand-in answers every order unpaid (Code 1).
+    /// </summary>
+    public void SDKPay(string order)
+    {
+        var answer = new Newtonsoft.Json.Linq.JObject { ["Code"] = 1, ["CpOrderNumber"] = order, ["TransNo"] = "" };
+        PureMVC.Patterns.Facade.Instance.SendNotification("SDKManagerMediator.ON_PAY", answer.ToString());
+    }
+
+    /// <summary>
+    /// Asks the platform's billing for purchases paid but not yet confirmed by the server; each
+    /// would be answered on SDKManagerMediator.ON_PAY. The billing stand-in never takes a payment,
+    /// so nothing is pending.
+    /// </summary>
+    public void SDKCheckOrderStatus()
+    {
+    }
 }

@@ -16,15 +16,15 @@ public static class SimpleLoader
     }
 
     /// <summary>
-    /// Starts loading a scene; onLoaded runs once it is in. showLoading is false where the caller
-    /// keeps its own screen up meanwhile.
+    /// Starts loading a scene; onLoaded gets true once it is in. showLoading is false where the
+    /// caller keeps its own screen up meanwhile.
     /// </summary>
-    public static void LoadSceneAsync(string sceneName, Action onLoaded = null, LoadSceneMode mode = LoadSceneMode.Single, bool showLoading = true)
+    public static void LoadSceneAsync(string sceneName, Action<bool> onLoaded = null, LoadSceneMode mode = LoadSceneMode.Single, bool showLoading = true)
     {
         AsyncOperation op = SceneManager.LoadSceneAsync(sceneName, mode);
         if (onLoaded != null)
         {
-            op.completed += _ => onLoaded();
+            op.completed += _ => onLoaded(true);
         }
     }
 
@@ -77,5 +77,24 @@ public static class SimpleLoader
     {
         yield return null;
         action();
+    }
+
+    /// <summary>
+    /// Loads a sprite from a bundle as a sprite with the given border (a nine-sliced frame), for
+    /// the owner; it is dropped when the owner is gone.
+    /// </summary>
+    public static void LoadSpriteAsync(string abName, string spriteName, object owner, Action<Sprite> callback, float pixelsPerUnit, uint extrude, SpriteMeshType meshType, Vector4 border, string ext = ".png")
+    {
+        CoroutineManager.DoCoroutine(Later(() =>
+        {
+            if (owner is UnityEngine.Object o && o == null)
+            {
+                return;
+            }
+            Sprite source = SingletonAutoMono<ABManager>.getInstance().LoadSprite(abName, spriteName + ext);
+            Sprite sprite = Sprite.Create(source.texture, source.rect, new Vector2(0.5f, 0.5f), pixelsPerUnit, extrude, meshType, border);
+            sprite.name = source.name;
+            callback(sprite);
+        }));
     }
 }
