@@ -1,3 +1,4 @@
+using HotFix_Common;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
