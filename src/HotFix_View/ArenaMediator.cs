@@ -32,6 +32,7 @@ namespace HotFix_View
         }
 
         public new const string NAME = "ArenaMediator";
+        public const string MATCH_CANCEL = NAME + ".MATCH_CANCEL";
         Button closeBtn;
 
         private Button SumVipRewardBtn;
