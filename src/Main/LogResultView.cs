@@ -1,3 +1,4 @@
+using HotFix_Common;
 using Packet;
 using UnityEngine;
 using UnityEngine.UI;

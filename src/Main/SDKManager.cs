@@ -66,6 +66,11 @@ public class SDKManager
         Application.OpenURL(Settings.Get("privacy_url", "http://127.0.0.1/privacy"));
     }
 
+    public void SDKOpenBBS()
+    {
+        Application.OpenURL(Settings.Get("bbs_url", "http://127.0.0.1/bbs"));
+    }
+
     public void SDKOpenChildPrivacy()
     {
         Application.OpenURL(Settings.Get("child_privacy_url", "http://127.0.0.1/child_privacy"));

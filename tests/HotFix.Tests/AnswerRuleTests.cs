@@ -27,9 +27,8 @@ namespace HotFix.Tests
             Assert.True(game.RunUntil(() => role.Data.info.Head == 2));
             Assert.Equal(85, role.Data.Gold);
             Assert.Equal(120, role.Data.Stone);
-            Assert.True(game.RunUntil(() => game.Loaded("GetItemScene")));
-            var shown = (List<ItemShowDetail>)GetItemManager.Instance.Showlist;
-            Assert.Equal(5, Assert.Single(shown).Amount);
+            Assert.True(game.RunUntil(() => game.Show().Contains("GetItemScene/Canvas/frmWindow/itemList/Viewport/Content/show_get_item(Clone)/lblName \"Gold\"")), game.Show());
+            Assert.Contains("show_get_item(Clone)/lblAmount \"x 5\"", game.Show());
             var sent = Assert.Single(game.Sent("role.updateHead"));
             Assert.Equal(5001, (int)sent["guid"]);
             Assert.Equal("k-1001", (string)sent["auth_key"]);
