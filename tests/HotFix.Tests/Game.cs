@@ -27,12 +27,15 @@ namespace HotFix.Tests
                 var answers = Path.Combine(DataFolder, "answers");
                 Directory.CreateDirectory(answers);
                 foreach (var file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "answers"))) File.Copy(file, Path.Combine(answers, Path.GetFileName(file)));
-                Server = new GameServer.Server(GameServer.Server.FreePort(), answers);
+                Server = new GameServer.Server(GameServer.Server.FreePort(), answers, 0);
                 Environment.SetEnvironmentVariable("GAME_LOGIN_URL", "http://127.0.0.1:" + Server.Port + "/");
+                Environment.SetEnvironmentVariable("GAME_LOBBY_ADDRESS", "127.0.0.1:" + Server.LobbyPort);
                 // The realm the login answer names is this server.
                 Answer("account.login", Read("account.login").Replace("127.0.0.1:8100", "127.0.0.1:" + Server.Port));
                 Answer("account.loginToRealm", Read("account.loginToRealm").Replace("127.0.0.1:8100", "127.0.0.1:" + Server.Port));
             }
+            // What a new run starts without; the game itself clears the item table on logging out.
+            HotFix_Common.ItemManager.Instance.Clear();
             HotFix_Common.RemoteClient.Instance.bLocalOk = false;
             HotFix_Common.RemoteClient.Instance.LinkError = false;
             Engine.DataFolder = DataFolder;
