@@ -27,11 +27,13 @@ namespace HotFix.Tests
             {
                 game.ToLogin();
                 game.Click("LoginScene/Canvas/frmLogin/loginBtn");
-                Assert.True(game.RunUntil(() => HotFix_Common.LoadingManager.Instance.Show));
+                Assert.True(game.RunUntil(() => game.Show().Contains("DontDestroyOnLoad/[Loading]ServerLink/Text \"Connection lost, retrying...\"")), game.Show());
                 Assert.False(game.Loaded("AlertScene"));
                 Assert.True(game.RunUntil(() => game.Show().Contains("AlertScene/Canvas/window/lblText \"Could not reach the server. Please check your network.\"")), game.Show());
                 Assert.Equal(5, tries);
                 Assert.False(HotFix_Common.LoadingManager.Instance.Show);
+                game.RunUntil(() => false, 0.2f);
+                Assert.DoesNotContain("[Loading]ServerLink", game.Show());
                 Assert.True(HotFix_Common.RemoteClient.Instance.LinkError);
                 Assert.Contains("LinkError", HotFix_Common.JsonLocalManage.Instance.GetJsonToString());
             }
