@@ -66,9 +66,10 @@ namespace HotFix.Tests
             {
                 if (command == "heartbeat.read") lock (beats) beats.Add(DateTime.UtcNow);
             };
-            Assert.True(game.RunUntil(() => beats.Count >= 2, 12));
-            var gap = (beats[1] - beats[0]).TotalSeconds;
-            Assert.InRange(gap, 4.5, 5.8);
+            Assert.True(game.RunUntil(() => beats.Count >= 3, 17));
+            // Averaged over two gaps, as a request's trip may take a moment longer one time.
+            var gap = (beats[2] - beats[0]).TotalSeconds / 2;
+            Assert.InRange(gap, 4.5, 5.6);
             Assert.Equal(1, (int)game.Sent("heartbeat.read")[0]["marqueeIdx"]);
         }
     }
