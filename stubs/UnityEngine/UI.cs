@@ -372,8 +372,11 @@ namespace UnityEngine.UI
 
     public partial class Scrollbar : Selectable
     {
-        public float size { get; set; } = 1;
-        public float value { get; set; }
+        float barSize = 1, position;
+
+        /// <summary>As in the engine, kept between 0 and 1.</summary>
+        public float size { get => barSize; set => barSize = Mathf.Clamp01(value); }
+        public float value { get => position; set => position = Mathf.Clamp01(value); }
         public UnityEvent<float> onValueChanged { get; set; } = new UnityEvent<float>();
     }
 
