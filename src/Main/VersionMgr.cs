@@ -3,7 +3,7 @@ using System;
 /// <summary>The versions this client runs: from the settings.</summary>
 public static class VersionConfig
 {
-    public static string app_version = Settings.Get("app_version", "1.0.0");
+    public static string app_version = Settings.Get("app_version", "1.0");
     public static string res_version = Settings.Get("res_version", "1");
 }
 
