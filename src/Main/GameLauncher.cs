@@ -24,8 +24,15 @@ public class GameLauncher : MonoBehaviour
     /// <summary>The facades that live for the whole run: heartbeat, server link, SDK, purchases.</summary>
     static readonly string[] PersistentFacades = { "HeartBeatFacade", "ServerLinkFacade", "SDKManagerFacade", "InAppPurchasingManagerFacade" };
 
-    readonly Dictionary<Scene, object> sceneFacades = new Dictionary<Scene, object>();
-    readonly List<object> persistentFacades = new List<object>();
+    /// <summary>A facade with its OnUpdate and OnRemove, where it has them, found once when it is made.</summary>
+    class Hooks
+    {
+        public Action OnUpdate;
+        public Action OnRemove;
+    }
+
+    readonly Dictionary<Scene, Hooks> sceneFacades = new Dictionary<Scene, Hooks>();
+    readonly List<Hooks> persistentFacades = new List<Hooks>();
 
     void Awake()
     {
@@ -37,7 +44,7 @@ public class GameLauncher : MonoBehaviour
         {
             GameObject canvas = new GameObject(name.Replace("Facade", "Canvas"));
             DontDestroyOnLoad(canvas);
-            object facade = CreateFacade(name, canvas);
+            Hooks facade = CreateFacade(name, canvas);
             if (facade != null)
             {
                 persistentFacades.Add(facade);
@@ -58,7 +65,7 @@ public class GameLauncher : MonoBehaviour
         {
             name = scene.name.EndsWith("Scene") ? scene.name.Substring(0, scene.name.Length - "Scene".Length) + "Facade" : scene.name + "Facade";
         }
-        object facade = CreateFacade(name, canvas);
+        Hooks facade = CreateFacade(name, canvas);
         if (facade != null)
         {
             sceneFacades[scene] = facade;
@@ -67,27 +74,27 @@ public class GameLauncher : MonoBehaviour
 
     void OnSceneUnloaded(Scene scene)
     {
-        if (sceneFacades.TryGetValue(scene, out object facade))
+        if (sceneFacades.TryGetValue(scene, out Hooks facade))
         {
             sceneFacades.Remove(scene);
-            Call(facade, "OnRemove");
+            Call(facade.OnRemove);
         }
     }
 
     void Update()
     {
-        foreach (object facade in persistentFacades)
+        foreach (Hooks facade in persistentFacades)
         {
-            Call(facade, "OnUpdate");
+            Call(facade.OnUpdate);
         }
-        foreach (object facade in new List<object>(sceneFacades.Values))
+        foreach (Hooks facade in new List<Hooks>(sceneFacades.Values))
         {
-            Call(facade, "OnUpdate");
+            Call(facade.OnUpdate);
         }
     }
 
     /// <summary>The facade named, made with the canvas where its constructor takes one; null when there is no such facade.</summary>
-    static object CreateFacade(string name, GameObject canvas)
+    static Hooks CreateFacade(string name, GameObject canvas)
     {
         Type type = typeof(GameLauncher).Assembly.GetType("HotFix_View." + name);
         if (type == null)
@@ -95,31 +102,35 @@ public class GameLauncher : MonoBehaviour
             return null;
         }
         ConstructorInfo withCanvas = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { typeof(GameObject) }, null);
+        object facade;
         try
         {
-            return withCanvas != null ? withCanvas.Invoke(new object[] { canvas }) : Activator.CreateInstance(type, true);
+            facade = withCanvas != null ? withCanvas.Invoke(new object[] { canvas }) : Activator.CreateInstance(type, true);
         }
         catch (TargetInvocationException e)
         {
             Debug.LogException(e.InnerException);
             return null;
         }
+        return new Hooks { OnUpdate = Bind(facade, "OnUpdate"), OnRemove = Bind(facade, "OnRemove") };
     }
 
-    static void Call(object facade, string method)
+    static Action Bind(object facade, string method)
     {
         MethodInfo m = facade.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public, null, Type.EmptyTypes, null);
-        if (m == null)
-        {
-            return;
-        }
+        return m == null ? null : (Action)Delegate.CreateDelegate(typeof(Action), facade, m);
+    }
+
+    /// <summary>One facade's failure is logged and the others still run.</summary>
+    static void Call(Action hook)
+    {
         try
         {
-            m.Invoke(facade, null);
+            hook?.Invoke();
         }
-        catch (TargetInvocationException e)
+        catch (Exception e)
         {
-            Debug.LogException(e.InnerException);
+            Debug.LogException(e);
         }
     }
 }
