@@ -1,52 +1,15 @@
-using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 
 /// <summary>
 /// The computer players' table (Json/basic_ai.json), loaded once at start for the battle, which
 /// reads the entries by id.
 /// </summary>
-public class AIManager
+public class AIManager : BasicTable<AIManager, JObject>
 {
-    private static AIManager _instance;
-    private static object _lock = new object();
+    protected override string Path { get { return "Json/basic_ai.json"; } }
 
-    private List<JObject> m_list = new List<JObject>();
-
-    private bool m_bInited = false;
-
-    public List<JObject> list { get { return m_list; } }
-
-    public bool Inited { get { return m_bInited; } }
-
-    public static AIManager Instance
+    protected override JObject Entry(JObject row)
     {
-        get
-        {
-            if (_instance == null)
-            {
-                lock (_lock)
-                {
-                    if (_instance == null)
-                    {
-                        _instance = new AIManager();
-                    }
-                }
-            }
-
-            return _instance;
-        }
-    }
-
-    public void Init()
-    {
-        SimpleLoader.LoadTextAsync("Json/basic_ai.json", (dataJson) =>
-        {
-            m_list = new List<JObject>();
-            foreach (JObject entry in JArray.Parse(dataJson))
-            {
-                m_list.Add(entry);
-            }
-            m_bInited = true;
-        });
+        return row;
     }
 }

@@ -4,55 +4,19 @@ using HotFix_Common;
 using Newtonsoft.Json.Linq;
 
 /// <summary>The adventure maps' table (Json/basic_adventure_map.json), loaded once and looked up by map id.</summary>
-public class AdventureMapManager
+public class AdventureMapManager : BasicTable<AdventureMapManager, AdventureMapBase>
 {
-    private static AdventureMapManager _instance;
-    private static object _lock = new object();
+    protected override string Path { get { return "Json/basic_adventure_map.json"; } }
 
-    private List<AdventureMapBase> m_list = new List<AdventureMapBase>();
-
-    private bool m_bInited = false;
-
-    public List<AdventureMapBase> list { get { return m_list; } }
-
-    public bool Inited { get { return m_bInited; } }
-
-    public static AdventureMapManager Instance
+    protected override AdventureMapBase Entry(JObject row)
     {
-        get
-        {
-            if (_instance == null)
-            {
-                lock (_lock)
-                {
-                    if (_instance == null)
-                    {
-                        _instance = new AdventureMapManager();
-                    }
-                }
-            }
-
-            return _instance;
-        }
-    }
-
-    public void Init()
-    {
-        SimpleLoader.LoadTextAsync("Json/basic_adventure_map.json", (dataJson) =>
-        {
-            m_list = new List<AdventureMapBase>();
-            foreach (JObject entry in JArray.Parse(dataJson))
-            {
-                m_list.Add(new AdventureMapBase(entry));
-            }
-            m_bInited = true;
-        });
+        return new AdventureMapBase(row);
     }
 
     /// <summary>The map with this id; null when there is none.</summary>
     public AdventureMapBase GetAdMapBaseByMapId(int mapId)
     {
-        return m_list.Find(x => x.MapId == mapId);
+        return list.Find(x => x.MapId == mapId);
     }
 }
 

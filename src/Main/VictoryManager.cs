@@ -1,55 +1,24 @@
-using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 
 /// <summary>
 /// The battles' victory conditions (Json/basic_victory.json), by the id a map's
 /// MapVictoryCondition names; loaded once, before a battle is set up.
 /// </summary>
-public class VictoryManager
+public class VictoryManager : BasicTable<VictoryManager, JObject>
 {
-    private static VictoryManager _instance;
-    private static object _lock = new object();
+    protected override string Path { get { return "Json/basic_victory.json"; } }
 
-    private List<JObject> m_list = new List<JObject>();
-
-    private bool m_bInited = false;
-
-    public List<JObject> list { get { return m_list; } }
-
-    public static VictoryManager Instance
+    protected override JObject Entry(JObject row)
     {
-        get
-        {
-            if (_instance == null)
-            {
-                lock (_lock)
-                {
-                    if (_instance == null)
-                    {
-                        _instance = new VictoryManager();
-                    }
-                }
-            }
-
-            return _instance;
-        }
+        return row;
     }
 
     /// <summary>Loads the table the first time; later calls keep it.</summary>
-    public void Init()
+    public override void Init()
     {
-        if (m_bInited)
+        if (!Inited)
         {
-            return;
+            base.Init();
         }
-        SimpleLoader.LoadTextAsync("Json/basic_victory.json", (dataJson) =>
-        {
-            m_list = new List<JObject>();
-            foreach (JObject entry in JArray.Parse(dataJson))
-            {
-                m_list.Add(entry);
-            }
-            m_bInited = true;
-        });
     }
 }
