@@ -42,13 +42,18 @@ public class LocaleForStaticImage : MonoBehaviour
         }
         SimpleLoader.LoadSpriteAsync(ABManager.LocaleImages, imageName, this, (sprite) =>
         {
-            Image image = GetComponent<Image>();
-            image.sprite = sprite;
-            image.SetNativeSize();
+            Apply(GetComponent<Image>(), sprite);
             if (onImageLoadSuccessedDelegate != null)
             {
                 onImageLoadSuccessedDelegate();
             }
         });
+    }
+
+    /// <summary>Puts the new sprite in, at its own size.</summary>
+    protected virtual void Apply(Image image, Sprite sprite)
+    {
+        image.sprite = sprite;
+        image.SetNativeSize();
     }
 }
