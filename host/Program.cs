@@ -3,6 +3,10 @@
 //   show                 each active object of the loaded scenes, with its text and what takes input
 //   click PATH           a pointer click on that object
 //   type PATH TEXT       sets the input field's text as typing would
+//   press PATH, release PATH, enter PATH, exit PATH
+//                        the pointer pressed on, let go over, moved onto, moved off that object
+//   drag PATH DX DY      a drag begun on that object and moved by DX, DY (a scroll view scrolls)
+//   drop PATH            that drag let go
 //   wait SECONDS         runs frames for that long
 //   quit
 // A PATH is "SceneName/Canvas/child/..." as show prints it.
@@ -53,6 +57,7 @@ public static class Player
     /// <summary>Starts the game as the boot scene does: its object with the launcher on it.</summary>
     public static GameLauncher Boot()
     {
+        Engine.ObjectMade = GameLauncher.JoinView;
         var boot = new GameObject("GameLauncher");
         return boot.AddComponent<GameLauncher>();
     }
@@ -76,6 +81,25 @@ public static class Player
                     break;
                 case "type":
                     Type(rest);
+                    break;
+                case "press":
+                    ExecuteEvents.Press(Get(rest));
+                    break;
+                case "release":
+                    ExecuteEvents.Release(Get(rest));
+                    break;
+                case "enter":
+                    ExecuteEvents.Enter(Get(rest));
+                    break;
+                case "exit":
+                    ExecuteEvents.Exit(Get(rest));
+                    break;
+                case "drag":
+                    var words = rest.Split(' ');
+                    ExecuteEvents.Drag(Get(words[0]), new Vector2(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture)));
+                    break;
+                case "drop":
+                    ExecuteEvents.Drop(Get(rest));
                     break;
                 case "wait":
                     Engine.RunFor(float.Parse(rest, CultureInfo.InvariantCulture));
@@ -153,11 +177,10 @@ public static class Player
         return null;
     }
 
-    public static void Click(string path)
-    {
-        var go = Find(path) ?? throw new ArgumentException("nothing active at " + path);
-        ExecuteEvents.Click(go);
-    }
+    public static void Click(string path) => ExecuteEvents.Click(Get(path));
+
+    /// <summary>The active object at the path; an error where there is none.</summary>
+    public static GameObject Get(string path) => Find(path) ?? throw new ArgumentException("nothing active at " + path);
 
     /// <summary>
     /// "PATH TEXT": the path is the longest start of it that names an object; where none does, the

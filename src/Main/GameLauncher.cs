@@ -93,6 +93,39 @@ public class GameLauncher : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// A prefab or scene object "XView" with a facade HotFix_View.XFacade (the main screen's tabs)
+    /// gets the behaviour its prefab carries: the facade is made with the object as its root when
+    /// the object first runs, updated each frame, and removed when the object is destroyed.
+    /// </summary>
+    public static void JoinView(GameObject view)
+    {
+        if (view.name.EndsWith("View") && typeof(GameLauncher).Assembly.GetType("HotFix_View." + view.name.Substring(0, view.name.Length - "View".Length) + "Facade") != null)
+        {
+            view.AddComponent<ViewFacade>();
+        }
+    }
+
+    class ViewFacade : MonoBehaviour
+    {
+        Hooks facade;
+
+        void Start()
+        {
+            facade = CreateFacade(name.Substring(0, name.Length - "View".Length) + "Facade", gameObject);
+        }
+
+        void Update()
+        {
+            Call(facade?.OnUpdate);
+        }
+
+        void OnDestroy()
+        {
+            Call(facade?.OnRemove);
+        }
+    }
+
     /// <summary>The facade named, made with the canvas where its constructor takes one; null when there is no such facade.</summary>
     static Hooks CreateFacade(string name, GameObject canvas)
     {

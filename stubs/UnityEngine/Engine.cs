@@ -20,6 +20,12 @@ namespace UnityEngine
         /// <summary>The folder for saved data (PlayerPrefs, Application.persistentDataPath).</summary>
         public static string DataFolder = Environment.CurrentDirectory;
 
+        /// <summary>
+        /// Called with each object that stands for one a scene or prefab holds, as it is made on
+        /// being looked up: the host hands it to the game to add the behaviours it would carry.
+        /// </summary>
+        public static Action<GameObject> ObjectMade = _ => { };
+
         /// <summary>Runs on the frame loop, from any thread.</summary>
         public static void Post(Action action)
         {

@@ -171,6 +171,52 @@ namespace UnityEngine.EventSystems
             foreach (var h in target.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
             foreach (var h in target.GetComponents<IPointerClickHandler>()) h.OnPointerClick(data);
         }
+
+        /// <summary>The pointer pressed on the object, and held.</summary>
+        public static void Press(GameObject target)
+        {
+            foreach (var h in target.GetComponents<IPointerDownHandler>()) h.OnPointerDown(new PointerEventData { pointerPress = target });
+        }
+
+        /// <summary>The pointer let go over the object.</summary>
+        public static void Release(GameObject target)
+        {
+            foreach (var h in target.GetComponents<IPointerUpHandler>()) h.OnPointerUp(new PointerEventData { pointerPress = target });
+        }
+
+        /// <summary>The pointer moved onto the object.</summary>
+        public static void Enter(GameObject target)
+        {
+            foreach (var h in target.GetComponents<IPointerEnterHandler>()) h.OnPointerEnter(new PointerEventData { pointerEnter = target });
+        }
+
+        /// <summary>The pointer moved off the object.</summary>
+        public static void Exit(GameObject target)
+        {
+            foreach (var h in target.GetComponents<IPointerExitHandler>()) h.OnPointerExit(new PointerEventData());
+        }
+
+        /// <summary>
+        /// A drag begun on the object and moved by delta, still held: a scroll view's content
+        /// moves with it.
+        /// </summary>
+        public static void Drag(GameObject target, Vector2 delta)
+        {
+            var data = new PointerEventData { pointerPress = target, delta = delta };
+            foreach (var h in target.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(data);
+            if (target.TryGetComponent<UI.ScrollRect>(out var scroll) && scroll.content != null)
+            {
+                scroll.content.anchoredPosition += delta;
+                scroll.onValueChanged.Invoke(scroll.normalizedPosition);
+            }
+            foreach (var h in target.GetComponents<IDragHandler>()) h.OnDrag(data);
+        }
+
+        /// <summary>The drag on the object let go.</summary>
+        public static void Drop(GameObject target)
+        {
+            foreach (var h in target.GetComponents<IEndDragHandler>()) h.OnEndDrag(new PointerEventData { pointerPress = target });
+        }
     }
 }
 
@@ -437,7 +483,7 @@ namespace UnityEngine.UI
 
     public partial class GridLayoutGroup : LayoutGroup
     {
-        public Vector2 cellSize { get; set; }
+        public Vector2 cellSize { get; set; } = new Vector2(100, 100);
         public Vector2 spacing { get; set; }
     }
 

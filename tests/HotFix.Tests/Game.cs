@@ -76,6 +76,14 @@ namespace HotFix.Tests
             Assert.True(RunUntil(() => Loaded("RealmScene")), Show());
         }
 
+        /// <summary>Logs in and starts, to the main screen with its loading screen gone.</summary>
+        public void ToMain()
+        {
+            LogIn();
+            Click("RealmScene/Canvas/btnGo");
+            Assert.True(RunUntil(() => Loaded("mainScene") && !Loaded("LoadingGame1Scene"), 20), Show());
+        }
+
         public bool Loaded(string scene) => SceneManager.GetSceneByName(scene).isLoaded;
 
         public bool RunUntil(Func<bool> done, float seconds = 10) => Engine.RunUntil(done, seconds);
