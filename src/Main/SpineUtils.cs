@@ -6,8 +6,8 @@ using UnityEngine;
 public static class SpineUtils
 {
     /// <summary>
-    /// Loads the skeleton named name from bundle abName and draws it in holder (a SkeletonGraphic
-    /// on a copy of the skeleton's prefab, made a child of holder), with the material materialName when one is given; callback gets the
+    /// Loads the skeleton named name from bundle abName and draws it on holder (a SkeletonGraphic
+    /// on holder itself), with the material materialName when one is given; callback gets the
     /// graphic. Nothing happens when holder is gone before the load ends.
     /// </summary>
     public static void AddToUIAsync(GameObject holder, string abName, string name, Action<SkeletonGraphic> callback, string materialName = null)
@@ -18,8 +18,11 @@ public static class SpineUtils
             {
                 return;
             }
-            GameObject copy = UnityEngine.Object.Instantiate(skeleton, holder.transform);
-            SkeletonGraphic graphic = copy.GetComponent<SkeletonGraphic>();
+            SkeletonGraphic graphic = holder.GetComponent<SkeletonGraphic>();
+            if (graphic == null)
+            {
+                graphic = holder.AddComponent<SkeletonGraphic>();
+            }
             if (!string.IsNullOrEmpty(materialName))
             {
                 graphic.material = new Material(Shader.Find("Spine/SkeletonGraphic")) { name = materialName };
