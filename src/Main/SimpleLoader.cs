@@ -16,8 +16,10 @@ public static class SimpleLoader
     }
 
     /// <summary>
-    /// Starts loading a scene; onLoaded gets true once it is in. showLoading is false where the
-    /// caller keeps its own screen up meanwhile.
+    /// Starts loading a scene; onLoaded gets true once it is in. Without a mode it goes beside the
+    /// loaded scenes: the windows opened so (mail, friends, settings) unload themselves, and the
+    /// screens opened so unload the one they leave. showLoading is false where the caller keeps
+    /// its own screen up meanwhile.
     /// </summary>
     public static void LoadSceneAsync(string sceneName, Action<bool> onLoaded = null, LoadSceneMode mode = LoadSceneMode.Additive, bool showLoading = true)
     {
