@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.SceneManagement. Scenes are not written: a loaded scene holds one root
-// object, "Canvas". Loads finish on a later frame.
+// object, "Canvas" (the card info scene also its preview battlefield, "Map"). Loads finish on a
+// later frame.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -125,6 +126,7 @@ namespace UnityEngine.SceneManagement
                 var keep = active;
                 active = p.scene;
                 GameObject.FromScene("Canvas", null);
+                if (p.scene.name == "CardInfoScene") GameObject.FromScene("Map", null);
                 active = keep;
                 p.op.Finish();
                 sceneLoaded?.Invoke(p.scene, p.mode);

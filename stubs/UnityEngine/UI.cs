@@ -172,16 +172,26 @@ namespace UnityEngine.EventSystems
             foreach (var h in target.GetComponents<IPointerClickHandler>()) h.OnPointerClick(data);
         }
 
-        /// <summary>The pointer pressed on the object, and held.</summary>
+        static GameObject pressed;
+
+        /// <summary>The pointer pressed on the object (the pointer is at its position), and held.</summary>
         public static void Press(GameObject target)
         {
+            Input.mousePosition = target.transform.position;
+            pressed = target;
             foreach (var h in target.GetComponents<IPointerDownHandler>()) h.OnPointerDown(new PointerEventData { pointerPress = target });
         }
 
-        /// <summary>The pointer let go over the object.</summary>
+        /// <summary>
+        /// The pointer let go over the object (the pointer is at its position); as in the engine,
+        /// the object pressed gets the pointer up.
+        /// </summary>
         public static void Release(GameObject target)
         {
-            foreach (var h in target.GetComponents<IPointerUpHandler>()) h.OnPointerUp(new PointerEventData { pointerPress = target });
+            Input.mousePosition = target.transform.position;
+            var up = pressed != null ? pressed : target;
+            pressed = null;
+            foreach (var h in up.GetComponents<IPointerUpHandler>()) h.OnPointerUp(new PointerEventData { pointerPress = up });
         }
 
         /// <summary>The pointer moved onto the object.</summary>
