@@ -66,7 +66,7 @@ namespace HotFix_View
                 LevelUp.SetActive(false);
                 // Primed with one play and left hidden. The level-up notification re-activates it
                 // and replays it from the start.
-                LevelUp.GetComponentInChildren<SkeletonGraphic>(true).AnimationState.SetAnimation(0, "animation", false);
+                LevelUp.GetComponent<SkeletonGraphic>().AnimationState.SetAnimation(0, "animation", false);
             };
 
             SpineUtils.AddToUIAsync(LevelUp, ABManager.PrefabCommon, "levelUp", finish, "skeletongraphicdefault");
@@ -253,8 +253,8 @@ namespace HotFix_View
                     // so each level-up adds exactly one.
                     Show();
                     LevelUp.gameObject.SetActive(true);
-                    LevelUp.GetComponentInChildren<SkeletonGraphic>(true).AnimationState.SetAnimation(0, "animation", false);
-                    LevelUp.GetComponentInChildren<SkeletonGraphic>(true).AnimationState.Complete += OnCompletes;
+                    LevelUp.GetComponent<SkeletonGraphic>().AnimationState.SetAnimation(0, "animation", false);
+                    LevelUp.GetComponent<SkeletonGraphic>().AnimationState.Complete += OnCompletes;
                     QuestProxy questProxy = (QuestProxy) Facade.RetrieveProxy("QuestProxy");
                     questProxy.updateNovice("8", 1);
                     UpdateTips();
@@ -276,7 +276,7 @@ namespace HotFix_View
         /// </summary>
         private void OnCompletes(Spine.TrackEntry entry)
         {
-            LevelUp.GetComponentInChildren<SkeletonGraphic>(true).AnimationState.Complete -= OnCompletes;
+            LevelUp.GetComponent<SkeletonGraphic>().AnimationState.Complete -= OnCompletes;
 
             LevelUp.gameObject.SetActive(false);
         }

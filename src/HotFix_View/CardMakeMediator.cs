@@ -74,7 +74,7 @@ namespace HotFix_View
                 LevelUp.transform.localScale = Vector3.one * 1.25f;
                 LevelUp.name = "levelUp";
                 LevelUp.SetActive(false);
-                LevelUp.GetComponentInChildren<SkeletonGraphic>(true).AnimationState.SetAnimation(0, "animation", false);
+                LevelUp.GetComponent<SkeletonGraphic>().AnimationState.SetAnimation(0, "animation", false);
             };
 
             SpineUtils.AddToUIAsync(LevelUp, ABManager.PrefabCommon, "levelUp", finish, "skeletongraphicdefault");
@@ -151,7 +151,7 @@ namespace HotFix_View
         private void OnCompletes(Spine.TrackEntry entry)
         {
             Show();
-            LevelUp.GetComponentInChildren<SkeletonGraphic>(true).AnimationState.Complete -= OnCompletes;
+            LevelUp.GetComponent<SkeletonGraphic>().AnimationState.Complete -= OnCompletes;
             GetItemManager.Instance.show(((Hashtable) retval)["show_list"], null);
             bShowAnimation = false;
             LevelUp.gameObject.SetActive(false);
@@ -178,8 +178,8 @@ namespace HotFix_View
                     retval = notification.Body as AMFObject;
                     bColose = false;
                     LevelUp.gameObject.SetActive(true);
-                    LevelUp.GetComponentInChildren<SkeletonGraphic>(true).AnimationState.SetAnimation(0, "animation", false);
-                    LevelUp.GetComponentInChildren<SkeletonGraphic>(true).AnimationState.Complete += OnCompletes;
+                    LevelUp.GetComponent<SkeletonGraphic>().AnimationState.SetAnimation(0, "animation", false);
+                    LevelUp.GetComponent<SkeletonGraphic>().AnimationState.Complete += OnCompletes;
                     questProxy.updateNovice("12", 1);
                     break;
 
