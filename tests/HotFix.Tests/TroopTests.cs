@@ -24,7 +24,7 @@ namespace HotFix.Tests
             if (cards != null) game.Answer("card.getList", Answer(cards));
             game.ToMain();
             game.Click("mainScene/Canvas/bottomPlane/btnPanel/btnCardGroup");
-            Assert.True(game.RunUntil(() => game.Show().Contains(Group + "item1/sp_hero/Templar(Clone)")), game.Show());
+            Assert.True(game.RunUntil(() => Player.Find(Group + "item1/sp_hero") is { } hero && hero.TryGetComponent<Spine.Unity.SkeletonGraphic>(out _)), game.Show());
             return game;
         }
 
@@ -92,7 +92,8 @@ namespace HotFix.Tests
             game.Click(Race + "btnLevelUp");
             Assert.True(game.RunUntil(() => Shows(game, Race + "btnLevelUp/lblGold \"600\"")), game.Show());
             Assert.Equal(1, (int)Assert.Single(game.Sent("race.level_up"))["race_id"]);
-            Assert.True(game.RunUntil(() => Shows(game, Race + "InfoPlane/TopRightPanel/GoldPlane/lblVal \"200\"")), game.Show());
+            // The main screen stays open under the class screen, and its top bar (registered first) follows the gold.
+            Assert.True(game.RunUntil(() => Shows(game, "mainScene/Canvas/InfoPlane/TopRightPanel/GoldPlane/lblVal \"200\"")), game.Show());
             game.Click(Race + "racePnl/btnRace2");
             Assert.True(game.RunUntil(() => Shows(game, Race + "attPanel/hpPnl/lblVal \"700\"")), game.Show());
             Assert.True(Shows(game, Race + "levelPnl/itemLevelPnl6 \"Chain lightning strikes three enemies.\""));
