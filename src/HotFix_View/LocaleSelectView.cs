@@ -12,7 +12,9 @@ namespace HotFix_View
 {
     /// <summary>
     /// Language picker built from LocaleManager.Locale_Desc. The row index also selects from
-    /// LocaleManager.Locale, so the two lists must share order.
+    /// LocaleManager.Locale, so the two lists must share order. The settings screen builds the
+    /// same list itself (SetupMediator), which also shows the picked language on its button; that
+    /// one is used, and this mediator is made by nothing.
     /// </summary>
     public class LocaleSelectView : Mediator
     {

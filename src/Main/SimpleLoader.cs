@@ -17,9 +17,10 @@ public static class SimpleLoader
 
     /// <summary>
     /// Starts loading a scene; onLoaded gets true once it is in. showLoading is false where the
-    /// caller keeps its own screen up meanwhile.
+    /// caller keeps its own screen up meanwhile. Unless told otherwise the scene opens over the
+    /// loaded ones, as the screens that close by unloading themselves take it.
     /// </summary>
-    public static void LoadSceneAsync(string sceneName, Action<bool> onLoaded = null, LoadSceneMode mode = LoadSceneMode.Single, bool showLoading = true)
+    public static void LoadSceneAsync(string sceneName, Action<bool> onLoaded = null, LoadSceneMode mode = LoadSceneMode.Additive, bool showLoading = true)
     {
         AsyncOperation op = SceneManager.LoadSceneAsync(sceneName, mode);
         if (onLoaded != null)

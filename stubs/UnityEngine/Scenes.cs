@@ -67,9 +67,10 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetSceneAt(int index) => loaded[index];
 
+        /// <summary>The loaded scene of that name; else an invalid scene without a name, as in the engine.</summary>
         public static Scene GetSceneByName(string name)
         {
-            return loaded.LastOrDefault(s => s.name == name) ?? new Scene(name);
+            return loaded.LastOrDefault(s => s.name == name) ?? new Scene(null);
         }
 
         public static void LoadScene(string name, LoadSceneMode mode = LoadSceneMode.Single)
