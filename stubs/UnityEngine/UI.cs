@@ -449,7 +449,14 @@ namespace UnityEngine.UI
 
     public partial class ScrollRect : UIBehaviour
     {
-        public RectTransform content { get; set; }
+        RectTransform _content;
+
+        /// <summary>As a scene's scroll view holds it: its "Viewport/Content" unless set.</summary>
+        public RectTransform content
+        {
+            get => _content != null ? _content : (_content = transform.Find("Viewport/Content").GetComponent<RectTransform>());
+            set => _content = value;
+        }
         public RectTransform viewport { get; set; }
         public float verticalNormalizedPosition { get; set; } = 1;
         public float horizontalNormalizedPosition { get; set; }
