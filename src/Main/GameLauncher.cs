@@ -21,6 +21,12 @@ public class GameLauncher : MonoBehaviour
         { "AdventureScene", "AdventureMapFacade" },
     };
 
+    /// <summary>Prefab views whose facade is not named after them.</summary>
+    static readonly Dictionary<string, string> FacadeOfView = new Dictionary<string, string>
+    {
+        { "LootRewardView", "InnFacade" },
+    };
+
     /// <summary>The facades that live for the whole run: heartbeat, server link, SDK, purchases.</summary>
     static readonly string[] PersistentFacades = { "HeartBeatFacade", "ServerLinkFacade", "SDKManagerFacade", "InAppPurchasingManagerFacade" };
 
@@ -96,23 +102,30 @@ public class GameLauncher : MonoBehaviour
     /// <summary>
     /// A prefab or scene object "XView" with a facade HotFix_View.XFacade (the main screen's tabs)
     /// gets the behaviour its prefab carries: the facade is made with the object as its root when
-    /// the object first runs, updated each frame, and removed when the object is destroyed.
+    /// the object first runs, updated each frame, and removed when the object is destroyed. A copy
+    /// of a prefab ("XView(Clone)") gets its prefab's.
     /// </summary>
     public static void JoinView(GameObject view)
     {
-        if (view.name.EndsWith("View") && typeof(GameLauncher).Assembly.GetType("HotFix_View." + view.name.Substring(0, view.name.Length - "View".Length) + "Facade") != null)
+        string name = view.name.EndsWith("(Clone)") ? view.name.Substring(0, view.name.Length - "(Clone)".Length) : view.name;
+        if (!FacadeOfView.TryGetValue(name, out string facadeName))
         {
-            view.AddComponent<ViewFacade>();
+            facadeName = name.EndsWith("View") ? name.Substring(0, name.Length - "View".Length) + "Facade" : null;
+        }
+        if (facadeName != null && typeof(GameLauncher).Assembly.GetType("HotFix_View." + facadeName) != null)
+        {
+            view.AddComponent<ViewFacade>().facadeName = facadeName;
         }
     }
 
     class ViewFacade : MonoBehaviour
     {
+        public string facadeName;
         Hooks facade;
 
         void Start()
         {
-            facade = CreateFacade(name.Substring(0, name.Length - "View".Length) + "Facade", gameObject);
+            facade = CreateFacade(facadeName, gameObject);
         }
 
         void Update()

@@ -109,12 +109,16 @@ public class SDKManager
     }
 
     /// <summary>
-    /// Hands a server order to the platform's billing. Billing answers on
-    /// SDKManagerMediator.ON_PAY; the billing stand-in answers every order unpaid (Code 1).
+    /// Hands a server order (its number "CpOrderNumber" and its pack "ProductId") to the platform's
+    /// billing, which asks the store for the pack. Billing answers on SDKManagerMediator.ON_PAY;
+    /// the billing stand-in answers every order unpaid (Code 1) at once, and the purchase waits in
+    /// the store; a payment the store takes later is answered paid (Code 0).
     /// </summary>
     public void SDKPay(string order)
     {
-        var answer = new Newtonsoft.Json.Linq.JObject { ["Code"] = 1, ["CpOrderNumber"] = order, ["TransNo"] = "" };
+        var json = Newtonsoft.Json.Linq.JObject.Parse(order);
+        InAppPurchasingManager.Instance?.Purchase(json);
+        var answer = new Newtonsoft.Json.Linq.JObject { ["Code"] = 1, ["CpOrderNumber"] = json["CpOrderNumber"], ["TransNo"] = "" };
         PureMVC.Patterns.Facade.Instance.SendNotification("SDKManagerMediator.ON_PAY", answer.ToString());
     }
 

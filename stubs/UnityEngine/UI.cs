@@ -449,7 +449,20 @@ namespace UnityEngine.UI
 
     public partial class ScrollRect : UIBehaviour
     {
-        public RectTransform content { get; set; }
+        RectTransform contentSet;
+
+        /// <summary>As the scene wires it: unless set, the child "Content", or "Viewport/Content" where the view has one.</summary>
+        public RectTransform content
+        {
+            get
+            {
+                if (contentSet != null) return contentSet;
+                var viewportChild = transform.children.Find(c => c.name == "Viewport");
+                var content = viewportChild?.children.Find(c => c.name == "Content") ?? transform.Find("Content");
+                return content.GetComponent<RectTransform>();
+            }
+            set => contentSet = value;
+        }
         public RectTransform viewport { get; set; }
         public float verticalNormalizedPosition { get; set; } = 1;
         public float horizontalNormalizedPosition { get; set; }
