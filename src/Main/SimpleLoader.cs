@@ -17,9 +17,11 @@ public static class SimpleLoader
 
     /// <summary>
     /// Starts loading a scene; onLoaded gets true once it is in. showLoading is false where the
-    /// caller keeps its own screen up meanwhile.
+    /// caller keeps its own screen up meanwhile. By default the scene opens over those loaded: the
+    /// screens opened so close themselves (ShopScene back to the main screen's tab) or are closed
+    /// by the next (StartAppScene by the login, AdventureScene by the main screen).
     /// </summary>
-    public static void LoadSceneAsync(string sceneName, Action<bool> onLoaded = null, LoadSceneMode mode = LoadSceneMode.Single, bool showLoading = true)
+    public static void LoadSceneAsync(string sceneName, Action<bool> onLoaded = null, LoadSceneMode mode = LoadSceneMode.Additive, bool showLoading = true)
     {
         AsyncOperation op = SceneManager.LoadSceneAsync(sceneName, mode);
         if (onLoaded != null)

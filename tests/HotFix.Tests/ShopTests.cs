@@ -53,7 +53,7 @@ namespace HotFix.Tests
         }
 
         [Fact]
-        public void TheInnButtonOpensTheLootRewardViewAndItsOddsOpenAndClose()
+        public void TheInnButtonOpensTheLootRewardViewAndItsOddsAndTheShopOpenAndClose()
         {
             using var game = new Game();
             game.ToMain();
@@ -66,6 +66,11 @@ namespace HotFix.Tests
             game.Click("LootRewardOddsScene/Canvas/oddTipsPnl/btnClose");
             Assert.True(game.RunUntil(() => !game.Loaded("LootRewardOddsScene")), game.Show());
             Assert.Contains(loot + "pnlPrivacy [click]", game.Show());
+            // The shop closes back to the main screen's tab.
+            game.Click("ShopScene/Canvas/InfoPlane/btnClose");
+            Assert.True(game.RunUntil(() => !game.Loaded("ShopScene")), game.Show());
+            Assert.Contains("mainScene/Canvas/tempPnl/MainChallengeView/leftBtnPnl/InnBtn [click]", game.Show());
+            Assert.True(game.RunUntil(() => (string)game.Sent("account.switchScene").Last()["scene"] == "MainChallengeView"), string.Join(",", game.Sent("account.switchScene").Select(s => s["scene"])));
         }
 
         [Fact]
