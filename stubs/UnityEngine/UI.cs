@@ -459,13 +459,19 @@ namespace UnityEngine.UI
 
     public partial class ScrollRect : UIBehaviour
     {
-        RectTransform _content;
+        RectTransform contentSet;
 
-        /// <summary>As a scene's scroll view holds it: its "Viewport/Content" unless set.</summary>
+        /// <summary>As the scene wires it: unless set, the child "Content", or "Viewport/Content" where the view has one.</summary>
         public RectTransform content
         {
-            get => _content != null ? _content : (_content = transform.Find("Viewport/Content").GetComponent<RectTransform>());
-            set => _content = value;
+            get
+            {
+                if (contentSet != null) return contentSet;
+                var viewportChild = transform.children.Find(c => c.name == "Viewport");
+                var content = viewportChild?.children.Find(c => c.name == "Content") ?? transform.Find("Content");
+                return content.GetComponent<RectTransform>();
+            }
+            set => contentSet = value;
         }
         public RectTransform viewport { get; set; }
         public float verticalNormalizedPosition { get; set; } = 1;
