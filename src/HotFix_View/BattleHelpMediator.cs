@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using PureMVC.Interfaces;
 using PureMVC.Patterns;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using DG.Tweening;
 using UnityEngine.UI;
 using TMPro;
@@ -94,9 +95,9 @@ namespace  HotFix_View
             // BattleLoadMediator reads Players[0] of this packet from UDPManager, so Init must run
             // before the loading scene is created.
             UDPManager.Instance.Init(RoleProxy.Data.info.GUID, m_gameInitPacket, mapInfo);
-            // BattleScene is loaded first. BattleLoadScene is then loaded asynchronously.
+            // BattleScene is loaded first. BattleLoadScene is then added over it asynchronously.
             SimpleLoader.LoadScene("BattleScene");
-            SimpleLoader.LoadSceneAsync("BattleLoadScene");
+            SimpleLoader.LoadSceneAsync("BattleLoadScene", null, LoadSceneMode.Additive);
         }
 
         public override IList<string> ListNotificationInterests()

@@ -5,7 +5,8 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 
 /// <summary>
-/// The boot: the behaviour the boot scene holds. It loads "StartAppScene" first; when a scene
+/// The boot: the behaviour the boot scene holds. It loads "StartAppScene" first (the setting
+/// start_scene can name another, such as the debug launcher's "DebugScene"); when a scene
 /// loads it creates that scene's facade with the scene's canvas ("XScene" → HotFix_View.XFacade),
 /// calls the facade's OnUpdate each frame where it has one, and its OnRemove when the scene
 /// unloads. The facades that live for the whole run are created at the start.
@@ -19,6 +20,7 @@ public class GameLauncher : MonoBehaviour
         { "registerGameScene", "RegisterGameFacade" },
         { "LoadingGame1Scene", "LoadingGameFacade" },
         { "AdventureScene", "AdventureMapFacade" },
+        { "BattleScene", "BattleSceneStandIn" },
     };
 
     /// <summary>The facades that live for the whole run: heartbeat, server link, SDK, purchases.</summary>
@@ -54,7 +56,7 @@ public class GameLauncher : MonoBehaviour
 
     void Start()
     {
-        SimpleLoader.LoadScene("StartAppScene");
+        SimpleLoader.LoadScene(Settings.Get("start_scene", "StartAppScene"));
     }
 
     void OnSceneLoaded(Scene scene, LoadSceneMode mode)
@@ -126,10 +128,10 @@ public class GameLauncher : MonoBehaviour
         }
     }
 
-    /// <summary>The facade named, made with the canvas where its constructor takes one; null when there is no such facade.</summary>
+    /// <summary>The facade named (in HotFix_View, or a stand-in outside it), made with the canvas where its constructor takes one; null when there is no such facade.</summary>
     static Hooks CreateFacade(string name, GameObject canvas)
     {
-        Type type = typeof(GameLauncher).Assembly.GetType("HotFix_View." + name);
+        Type type = typeof(GameLauncher).Assembly.GetType("HotFix_View." + name) ?? typeof(GameLauncher).Assembly.GetType(name);
         if (type == null)
         {
             return null;

@@ -37,8 +37,11 @@ public class UDPManager
     /// <summary>The battle's map; an empty one (MapId 0) for a matched game.</summary>
     public MapInfo MapInfo { get; private set; }
 
-    /// <summary>How the battle ended, once the battle server has said; null until then.</summary>
-    public GameResultPacket GameResult { get; private set; }
+    /// <summary>How the battle ended, once the battle server (or a local battle) has said; null until then.</summary>
+    public GameResultPacket GameResult { get; set; }
+
+    /// <summary>True while the battle runs with a battle server.</summary>
+    public bool Linked => m_udp != null;
 
     /// <summary>
     /// Sets up the next battle. Without an init packet it links to the matched game's battle
