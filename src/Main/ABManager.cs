@@ -105,13 +105,17 @@ public class ABManager : SingletonAutoMono<ABManager>
         callback(prefab);
     }
 
-    /// <summary>A blank prefab: an object whose children and components appear as they are looked up.</summary>
+    /// <summary>A blank prefab: an object whose children and components appear as they are looked up; the battle's chest carries its behaviour.</summary>
     static GameObject PrefabPlaceholder(string name)
     {
         GameObject source = new GameObject(name);
         GameObject go = Instantiate(source);
         Destroy(source);
         go.name = name;
+        if (name == "ChestDropAndOpen")
+        {
+            go.AddComponent<CardJumpOut>();
+        }
         return go;
     }
 

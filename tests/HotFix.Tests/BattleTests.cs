@@ -36,11 +36,11 @@ namespace HotFix.Tests
             Assert.Equal(asked + 1, game.Sent("arena.getWinReward").Count);
             Assert.DoesNotContain("BattleScene/Canvas/btnWin", game.Show());
             game.Click("BattleWinScene/Canvas/frmWin/btnClose");
-            Assert.True(game.RunUntil(() =>
-            {
-                if (game.Show().Contains("BattleWinScene/Canvas/pnlBG [click]")) game.Click("BattleWinScene/Canvas/pnlBG");
-                return game.Loaded("ArenaScene") && !game.Loaded("BattleScene");
-            }), game.Show());
+            Assert.True(game.RunUntil(() => game.Show().Contains("ChestDropAndOpen(Clone)")), game.Show());
+            game.Click("BattleWinScene/Canvas/pnlBG");
+            Assert.True(game.RunUntil(() => game.Show().Contains("ChestDropAndOpen(Clone)/card")), game.Show());
+            game.Click("BattleWinScene/Canvas/pnlBG");
+            Assert.True(game.RunUntil(() => game.Loaded("ArenaScene") && !game.Loaded("BattleScene")), game.Show());
             Assert.True(game.RunUntil(() => game.Show().Contains("ArenaScene/Canvas/InfoPlane/TopRightPanel/GoldPlane/lblVal \"550\"")), game.Show());
         }
 
