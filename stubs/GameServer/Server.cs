@@ -2,8 +2,8 @@
 // JSON ({"target": "<location>.<module>.<action>", "data": [{...}]}) and answers the command
 // (the target's last two parts, such as "account.login") with the file answers/<command>.json:
 // the whole answer, {"error": {"code": 0, "msg": ""}, "retval": ...}. A command with no file
-// gets error code 1. The lobby (TCP) takes length-prefixed NetPackets and answers a room query:
-// no game is running.
+// gets error code 1. The lobby (TCP, Lobby.cs) and the battle endpoint (UDP, Battle.cs) are the
+// other parts of this class.
 using System.Net;
 using Google.Protobuf;
 using System.Text;
@@ -11,12 +11,10 @@ using Newtonsoft.Json.Linq;
 
 namespace GameServer
 {
-    public sealed class Server : IDisposable
+    public sealed partial class Server : IDisposable
     {
         readonly HttpListener listener = new HttpListener();
         readonly List<JObject> requests = new List<JObject>();
-
-        readonly System.Net.Sockets.TcpListener lobby;
 
         public Server(int port, string answers, int lobbyPort)
         {
@@ -25,61 +23,11 @@ namespace GameServer
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             listener.Start();
             _ = Serve();
-            lobby = new System.Net.Sockets.TcpListener(IPAddress.Loopback, lobbyPort);
-            lobby.Start();
-            LobbyPort = ((IPEndPoint)lobby.LocalEndpoint).Port;
-            _ = ServeLobby();
+            StartLobby(lobbyPort);
+            StartBattle();
         }
 
         public int Port { get; }
-
-        /// <summary>The lobby's port; 0 asks for a free one.</summary>
-        public int LobbyPort { get; }
-
-        /// <summary>The op codes of the lobby packets taken so far.</summary>
-        public List<string> LobbyPackets { get; } = new List<string>();
-
-        async Task ServeLobby()
-        {
-            while (true)
-            {
-                System.Net.Sockets.TcpClient client;
-                try
-                {
-                    client = await lobby.AcceptTcpClientAsync();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                _ = Task.Run(() => Lobby(client));
-            }
-        }
-
-        void Lobby(System.Net.Sockets.TcpClient client)
-        {
-            using (client)
-            {
-                var stream = client.GetStream();
-                try
-                {
-                    while (true)
-                    {
-                        var packet = Packet.NetPacket.Parser.ParseDelimitedFrom(stream);
-                        lock (LobbyPackets) LobbyPackets.Add(packet.OpCode.ToString());
-                        OnRequest("lobby." + packet.OpCode, new JObject());
-                        if (packet.OpCode == Packet.OpCode.RoomQuery)
-                        {
-                            new Packet.NetPacket { OpCode = Packet.OpCode.RoomQuery }.WriteDelimitedTo(stream);
-                        }
-                    }
-                }
-                catch (Exception)
-                {
-                    // The client closed the link.
-                }
-            }
-        }
 
         /// <summary>The folder of answer files; a run may point it elsewhere.</summary>
         public string Answers { get; set; }
@@ -160,6 +108,7 @@ namespace GameServer
         public void Dispose()
         {
             lobby.Stop();
+            battle.Close();
             listener.Stop();
             listener.Close();
         }
@@ -167,7 +116,7 @@ namespace GameServer
 
     public static class Program
     {
-        /// <summary>Arguments: the answers folder (default: answers beside the program), the port (default 8100) and the lobby's port (default 8101).</summary>
+        /// <summary>Arguments: the answers folder (default: answers beside the program), the port (default 8100) and the lobby's port (default 8101; the battle endpoint takes the same number on UDP).</summary>
         public static void Main(string[] args)
         {
             var answers = args.Length > 0 ? args[0] : Path.Combine(AppContext.BaseDirectory, "answers");
@@ -175,7 +124,7 @@ namespace GameServer
             var lobbyPort = args.Length > 2 ? int.Parse(args[2]) : 8101;
             using var server = new Server(port, answers, lobbyPort);
             server.OnRequest = (command, request) => Console.WriteLine(command + " " + request["data"]?.ToString(Newtonsoft.Json.Formatting.None));
-            Console.WriteLine("game server on 127.0.0.1:" + port + ", lobby on 127.0.0.1:" + lobbyPort + ", answers from " + answers);
+            Console.WriteLine("game server on 127.0.0.1:" + port + ", lobby on 127.0.0.1:" + lobbyPort + ", battle on udp 127.0.0.1:" + server.BattlePort + ", answers from " + answers);
             Thread.Sleep(Timeout.Infinite);
         }
     }
