@@ -1,0 +1,63 @@
+using Xunit;
+
+namespace HotFix.Tests
+{
+    public class ArenaTests
+    {
+        static void ToArena(Game game)
+        {
+            game.ToMain();
+            game.Click("mainScene/Canvas/tempPnl/MainChallengeView/btnPnl/imgArenaBtn");
+            Assert.True(game.RunUntil(() => game.Show().Contains("ArenaScene/Canvas/itemList/arena_item_1/imgSelect")), game.Show());
+            Assert.True(game.RunUntil(() =>
+            {
+                if (game.Show().Contains("NavHelpScene/Canvas/pnlTop [click]")) game.Click("NavHelpScene/Canvas/pnlTop");
+                return !game.Loaded("NavHelpScene");
+            }), game.Show());
+        }
+
+        [Fact]
+        public void AMatchWaitsThenHandsOverToTheBattleWhoseServerResultShowsTheWin()
+        {
+            using var game = new Game();
+            ToArena(game);
+            game.Click("ArenaScene/Canvas/btnGo");
+            Assert.True(game.RunUntil(() => game.Show().Contains("BattleWaitScene/Canvas/frmWindow/lblTimeS")), game.Show());
+            Assert.True(game.RunUntil(() => game.Show().Contains("Battle1V1LoadScene/Canvas/bluePanel/lblName \"Hero\""), 20), game.Show());
+            Assert.True(game.RunUntil(() => !game.Loaded("Battle1V1LoadScene") && game.Show().Contains("BattleScene/Canvas/btnWin [click]")), game.Show());
+            game.Click("BattleScene/Canvas/btnWin");
+            Assert.True(game.RunUntil(() => game.Show().Contains("BattleWinScene/Canvas/frmWin/btnClose [click]")), game.Show());
+            // A won arena match advances the daily quests 1, 5 and 6; the test player's novice quests are over.
+            Assert.True(game.RunUntil(() => game.Sent("quest.update_daily").Count == 1), game.Show());
+            Assert.Equal("1,5,6", (string)game.Sent("quest.update_daily")[0]["id"]);
+        }
+
+        [Fact]
+        public void AMatchCanBeCancelledInTheWaitWindow()
+        {
+            using var game = new Game();
+            ToArena(game);
+            game.Click("ArenaScene/Canvas/btnGo");
+            Assert.True(game.RunUntil(() => game.Show().Contains("BattleWaitScene/Canvas/frmWindow/btnClose [click]")), game.Show());
+            game.Click("BattleWaitScene/Canvas/frmWindow/btnClose");
+            Assert.True(game.RunUntil(() => !game.Loaded("BattleWaitScene")), game.Show());
+            game.RunUntil(() => false, 3);
+            Assert.False(game.Loaded("BattleScene"));
+        }
+
+        [Fact]
+        public void TheLadderPagesAndTheSeasonRecordOfAPlayer()
+        {
+            using var game = new Game();
+            ToArena(game);
+            game.Click("ArenaScene/Canvas/btnLadder");
+            Assert.True(game.RunUntil(() => game.Show().Contains("lblName \"Mira\"")), game.Show());
+            Assert.Equal(1, (int)game.Sent("ladder.getArenaLadder")[0]["page"]);
+            game.Click("LadderScene/Canvas/btnTypePnl/btnPage2");
+            Assert.True(game.RunUntil(() => game.Sent("ladder.getAdventureLadder").Count == 1), game.Show());
+            game.Click("LadderScene/Canvas/topPlane/btnClose");
+            game.Click("ArenaScene/Canvas/btnRecord");
+            Assert.True(game.RunUntil(() => game.Loaded("ArenaRecordScene")), game.Show());
+        }
+    }
+}
