@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using PureMVC.Interfaces;
 using PureMVC.Patterns;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using DG.Tweening;
 using UnityEngine.UI;
 using TMPro;
@@ -95,9 +94,9 @@ namespace  HotFix_View
             // BattleLoadMediator reads Players[0] of this packet from UDPManager, so Init must run
             // before the loading scene is created.
             UDPManager.Instance.Init(RoleProxy.Data.info.GUID, m_gameInitPacket, mapInfo);
-            // BattleScene is loaded first. BattleLoadScene is then added over it asynchronously.
+            // BattleScene is loaded first. BattleLoadScene is then loaded asynchronously.
             SimpleLoader.LoadScene("BattleScene");
-            SimpleLoader.LoadSceneAsync("BattleLoadScene", null, LoadSceneMode.Additive);
+            SimpleLoader.LoadSceneAsync("BattleLoadScene");
         }
 
         public override IList<string> ListNotificationInterests()

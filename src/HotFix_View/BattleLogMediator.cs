@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using PureMVC.Interfaces;
 using PureMVC.Patterns;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using DG.Tweening;
 using UnityEngine.UI;
 using TMPro;
@@ -291,7 +290,7 @@ namespace HotFix_View
                         GameInitPacket m_gameInitPacket = GameInitPacket.Parser.ParseFrom(strToToHexByte(((System.Collections.Hashtable)data)["data"].ToString()));
                         UDPManager.Instance.Init(0, m_gameInitPacket);
                         SimpleLoader.LoadScene("BattleScene");
-                        SimpleLoader.LoadSceneAsync("Battle1V1LoadScene", null, LoadSceneMode.Additive);
+                        SimpleLoader.LoadSceneAsync("Battle1V1LoadScene");
 
                         break;
                     }

@@ -126,7 +126,7 @@ namespace  HotFix_View
         {
                 SimpleLoader.LoadScene("mainScene", LoadSceneMode.Single);
                 PlayerPrefs.SetInt("IsFromQuest", 0);
-                SimpleLoader.LoadSceneAsync("MultiplayerScene", null, LoadSceneMode.Additive);
+                SimpleLoader.LoadSceneAsync("MultiplayerScene");
         }
     }
 }

@@ -84,7 +84,7 @@ namespace HotFix_View
             });
             GameUtility.GetChildComponent<UnityEngine.UI.Button>(root, "rightBtnPnl/LadderBtn").onClick.AddListener(() =>
             {
-                SimpleLoader.LoadSceneAsync("LadderScene", null, UnityEngine.SceneManagement.LoadSceneMode.Additive);
+                SimpleLoader.LoadSceneAsync("LadderScene", null);
             });
             var vivoBtn = GameUtility.GetChildComponent<UnityEngine.UI.Button>(root, "leftBtnPnl/VivoBtn");
             if (SDKManager.Instance.GetPlatformId() == SDKBase.Platform.VIVO)
@@ -117,7 +117,7 @@ namespace HotFix_View
                     aniParent.GetComponent<Animator>().enabled = false;
                     aniParent.localScale = new Vector3(1, 1, 1);
                 }
-                SimpleLoader.LoadSceneAsync("BattleLogScene", null, UnityEngine.SceneManagement.LoadSceneMode.Additive);
+                SimpleLoader.LoadSceneAsync("BattleLogScene", null);
                 account_proxy.switchScene("BattleLogScene");
 
             });
