@@ -44,6 +44,10 @@ namespace HotFix_View
                 // root would leave the game paused.
                 GameObject.Destroy(root);
                 Facade.RemoveMediator(NAME);
+                if (onClose != null)
+                {
+                    onClose(null);
+                }
             });
             proxy = (AdventureMapProxy)Facade.RetrieveProxy("AdventureMapProxy");
             int mapId = UDPManager.Instance.MapInfo.MapId;

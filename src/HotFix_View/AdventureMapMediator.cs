@@ -175,6 +175,11 @@ namespace HotFix_View
             {
                 AlertRequest.Instance.show(AlertRequest.ButtonType.BT_Submit_Cancel, buyTiLiOk, string.Format(LocaleManager.GetStringById(LocaleManager.SYSTEM, "Alert", "BuyTiLi"), tlBuy), LocaleManager.GetStringById(LocaleManager.SYSTEM, "ButtonText", "Buy"));
             });
+            // The ranking button asks for the ranking; its answer opens the ranking panel.
+            GameUtility.GetChildComponent<Button>(root, "InfoPlane/btnRanking").onClick.AddListener(() =>
+            {
+                proxy.GetRanking();
+            });
             r_proxy = (RoleProxy)Facade.RetrieveProxy("RoleProxy");
 
             EventTrigger trigger_zoom;
@@ -820,7 +825,7 @@ namespace HotFix_View
 
                         SimpleLoader.LoadScene("BattleScene", LoadSceneMode.Single);
                         //回包
-                        SimpleLoader.LoadSceneAsync("BattleLoadScene");
+                        SimpleLoader.LoadSceneAsync("BattleLoadScene", null, LoadSceneMode.Additive);
 
                         break;
                     }

@@ -1,5 +1,6 @@
 using System.Linq;
 using HotFix_Common;
+using HotFix_View;
 using Packet;
 using PureMVC.Patterns;
 using UnityEngine;
@@ -21,6 +22,8 @@ public class BattleSceneStandIn
     readonly GameObject canvas;
     int progress;
     int win = -1;
+    bool held;
+    MapSelectTroopFacade selectTroop;
 
     public BattleSceneStandIn(GameObject canvas)
     {
@@ -29,7 +32,6 @@ public class BattleSceneStandIn
         GameData.g_bBattleExit = false;
         GameUtility.GetChildComponent<Button>(canvas, "btnWin").onClick.AddListener(() => End(1));
         GameUtility.GetChildComponent<Button>(canvas, "btnLose").onClick.AddListener(() => End(0));
-        // The adventure's troop selection and card help open over the battle here.
     }
 
     /// <summary>Each frame: the load screen's progress, then the result once the battle server has sent it.</summary>
@@ -52,12 +54,17 @@ public class BattleSceneStandIn
                     Facade.Instance.SendNotification(screen + ".CLOSE");
                 }
             }
+            if (progress == 100)
+            {
+                Adventure();
+            }
             progress += 2;
         }
         if (win >= 0 && UDPManager.Instance.GameResult != null)
         {
             ShowResult();
         }
+        selectTroop?.OnUpdate();
     }
 
     public void OnRemove()
@@ -67,7 +74,7 @@ public class BattleSceneStandIn
 
     void End(int outcome)
     {
-        if (win >= 0 || progress <= 100)
+        if (win >= 0 || progress <= 100 || held)
         {
             return;
         }
@@ -92,6 +99,49 @@ public class BattleSceneStandIn
             });
         }
         UDPManager.Instance.GameResult = result;
+    }
+
+    /// <summary>
+    /// Once loaded, an adventure map's troop selection while its select_cards rounds remain, then
+    /// its card help where basic_adventure_card_help.json has entries for it, each over the battle,
+    /// which goes on when it is closed.
+    /// </summary>
+    void Adventure()
+    {
+        MapInfo map = UDPManager.Instance.MapInfo;
+        if (map.IsAdventure && MapSelectCardsUtils.Instance.MapId == map.MapId && MapSelectCardsUtils.Instance.List.Count > 0)
+        {
+            Over("MapSelectTroop", view => selectTroop = new MapSelectTroopFacade(view, null, _ => { selectTroop = null; CardHelp(); }));
+            return;
+        }
+        CardHelp();
+    }
+
+    void CardHelp()
+    {
+        MapInfo map = UDPManager.Instance.MapInfo;
+        if (map.IsAdventure && map.MapId <= ((AdventureMapProxy)Facade.Instance.RetrieveProxy("AdventureMapProxy")).basicCardHelp.Count)
+        {
+            Over("AdventureCardHelp", view =>
+            {
+                // The prefab's scroll view holds its pages' content.
+                GameUtility.GetChildComponent<ScrollRect>(view, "frmWindow/itemList").content = (RectTransform)view.transform.Find("frmWindow/itemList/Viewport/Content");
+                new AdventureCardHelpFacade(view, null, _ => held = false);
+            });
+            return;
+        }
+        held = false;
+    }
+
+    /// <summary>The prefab over the battle, its facade made on it; the battle waits until it closes.</summary>
+    void Over(string prefab, System.Action<GameObject> open)
+    {
+        held = true;
+        SimpleLoader.InstantiateGameObjectAsync(ABManager.PrefabBattle, prefab, view =>
+        {
+            view.transform.SetParent(canvas.transform, false);
+            open(view);
+        });
     }
 
     /// <summary>The local player of the game, or its first player when only watching.</summary>
