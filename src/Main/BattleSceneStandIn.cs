@@ -13,7 +13,8 @@ using UnityEngine.UI;
 /// screens: fills the open load screen's progress and closes it, shows btnWin and btnLose, and a
 /// click ends the battle with that outcome: with a battle server the server sends GAME_RESULT for
 /// it, else the result is built from the init packet's players. It records the outcome with
-/// BattleResultUpload.Save and opens the result screen the game calls for.
+/// BattleResultUpload.Save and opens the result screen the game calls for. An adventure map's
+/// battle first opens the map's troop selection and card help over it.
 /// </summary>
 public class BattleSceneStandIn
 {
