@@ -825,7 +825,7 @@ namespace HotFix_View
 
                         SimpleLoader.LoadScene("BattleScene", LoadSceneMode.Single);
                         //回包
-                        SimpleLoader.LoadSceneAsync("BattleLoadScene", null, LoadSceneMode.Additive);
+                        SimpleLoader.LoadSceneAsync("BattleLoadScene");
 
                         break;
                     }

@@ -59,7 +59,7 @@ namespace HotFix_View
 				LevelUp.transform.localScale = Vector3.one * 2.4f;
 				LevelUp.name = "levelUp";
 				LevelUp.SetActive(false);
-				LevelUp.GetComponentInChildren<SkeletonGraphic>(true).AnimationState.SetAnimation(0, "animation", false);
+				LevelUp.GetComponent<SkeletonGraphic>().AnimationState.SetAnimation(0, "animation", false);
 			}, "skeletongraphicdefault");
 			this.selectPnl.SetActive(false);
 			this.proxy = Facade.RetrieveProxy("AdventureMapProxy") as HotFix_Common.AdventureMapProxy;
@@ -153,9 +153,9 @@ namespace HotFix_View
 				Transform pos = selectPnl.transform.Find("card_item" + idx); ;
 				this.LevelUp.gameObject.SetActive(true);
 				this.LevelUp.transform.localPosition = pos.localPosition + new Vector3(0, -2f, 0);
-				this.LevelUp.GetComponentInChildren<SkeletonGraphic>(true).AnimationState.SetAnimation(0, "animation", false);
+				this.LevelUp.GetComponent<SkeletonGraphic>().AnimationState.SetAnimation(0, "animation", false);
 				// Subscribed on every pick and removed in OnCompletes, so it fires once per pick.
-				this.LevelUp.GetComponentInChildren<SkeletonGraphic>(true).AnimationState.Complete += this.OnCompletes;
+				this.LevelUp.GetComponent<SkeletonGraphic>().AnimationState.Complete += this.OnCompletes;
 			});
 
 		}
@@ -185,7 +185,7 @@ namespace HotFix_View
 		private void OnCompletes(Spine.TrackEntry entry)
 		{
 			this.LevelUp.gameObject.SetActive(false);
-			this.LevelUp.GetComponentInChildren<SkeletonGraphic>(true).AnimationState.Complete -= this.OnCompletes;
+			this.LevelUp.GetComponent<SkeletonGraphic>().AnimationState.Complete -= this.OnCompletes;
 			// The round only advances once the effect finishes, so the next pair appears after it.
 			rounds++;
 			ShowSelect();
