@@ -71,9 +71,10 @@ namespace HotFix_View
             }
             ItemViewList = new List<GameObject>();
 
-            item_list = proxy.info.GetList();
             SingletonAutoMono<ABManager>.getInstance().LoadPrefabAsync(ABManager.PrefabCommon, "quest_item", item =>
             {
+                // Read once the row prefab is in, after a fresh getInfo's quest table has loaded.
+                item_list = proxy.info.GetList();
                 if (m_coroutine != null)
                 {
                     CoroutineManager.StopCoroutine(m_coroutine);

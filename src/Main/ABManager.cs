@@ -105,6 +105,12 @@ public class ABManager : SingletonAutoMono<ABManager>
         callback(prefab);
     }
 
+    /// <summary>Children a screen counts instead of looking them up (the inn's reward slots), made in the placeholder.</summary>
+    static readonly Dictionary<string, string[]> CountedChildren = new Dictionary<string, string[]>
+    {
+        { "LootRewardView", new[] { "itemListPnl/item1", "itemListPnl/item2", "itemListPnl/item3", "itemListPnl/item4", "itemListPnl/item5", "itemListPnl/item6" } },
+    };
+
     /// <summary>A blank prefab: an object whose children and components appear as they are looked up.</summary>
     static GameObject PrefabPlaceholder(string name)
     {
@@ -112,6 +118,13 @@ public class ABManager : SingletonAutoMono<ABManager>
         GameObject go = Instantiate(source);
         Destroy(source);
         go.name = name;
+        if (CountedChildren.TryGetValue(name, out string[] children))
+        {
+            foreach (string child in children)
+            {
+                go.transform.Find(child);
+            }
+        }
         return go;
     }
 

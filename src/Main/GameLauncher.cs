@@ -21,6 +21,12 @@ public class GameLauncher : MonoBehaviour
         { "AdventureScene", "AdventureMapFacade" },
     };
 
+    /// <summary>Prefabs whose facade is not named after them: the shop's inn view.</summary>
+    static readonly Dictionary<string, string> FacadeOfView = new Dictionary<string, string>
+    {
+        { "LootRewardView", "InnFacade" },
+    };
+
     /// <summary>The facades that live for the whole run: heartbeat, server link, SDK, purchases.</summary>
     static readonly string[] PersistentFacades = { "HeartBeatFacade", "ServerLinkFacade", "SDKManagerFacade", "InAppPurchasingManagerFacade" };
 
@@ -94,25 +100,31 @@ public class GameLauncher : MonoBehaviour
     }
 
     /// <summary>
-    /// A prefab or scene object "XView" with a facade HotFix_View.XFacade (the main screen's tabs)
-    /// gets the behaviour its prefab carries: the facade is made with the object as its root when
+    /// A prefab or scene object "XView" with a facade HotFix_View.XFacade (the main screen's tabs;
+    /// FacadeOfView for the rest) gets the behaviour its prefab carries: the facade is made with the object as its root when
     /// the object first runs, updated each frame, and removed when the object is destroyed.
     /// </summary>
     public static void JoinView(GameObject view)
     {
-        if (view.name.EndsWith("View") && typeof(GameLauncher).Assembly.GetType("HotFix_View." + view.name.Substring(0, view.name.Length - "View".Length) + "Facade") != null)
+        string name = view.name.Replace("(Clone)", "");
+        if (!FacadeOfView.TryGetValue(name, out string facadeName) && name.EndsWith("View"))
         {
-            view.AddComponent<ViewFacade>();
+            facadeName = name.Substring(0, name.Length - "View".Length) + "Facade";
+        }
+        if (facadeName != null && typeof(GameLauncher).Assembly.GetType("HotFix_View." + facadeName) != null)
+        {
+            view.AddComponent<ViewFacade>().facadeName = facadeName;
         }
     }
 
     class ViewFacade : MonoBehaviour
     {
+        public string facadeName;
         Hooks facade;
 
         void Start()
         {
-            facade = CreateFacade(name.Substring(0, name.Length - "View".Length) + "Facade", gameObject);
+            facade = CreateFacade(facadeName, gameObject);
         }
 
         void Update()

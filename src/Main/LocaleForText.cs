@@ -3,8 +3,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// On a label whose text depends on the locale: when the locale changes, the label is rebuilt
-/// from getTextMethodDelegate, which the screen sets.
+/// On a label whose text depends on the locale: when it starts and when the locale changes, the
+/// label is rebuilt from getTextMethodDelegate, which the screen sets.
 /// </summary>
 public class LocaleForText : MonoBehaviour
 {
@@ -17,6 +17,11 @@ public class LocaleForText : MonoBehaviour
     {
         label = GetComponent<Text>();
         LocaleManager.onLocaleChangeDelegate += OnLocaleChange;
+    }
+
+    void Start()
+    {
+        OnLocaleChange();
     }
 
     void OnDestroy()

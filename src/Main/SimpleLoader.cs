@@ -69,7 +69,9 @@ public static class SimpleLoader
     {
         SingletonAutoMono<ABManager>.getInstance().LoadPrefabAsync(abName, prefabName, prefab =>
         {
-            callback(UnityEngine.Object.Instantiate(prefab));
+            GameObject view = UnityEngine.Object.Instantiate(prefab);
+            GameLauncher.JoinView(view);
+            callback(view);
         });
     }
 

@@ -14,10 +14,16 @@ using Newtonsoft.Json.Linq;
 
 namespace AMF
 {
-    /// <summary>An AMF object: its keys and values.</summary>
-    public partial class AMFObject : Hashtable
+    /// <summary>
+    /// An AMF object: its keys and values. Taken as a plain collection (IEnumerable) it gives its
+    /// values in the order of their keys, as a list the server sends keyed by index or id.
+    /// </summary>
+    public partial class AMFObject : Hashtable, IEnumerable
     {
         public override string ToString() => "AMF.AMFObject";
+
+        IEnumerator IEnumerable.GetEnumerator() =>
+            Keys.Cast<object>().OrderBy(k => k is string s && int.TryParse(s, out int n) ? n : 0).ThenBy(k => k.ToString(), StringComparer.Ordinal).Select(k => this[k]).GetEnumerator();
 
         /// <summary>Turns parsed JSON into AMF values: objects, object[] arrays, int, long, double, string, bool.</summary>
         public static object FromJson(JToken token)
@@ -32,7 +38,7 @@ namespace AMF
                     return token.Select(FromJson).ToArray();
                 case JTokenType.Integer:
                     var l = token.Value<long>();
-                    return l >= int.MinValue && l <= int.MaxValue ? (int)l : l;
+                    return l >= int.MinValue && l <= int.MaxValue ? (object)(int)l : l;
                 case JTokenType.Float:
                     return token.Value<double>();
                 case JTokenType.Boolean:

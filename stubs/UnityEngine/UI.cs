@@ -449,7 +449,14 @@ namespace UnityEngine.UI
 
     public partial class ScrollRect : UIBehaviour
     {
-        public RectTransform content { get; set; }
+        RectTransform contentSet;
+
+        /// <summary>Unset, the view's "Content" (under its "Viewport" where it has one), as the engine's default scroll view holds it.</summary>
+        public RectTransform content
+        {
+            get => contentSet ??= transform.Find(transform.children.Exists(c => c.name == "Viewport") ? "Viewport/Content" : "Content") as RectTransform;
+            set => contentSet = value;
+        }
         public RectTransform viewport { get; set; }
         public float verticalNormalizedPosition { get; set; } = 1;
         public float horizontalNormalizedPosition { get; set; }
