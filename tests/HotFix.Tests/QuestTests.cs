@@ -65,7 +65,8 @@ namespace HotFix.Tests
             game.ToMain();
             game.Click("mainScene/Canvas/tempPnl/MainChallengeView/rightBtnPnl/NoviceBtn");
             Assert.True(game.RunUntil(() => game.Show().Contains(Novice + "/novice_quest_item(Clone)/ActionPnl/lblName \"Play 3 adventure battles\"")), game.Show());
-            Assert.Contains("NoviceQuestScene/Canvas/window/lblTime \"Ends in 5d 23h\"", game.Show());
+            // Hero registered a day before the server's clock: six days of the week are left.
+            Assert.Matches("NoviceQuestScene/Canvas/window/lblTime \"Ends in (6d 0h|5d 23h)\"", game.Show());
             // Claimable steps come first.
             ExecuteEvents.Click(RowButton(Novice, 0, "btnGet"));
             Assert.True(game.RunUntil(() => Player.Get(Novice).transform.childCount == 2 && RowButton(Novice, 1, "imgGet").activeSelf), game.Show());
