@@ -145,15 +145,16 @@ namespace HotFix_View {
         }
 
         /// <summary>
-        /// A MapId above zero means an adventure map battle; every other case returns to the arena.
+        /// A MapId above zero means an adventure map battle; every other case returns to the arena. The
+    /// screen returned to replaces the battle, as from the lose screen.
         /// </summary>
         void Close() {
             if (UDPManager.Instance.MapInfo.MapId > 0) {
-                SimpleLoader.LoadSceneAsync("AdventureScene");
+                SimpleLoader.LoadSceneAsync("AdventureScene", null, LoadSceneMode.Single);
             } else if (UDPManager.Instance.MapInfo.Catalog == MapCatalog.Unknown) {
-                SimpleLoader.LoadSceneAsync("ArenaScene");
+                SimpleLoader.LoadSceneAsync("ArenaScene", null, LoadSceneMode.Single);
             } else {
-                SimpleLoader.LoadSceneAsync("ArenaScene");
+                SimpleLoader.LoadSceneAsync("ArenaScene", null, LoadSceneMode.Single);
             }
         }
 

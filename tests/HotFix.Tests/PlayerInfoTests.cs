@@ -79,7 +79,8 @@ namespace HotFix.Tests
         public void TheMonthlyCardsFrameIsOwnedAndUsed()
         {
             using var game = new Game();
-            var end = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 86400 * 3 - 60;
+            // Three days left by the server's clock, which config.get sets.
+            var end = (long)Newtonsoft.Json.Linq.JObject.Parse(game.Read("config.get"))["retval"]["server_time"] + 86400 * 3 - 60;
             game.Answer("charge.getList", game.Read("charge.getList").Replace("\"month_end\":0", "\"month_end\":" + end));
             OpenProfile(game);
             Assert.Contains(Screen + "infoPnl/lblMonth \"3d\"", game.Show());
