@@ -19,7 +19,7 @@ public static class SimpleLoader
     /// Starts loading a scene; onLoaded gets true once it is in. showLoading is false where the
     /// caller keeps its own screen up meanwhile.
     /// </summary>
-    public static void LoadSceneAsync(string sceneName, Action<bool> onLoaded = null, LoadSceneMode mode = LoadSceneMode.Single, bool showLoading = true)
+    public static void LoadSceneAsync(string sceneName, Action<bool> onLoaded = null, LoadSceneMode mode = LoadSceneMode.Additive, bool showLoading = true)
     {
         AsyncOperation op = SceneManager.LoadSceneAsync(sceneName, mode);
         if (onLoaded != null)

@@ -34,10 +34,10 @@ namespace Packet
         Type5 = 5,
         Jjc1v1 = 5,
 
-        /// <summary>The three quick-match modes of the multiplayer screen.</summary>
-        ARENA_DESKTOP_DUOBLE = 6,
-        ARENA_DESKTOP_DRAGON = 7,
-        ARENA_DESKTOP_DUOBLERANKED = 8,
+        /// <summary>The multiplayer screen's three pages, in the order of their level gates: the rooms of four, three and two.</summary>
+        ARENA_DESKTOP_DUOBLE = 3,
+        ARENA_DESKTOP_DRAGON = 4,
+        ARENA_DESKTOP_DUOBLERANKED = 5,
 
         PVE_BATTLE = 9,
         PVP_BATTLE = 10,

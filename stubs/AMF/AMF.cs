@@ -32,7 +32,7 @@ namespace AMF
                     return token.Select(FromJson).ToArray();
                 case JTokenType.Integer:
                     var l = token.Value<long>();
-                    return l >= int.MinValue && l <= int.MaxValue ? (int)l : l;
+                    return l >= int.MinValue && l <= int.MaxValue ? (object)(int)l : l;
                 case JTokenType.Float:
                     return token.Value<double>();
                 case JTokenType.Boolean:
