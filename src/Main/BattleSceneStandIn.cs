@@ -182,9 +182,6 @@ public class BattleSceneStandIn
                     break;
                 case RoomType.RoomType_3V3:
                 case RoomType.RoomType_1V1:
-                case RoomType.ARENA_DESKTOP_DUOBLE:
-                case RoomType.ARENA_DESKTOP_DRAGON:
-                case RoomType.ARENA_DESKTOP_DUOBLERANKED:
                     scene = "Battle3V3ResultScene";
                     break;
                 default:

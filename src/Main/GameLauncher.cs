@@ -29,12 +29,6 @@ public class GameLauncher : MonoBehaviour
         { "LootRewardView", "InnFacade" },
     };
 
-    /// <summary>Prefabs whose facade is not named after them: the shop's inn view.</summary>
-    static readonly Dictionary<string, string> FacadeOfView = new Dictionary<string, string>
-    {
-        { "LootRewardView", "InnFacade" },
-    };
-
     /// <summary>The facades that live for the whole run: heartbeat, server link, SDK, purchases.</summary>
     static readonly string[] PersistentFacades = { "HeartBeatFacade", "ServerLinkFacade", "SDKManagerFacade", "InAppPurchasingManagerFacade" };
 
