@@ -44,6 +44,9 @@ namespace GameServer
             _ = ServeBattle();
         }
 
+        /// <summary>Closes the battle endpoint, as a battle server that went down mid-game.</summary>
+        public void StopBattle() => battle.Close();
+
         Game NewGame(int type, List<PlayerPacket> players)
         {
             var game = new Game { Id = ++lastGameId, Type = type, Players = players };

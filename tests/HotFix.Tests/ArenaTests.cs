@@ -53,11 +53,62 @@ namespace HotFix.Tests
             game.Click("ArenaScene/Canvas/btnLadder");
             Assert.True(game.RunUntil(() => game.Show().Contains("lblName \"Mira\"")), game.Show());
             Assert.Equal(1, (int)game.Sent("ladder.getArenaLadder")[0]["page"]);
+            // The last row, Mira's, opens her season record.
+            game.Click("LadderScene/Canvas/ladderItemList/Viewport/Content/ladder_item(Clone)");
+            Assert.True(game.RunUntil(() => game.Show().Contains("PlayerArenaRecordView(Clone)/dataPnl/lblName \"Mira\"")), game.Show());
+            Assert.Equal(5003, (int)Assert.Single(game.Sent("arena.getSeasonRecordByGuid"))["d_guid"]);
             game.Click("LadderScene/Canvas/btnTypePnl/btnPage2");
             Assert.True(game.RunUntil(() => game.Sent("ladder.getAdventureLadder").Count == 1), game.Show());
             game.Click("LadderScene/Canvas/topPlane/btnClose");
             game.Click("ArenaScene/Canvas/btnRecord");
             Assert.True(game.RunUntil(() => game.Loaded("ArenaRecordScene")), game.Show());
+        }
+
+        [Fact]
+        public void TheVipRewardIsClaimedWithAMonthlyCard()
+        {
+            using var game = new Game();
+            game.Answer("arena.info", game.Read("arena.info").Replace("\"sum_vip_reward\":\"\"", "\"sum_vip_reward\":\"3 1 50\""));
+            game.Answer("charge.getList", game.Read("charge.getList").Replace("\"month_end\":0", "\"month_end\":" + (DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3 * 86400)));
+            ToArena(game);
+            Assert.True(game.RunUntil(() => game.Show().Contains("ArenaScene/Canvas/leftBg/rewardPnl/reward1/lblAmount \"50\"")), game.Show());
+            game.Click("ArenaScene/Canvas/leftBg/btnAddUpVip");
+            Assert.True(game.RunUntil(() => game.Show().Contains("ArenaScene/Canvas/leftBg/rewardPnl/reward1/lblAmount \"0\"")), game.Show());
+            Assert.Single(game.Sent("arena.getSumVipReward"));
+        }
+
+        [Fact]
+        public void ClosingTheBattleHelpSavesItsStepUnloadsItAndGoesOnWithTheArenasHelp()
+        {
+            using var game = new Game();
+            game.Answer("role.login", game.Read("role.login").Replace("\"nav\":31", "\"nav\":15"));
+            game.ToMain();
+            game.Click("mainScene/Canvas/tempPnl/MainChallengeView/btnPnl/imgArenaBtn");
+            Assert.True(game.RunUntil(() =>
+            {
+                if (game.Show().Contains("NavHelpScene/Canvas/pnlTop [click]")) game.Click("NavHelpScene/Canvas/pnlTop");
+                return game.Show().Contains("BattleHelpScene/Canvas/pnlBattleHelp/btnClose [click]");
+            }), game.Show());
+            game.Click("BattleHelpScene/Canvas/pnlBattleHelp/btnClose");
+            Assert.True(game.RunUntil(() => !game.Loaded("BattleHelpScene") && game.Show().Contains("\"Battle won! Collect your rewards.\"")), game.Show());
+            Assert.True(game.RunUntil(() => game.Sent("role.updateNav").Any(n => (int)n["idx"] == 5 && (bool)n["skip"])), game.Show());
+            Assert.False(game.Loaded("BattleScene"));
+        }
+
+        [Fact]
+        public void TheErrorWindowShowsWhileTheBattleServerIsGoneAndLeadsToTheMainScreen()
+        {
+            using var game = new Game();
+            ToArena(game);
+            game.Click("ArenaScene/Canvas/btnGo");
+            Assert.True(game.RunUntil(() => game.Show().Contains("BattleScene/Canvas/btnWin [click]") && !game.Loaded("Battle1V1LoadScene"), 20), game.Show());
+            game.Server.StopBattle();
+            game.Click("BattleScene/Canvas/btnWin");
+            Assert.True(game.RunUntil(() => game.Show().Contains("BattleNetworkErrorScene/Canvas/frmWindow/btnClose [click]")), game.Show());
+            Assert.False(game.Loaded("BattleWinScene"));
+            game.Click("BattleNetworkErrorScene/Canvas/frmWindow/btnClose");
+            Assert.True(game.RunUntil(() => game.Loaded("mainScene") && !game.Loaded("BattleScene") && !game.Loaded("BattleNetworkErrorScene")), game.Show());
+            Assert.False(UDPManager.Instance.Linked);
         }
     }
 }
