@@ -100,6 +100,8 @@ namespace HotFix.Tests
         {
             using var game = new Game();
             ToArena(game);
+            // The troops are in once the locked race shows its lock.
+            Assert.True(game.RunUntil(() => game.Show().Contains("ArenaScene/Canvas/itemList/arena_item_3/imgLock")), game.Show());
             game.Click("ArenaScene/Canvas/btnGo");
             Assert.True(game.RunUntil(() => game.Show().Contains("BattleScene/Canvas/btnWin [click]") && !game.Loaded("Battle1V1LoadScene"), 20), game.Show());
             game.Server.StopBattle();
