@@ -35,7 +35,8 @@ namespace HotFix.Tests
                 Answer("account.loginToRealm", Read("account.loginToRealm").Replace("127.0.0.1:8100", "127.0.0.1:" + Server.Port));
             }
             // What a new run starts without (the item table, rewards queued for the popup, the
-            // server clock's offset); the game itself clears the item table on logging out.
+            // server clock's offset) and with (the locale tables its saved locale names); the game
+            // itself clears the item table on logging out.
             HotFix_Common.ItemManager.Instance.Clear();
             HotFix_Common.GetItemManager.Instance.Showlist = null;
             HotFix_Common.RemoteClient.Instance.bLocalOk = false;
@@ -43,6 +44,7 @@ namespace HotFix.Tests
             ConfigDataUtils.Instance().setData(new AMF.AMFObject { ["server_time"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() });
             Engine.DataFolder = DataFolder;
             Engine.Reset();
+            LocaleManager.InitLocalJson();
             Registry.Clear();
             Debug.Sink = message => Log.Add(message);
             if (boot) Player.Boot();

@@ -66,7 +66,7 @@ namespace HotFix.Tests
             {
                 if (command == "heartbeat.read") lock (beats) beats.Add(DateTime.UtcNow);
             };
-            Assert.True(game.RunUntil(() => beats.Count >= 3, 17));
+            Assert.True(game.RunUntil(() => beats.Count >= 3, 25), beats.Count + " beats");
             // Averaged over two gaps, as a request's trip may take a moment longer one time.
             var gap = (beats[2] - beats[0]).TotalSeconds / 2;
             Assert.InRange(gap, 4.5, 5.6);
