@@ -87,6 +87,10 @@ namespace Ucss
         static readonly ConcurrentDictionary<string, AMFRequest> transactions = new ConcurrentDictionary<string, AMFRequest>();
         static readonly HttpClient http = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
         static int next;
+        static int inFlight;
+
+        /// <summary>How many requests are on their way to the service, not yet answered.</summary>
+        public static int InFlight => inFlight;
 
         /// <summary>Registers the URL that a service's requests are posted to.</summary>
         public static void InitService(string serviceName, string url) => urls[serviceName] = url;
@@ -100,6 +104,7 @@ namespace Ucss
             transactions[id] = request;
             urls.TryGetValue(serviceName, out var url);
             var body = JsonConvert.SerializeObject(new { target = request.target, data = request.data });
+            Interlocked.Increment(ref inFlight);
             _ = Send(url, body, request, id);
             return id;
         }
@@ -125,6 +130,7 @@ namespace Ucss
             {
                 error = e.Message;
             }
+            Interlocked.Decrement(ref inFlight);
             Engine.Post(() =>
             {
                 // A transaction removed meanwhile gets nothing.

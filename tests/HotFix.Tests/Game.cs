@@ -57,9 +57,12 @@ namespace HotFix.Tests
         /// <summary>Sets the whole answer the server gives a command.</summary>
         public void Answer(string command, string json) => File.WriteAllText(Path.Combine(Server.Answers, command + ".json"), json);
 
-        /// <summary>The data of each request the server took for the command.</summary>
-        public List<Newtonsoft.Json.Linq.JObject> Sent(string command) =>
-            Server.Requests.Where(r => r.Value<string>("command") == command).Select(r => (Newtonsoft.Json.Linq.JObject)r["data"][0]).ToList();
+        /// <summary>The data of each request the server took for the command, once those the game has sent are in.</summary>
+        public List<Newtonsoft.Json.Linq.JObject> Sent(string command)
+        {
+            SpinWait.SpinUntil(() => Ucss.UCSS.InFlight == 0, 2000);
+            return Server.Requests.Where(r => r.Value<string>("command") == command).Select(r => (Newtonsoft.Json.Linq.JObject)r["data"][0]).ToList();
+        }
 
         /// <summary>Boots and waits for the login form.</summary>
         public void ToLogin()
