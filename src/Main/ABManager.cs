@@ -105,7 +105,7 @@ public class ABManager : SingletonAutoMono<ABManager>
         callback(prefab);
     }
 
-    /// <summary>Children a screen counts instead of looking them up (the inn's reward slots), made in the placeholder; the battle's chest carries its behaviour.</summary>
+    /// <summary>Children a screen counts instead of looking them up (the inn's reward slots), made in the placeholder.</summary>
     static readonly Dictionary<string, string[]> CountedChildren = new Dictionary<string, string[]>
     {
         { "LootRewardView", new[] { "itemListPnl/item1", "itemListPnl/item2", "itemListPnl/item3", "itemListPnl/item4", "itemListPnl/item5", "itemListPnl/item6" } },

@@ -464,13 +464,7 @@ namespace UnityEngine.UI
         /// <summary>As the scene wires it: unless set, the child "Content", or "Viewport/Content" where the view has one.</summary>
         public RectTransform content
         {
-            get
-            {
-                if (contentSet != null) return contentSet;
-                var viewportChild = transform.children.Find(c => c.name == "Viewport");
-                var content = viewportChild?.children.Find(c => c.name == "Content") ?? transform.Find("Content");
-                return content.GetComponent<RectTransform>();
-            }
+            get => contentSet != null ? contentSet : (RectTransform)transform.Find(transform.children.Exists(c => c.name == "Viewport") ? "Viewport/Content" : "Content");
             set => contentSet = value;
         }
         public RectTransform viewport { get; set; }
