@@ -109,8 +109,10 @@ namespace HotFix.Tests
             Assert.True(game.RunUntil(() => game.Show().Contains("BattleNetworkErrorScene/Canvas/frmWindow/btnClose [click]")), game.Show());
             Assert.False(game.Loaded("BattleWinScene"));
             game.Click("BattleNetworkErrorScene/Canvas/frmWindow/btnClose");
-            Assert.True(game.RunUntil(() => game.Loaded("mainScene") && !game.Loaded("BattleScene") && !game.Loaded("BattleNetworkErrorScene")), game.Show());
+            // The link is dropped at once; the main screen's room query may find the game still
+            // running and link to it again later.
             Assert.False(UDPManager.Instance.Linked);
+            Assert.True(game.RunUntil(() => game.Loaded("mainScene") && !game.Loaded("BattleScene") && !game.Loaded("BattleNetworkErrorScene")), game.Show());
         }
     }
 }

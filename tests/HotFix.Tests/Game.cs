@@ -34,11 +34,14 @@ namespace HotFix.Tests
                 Answer("account.login", Read("account.login").Replace("127.0.0.1:8100", "127.0.0.1:" + Server.Port));
                 Answer("account.loginToRealm", Read("account.loginToRealm").Replace("127.0.0.1:8100", "127.0.0.1:" + Server.Port));
             }
-            // What a new run starts without (the item table, rewards queued for the popup, the
-            // server clock's offset) and with (the locale tables its saved locale names); the game
-            // itself clears the item table on logging out.
+            // What a new run starts without (the item table, rewards queued for the popup, a
+            // battle left running, the server clock's offset) and with (the locale tables its
+            // saved locale names); the game itself clears the item table on logging out.
             HotFix_Common.ItemManager.Instance.Clear();
             HotFix_Common.GetItemManager.Instance.Showlist = null;
+            HotFix_Common.GameData.g_bBattleEnd = true;
+            HotFix_Common.GameData.g_bPause = false;
+            UDPManager.Instance.CloseUdpConnection();
             HotFix_Common.RemoteClient.Instance.bLocalOk = false;
             HotFix_Common.RemoteClient.Instance.LinkError = false;
             ConfigDataUtils.Instance().setData(new AMF.AMFObject { ["server_time"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() });
