@@ -165,6 +165,7 @@ namespace HotFix_View
             }
             for (int i = 1; i <= 3; i++) {
                 Button btn = _root.transform.Find("itemList/arena_item_" + i).GetComponent<Button>();
+                btn.onClick.RemoveAllListeners();
                 int _req_ladder = int.Parse(array[i - 1].ToString());
                 if (proxy.Data.BestLadder >= _req_ladder) {
                     btn.onClick.AddListener(() => {

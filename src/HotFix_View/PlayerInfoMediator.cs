@@ -157,7 +157,7 @@ public class PlayerInfoMediator : Mediator
         else
         {
             btnCdk.onClick.AddListener(delegate () {
-                SimpleLoader.LoadSceneAsync("CdkScene", null, LoadSceneMode.Single);
+                SimpleLoader.LoadSceneAsync("CdkScene", null, LoadSceneMode.Additive);
             });
         }
         

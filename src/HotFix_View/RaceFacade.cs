@@ -22,13 +22,13 @@ namespace HotFix_View
             this.RegisterMediator(m);
 
             // OnRemove removes this top bar by the literal name given here.
-            this.RegisterMediator(new TopInfoMediator(canvas, "TopInfoMediator"));
+            this.RegisterMediator(new TopInfoMediator(canvas, "RaceTopInfo"));
         }
 
         public void OnRemove()
         {
             this.RemoveMediator("RaceMediator");
-            this.RemoveMediator("TopInfoMediator");
+            this.RemoveMediator("RaceTopInfo");
         }
 
         public void OnUpdate()

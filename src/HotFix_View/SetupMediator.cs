@@ -84,8 +84,6 @@ namespace HotFix_View
                                 _SelectlocaleItem = item;
                             }
                             _LocaleSelectView.SetActive(false);
-                            // As LocaleSelectView does, the pick is told once the list is closed.
-                            SendNotification(LocaleSelectView.LOCALE_CHANGE_SUCCESS);
                             });
                         // Every item starts unselected. The item for the current locale is then
                         // marked and remembered so a later pick can clear its mark.

@@ -38,9 +38,9 @@ public class AlertRequest
     public string BtnCloseTextUrl = "";
     public bool CloseWindow = true;
 
-    public void show(ButtonType type, callBack okCallback, string text, string btnOkText = "", string btnCloseText = "", bool closeWindow = true)
+    public void show(ButtonType type, callBack okCallback, string text, string btnOkText = "", string btnOkIcon = "", bool closeWindow = true)
     {
-        show(type, okCallback, null, text, btnOkText, "", btnCloseText, "", closeWindow);
+        show(type, okCallback, null, text, btnOkText, btnOkIcon, "", "", closeWindow);
     }
 
     /// <summary>The two unnamed strings are the buttons' icons, which this build has none of.</summary>

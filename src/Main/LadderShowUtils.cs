@@ -20,7 +20,10 @@ public class LadderShowUtils
     public int old_arena_ladder;
     public int old_arena_stars;
 
-    /// <summary>Fills the panel's "lblName" and "stars/star1".. with the current season's ladder, then runs onShown.</summary>
+    /// <summary>The stars a ladder has room for in the panel.</summary>
+    const int MaxStars = 5;
+
+    /// <summary>Fills the panel's "lblName" and "stars/star1".."stars/star5" with the current season's ladder, then runs onShown.</summary>
     public void ShowLadderPnl(GameObject pnl, Action onShown = null)
     {
         ArenaProxy arena = Facade.Instance.RetrieveProxy("ArenaProxy") as ArenaProxy;
@@ -30,9 +33,9 @@ public class LadderShowUtils
             int stars = arena.Data.NowSeason.ArenaStars;
             GameUtility.GetChildComponent<Text>(pnl, "lblName").text = LocaleManager.GetStringById(LocaleManager.ARENA_LADDER, null, ladder.ToString());
             Transform starsPnl = pnl.transform.Find("stars");
-            for (int i = 0; i < starsPnl.childCount; i++)
+            for (int i = 0; i < MaxStars; i++)
             {
-                starsPnl.GetChild(i).gameObject.SetActive(i < stars);
+                starsPnl.Find("star" + (i + 1)).gameObject.SetActive(i < stars);
             }
         }
         onShown?.Invoke();

@@ -6,15 +6,22 @@ using UnityEngine.SceneManagement;
 /// <summary>
 /// The platform SDK behind one face: sign-in, store, account and links. The platform is the
 /// setting "platform". On playit the game's own username and password form signs in, so there is
-/// no SDK (sdk is null) and the sign-in calls do nothing; the other platforms' SDKs are not part of
-/// this build.
+/// no SDK (sdk is null) and the UID is the account the form signed in with. The other platforms'
+/// SDKs are not part of this build: a stand-in signs in at once as the account the setting
+/// "sdk_account" names (none by default).
 /// </summary>
 public class SDKManager
 {
     public static readonly SDKManager Instance = new SDKManager();
 
     /// <summary>The platform's SDK; null where the platform has none.</summary>
-    public PlatformSDK sdk;
+    public PlatformSDK sdk => GetPlatformId() == Platform.playit ? null : new SignInStandIn();
+
+    /// <summary>Stand-in of the platforms' sign-in SDK: started as soon as it is asked.</summary>
+    class SignInStandIn : PlatformSDK
+    {
+        public override bool CheckIsInitSDK() => true;
+    }
 
     /// <summary>What the SDK's sign-in returned, sent on with the account login.</summary>
     public string SDKLoginData = "";
@@ -42,13 +49,22 @@ public class SDKManager
         idCard = idcard;
     }
 
+    /// <summary>Signs in as the account "sdk_account" names and answers on LoginMediator.PLATFORM_LOGIN_SUCCESSED next frame.</summary>
     public void SDKLogin(string json = null)
     {
         Debug.Log("SDKLogin " + GetPlatformName() + (json ?? ""));
+        SDKLoginData = json ?? "";
+        uid = Settings.Get("sdk_account");
+        Loom.QueueOnMainThread(() => PureMVC.Patterns.Facade.Instance.SendNotification("LoginMediator.PLATFORM_LOGIN_SUCCESSED"));
     }
 
+    /// <summary>Told when the account login was answered; on playit the form's user name becomes the UID.</summary>
     public void SDKLoginSuccessed(object data)
     {
+        if (sdk == null)
+        {
+            uid = SceneManager.GetSceneByName("LoginScene").GetRootGameObjects()[0].transform.Find("frmLogin/UserName").GetComponent<UnityEngine.UI.InputField>().text;
+        }
     }
 
     /// <summary>Tells the SDK which role entered which realm.</summary>

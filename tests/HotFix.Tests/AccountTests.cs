@@ -36,6 +36,54 @@ namespace HotFix.Tests
         }
 
         [Fact]
+        public void OnAnSdkPlatformTheSdksAccountSignsInAndTheSettingsOfferTheLanguage()
+        {
+            Environment.SetEnvironmentVariable("GAME_PLATFORM", "Local");
+            Environment.SetEnvironmentVariable("GAME_SDK_ACCOUNT", "sdk-7");
+            try
+            {
+                using var game = new Game();
+                Assert.True(game.RunUntil(() => game.Loaded("RealmScene")), game.Show());
+                var login = Assert.Single(game.Sent("account.login"));
+                Assert.Equal("sdk-7", (string)login["username"]);
+                Assert.Equal("Local", (string)login["platform"]);
+                game.Click("RealmScene/Canvas/btnGo");
+                Assert.True(game.RunUntil(() => game.Loaded("mainScene") && !game.Loaded("LoadingGame1Scene"), 20), game.Show());
+                game.Click("mainScene/Canvas/InfoPlane/TopRightPanel/btnSetup");
+                Assert.True(game.RunUntil(() => game.Show().Contains("SetupScene/Canvas/frmWindow/group/locale/lblLocale/Text \"English\"")), game.Show());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM", null);
+                Environment.SetEnvironmentVariable("GAME_SDK_ACCOUNT", null);
+            }
+        }
+
+        [Fact]
+        public void WithoutAnSdkAccountTheTaptapPanelShowsAndItsButtonSignsInAgain()
+        {
+            Environment.SetEnvironmentVariable("GAME_PLATFORM", "Taptap");
+            try
+            {
+                using var game = new Game();
+                Assert.True(game.RunUntil(() => game.Show().Contains("LoginScene/Canvas/pnlTaptap/btnTaptap [click]")), game.Show());
+                Assert.DoesNotContain("LoginScene/Canvas/frmLogin", game.Show());
+                Assert.Empty(game.Sent("account.login"));
+                Environment.SetEnvironmentVariable("GAME_SDK_ACCOUNT", "tap-1");
+                game.Click("LoginScene/Canvas/pnlTaptap/btnTaptap");
+                Assert.True(game.RunUntil(() => game.Loaded("RealmScene")), game.Show());
+                var login = Assert.Single(game.Sent("account.login"));
+                Assert.Equal("tap-1", (string)login["username"]);
+                Assert.Equal("Taptap", (string)Newtonsoft.Json.Linq.JObject.Parse((string)login["data"])["Platform"]);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PLATFORM", null);
+                Environment.SetEnvironmentVariable("GAME_SDK_ACCOUNT", null);
+            }
+        }
+
+        [Fact]
         public void AnErrorAnswerShowsItsMessageAndStaysOnTheForm()
         {
             using var game = new Game();

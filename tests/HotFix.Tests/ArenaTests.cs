@@ -27,6 +27,9 @@ namespace HotFix.Tests
             Assert.True(game.RunUntil(() => !game.Loaded("Battle1V1LoadScene") && game.Show().Contains("BattleScene/Canvas/btnWin [click]")), game.Show());
             game.Click("BattleScene/Canvas/btnWin");
             Assert.True(game.RunUntil(() => game.Show().Contains("BattleWinScene/Canvas/frmWin/btnClose [click]")), game.Show());
+            // The ladder's stars with the win's star added.
+            Assert.True(game.RunUntil(() => game.Show().Split('\n').Contains("BattleWinScene/Canvas/frmWin/ShowLadderPnl/Ladder/ladderPnl/stars/star3")), game.Show());
+            Assert.DoesNotContain("BattleWinScene/Canvas/frmWin/ShowLadderPnl/Ladder/ladderPnl/stars/star4", game.Show().Split('\n'));
             // A won arena match advances the daily quests 1, 5 and 6; the test player's novice quests are over.
             Assert.True(game.RunUntil(() => game.Sent("quest.update_daily").Count == 1), game.Show());
             Assert.Equal("1,5,6", (string)game.Sent("quest.update_daily")[0]["id"]);
@@ -75,6 +78,38 @@ namespace HotFix.Tests
             game.Click("ArenaScene/Canvas/leftBg/btnAddUpVip");
             Assert.True(game.RunUntil(() => game.Show().Contains("ArenaScene/Canvas/leftBg/rewardPnl/reward1/lblAmount \"0\"")), game.Show());
             Assert.Single(game.Sent("arena.getSumVipReward"));
+        }
+
+        [Fact]
+        public void WithoutAMonthlyCardTheVipRewardOffersTheShop()
+        {
+            using var game = new Game();
+            game.Answer("arena.info", game.Read("arena.info").Replace("\"sum_vip_reward\":\"\"", "\"sum_vip_reward\":\"3 1 50\""));
+            ToArena(game);
+            Assert.True(game.RunUntil(() => game.Show().Contains("ArenaScene/Canvas/leftBg/rewardPnl/reward1/lblAmount \"50\"")), game.Show());
+            game.Click("ArenaScene/Canvas/leftBg/btnAddUpVip");
+            Assert.True(game.RunUntil(() => game.Show().Contains("AlertScene/Canvas/window/btnOk/Text (TMP) \"Buy\"")), game.Show());
+            // The close button keeps its own label; the sprite name is the OK button's icon.
+            Assert.DoesNotContain("common_btn_purple", game.Show());
+            game.Click("AlertScene/Canvas/window/btnOk");
+            Assert.True(game.RunUntil(() => game.Loaded("ShopScene")), game.Show());
+            Assert.Empty(game.Sent("arena.getSumVipReward"));
+        }
+
+        [Fact]
+        public void TheArenaShowsTheLadderStarsAndALockedRaceAlertsOncePerClick()
+        {
+            using var game = new Game();
+            ToArena(game);
+            Assert.True(game.RunUntil(() => game.Show().Contains("ArenaScene/Canvas/itemList/arena_item_3/imgLock")), game.Show());
+            var shown = game.Show().Split('\n');
+            const string stars = "ArenaScene/Canvas/LadderBg/ArenaLadderPnl/stars/";
+            Assert.Contains(stars + "star2", shown);
+            Assert.DoesNotContain(stars + "star3", shown);
+            game.Click("ArenaScene/Canvas/itemList/arena_item_3");
+            Assert.True(game.RunUntil(() => game.Loaded("AlertScene")), game.Show());
+            game.RunUntil(() => false, 0.3f);
+            Assert.Single(game.Show().Split('\n'), l => l.StartsWith("AlertScene/Canvas/window/lblText "));
         }
 
         [Fact]

@@ -174,7 +174,7 @@ namespace HotFix.Tests
         }
 
         [Fact]
-        public void DeletingTheAccountKeepsItsTokenForTheDeletionAndLogsOut()
+        public void DeletingTheAccountLogsOutAndTheLoginScreenSendsTheDeletionOnce()
         {
             using var game = new Game();
             OpenProfile(game);
@@ -182,8 +182,9 @@ namespace HotFix.Tests
             Assert.True(game.RunUntil(() => game.Show().Contains("\"Delete this account? It cannot be undone.\"")), game.Show());
             game.Click("AlertScene/Canvas/window/btnOk");
             Assert.True(game.RunUntil(() => Shows(game, "LoginScene/Canvas/frmLogin/loginBtn")), game.Show());
-            Assert.Equal("t-1001", XMLManage.Instance.getVal("deletetoken"));
-            Assert.Equal("Hero", XMLManage.Instance.getVal("nickname"));
+            Assert.Contains("SDKDeleteAccount alice Hero", game.Log);
+            Assert.Equal("", XMLManage.Instance.getVal("deleteaccount"));
+            Assert.Equal("", XMLManage.Instance.getVal("deletetoken"));
             Assert.Equal("", XMLManage.Instance.getVal("token"));
         }
     }

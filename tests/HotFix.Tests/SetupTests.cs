@@ -123,6 +123,8 @@ namespace HotFix.Tests
             game.Click(window + "btnOk");
             Assert.True(game.RunUntil(() => game.Show().Contains(window + "lblCdk [input]")), game.Show());
             Assert.Equal("GIFT-2024", (string)Assert.Single(game.Sent("cdk.getCDK"))["cdkey"]);
+            game.Click(window + "btnClose");
+            Assert.True(game.RunUntil(() => !game.Loaded("CdkScene") && Shows(game, "PlayerInfoScene/Canvas/infoPnl/btnCdk")), game.Show());
         }
 
         [Fact]

@@ -92,11 +92,23 @@ namespace HotFix.Tests
             game.Click(Race + "btnLevelUp");
             Assert.True(game.RunUntil(() => Shows(game, Race + "btnLevelUp/lblGold \"600\"")), game.Show());
             Assert.Equal(1, (int)Assert.Single(game.Sent("race.level_up"))["race_id"]);
-            // The main screen stays open under the class screen, and its top bar (registered first) follows the gold.
+            // The main screen stays open under the class screen; both top bars follow the gold.
             Assert.True(game.RunUntil(() => Shows(game, "mainScene/Canvas/InfoPlane/TopRightPanel/GoldPlane/lblVal \"200\"")), game.Show());
+            Assert.True(Shows(game, Race + "InfoPlane/TopRightPanel/GoldPlane/lblVal \"200\""));
             game.Click(Race + "racePnl/btnRace2");
             Assert.True(game.RunUntil(() => Shows(game, Race + "attPanel/hpPnl/lblVal \"700\"")), game.Show());
             Assert.True(Shows(game, Race + "levelPnl/itemLevelPnl6 \"Chain lightning strikes three enemies.\""));
+
+            // Closed, the class screen leaves the main screen's top bar in place: a card's level-up shows in it.
+            game.Click(Race + "InfoPlane/btnClose");
+            Assert.True(game.RunUntil(() => !game.Loaded("RaceScene")), game.Show());
+            game.Click("mainScene/Canvas/bottomPlane/btnPanel/btnCard");
+            const string footman = "mainScene/Canvas/tempPnl/CardView/itemList/Viewport/Content/Footman/card_item(Clone)";
+            Assert.True(game.RunUntil(() => game.Show().Contains(footman)), game.Show());
+            game.Click(footman);
+            Assert.True(game.RunUntil(() => game.Loaded("CardInfoScene")), game.Show());
+            game.Click("CardInfoScene/Canvas/frmWindow/btnLevelUp");
+            Assert.True(game.RunUntil(() => Shows(game, "mainScene/Canvas/InfoPlane/TopRightPanel/StonePlane/lblVal \"100\"")), game.Show());
         }
 
         [Fact]
