@@ -27,6 +27,7 @@ namespace HotFix.Tests
             Assert.True(game.RunUntil(() => !game.Loaded("Battle1V1LoadScene") && game.Show().Contains("BattleScene/Canvas/btnWin [click]")), game.Show());
             game.Click("BattleScene/Canvas/btnWin");
             Assert.True(game.RunUntil(() => game.Show().Contains("BattleWinScene/Canvas/frmWin/btnClose [click]")), game.Show());
+            Assert.True(game.RunUntil(() => game.Show().Contains("BattleWinScene/Canvas/frmWin/ShowLadderPnl/Ladder/ladderPnl/lblName \"Gold\"")), game.Show());
             // A won arena match advances the daily quests 1, 5 and 6; the test player's novice quests are over.
             Assert.True(game.RunUntil(() => game.Sent("quest.update_daily").Count == 1), game.Show());
             Assert.Equal("1,5,6", (string)game.Sent("quest.update_daily")[0]["id"]);

@@ -29,7 +29,7 @@ namespace HotFix.Tests
             OpenPacks(game);
             var shop = game.Show();
             Assert.Contains(Packs + "/lblVal \"60Diamonds\"", shop);
-            Assert.Contains(Packs + "/lblDesc \"14.99\"", shop);
+            Assert.Contains(Packs + "/lblDesc \"14.99 USD\"", shop);
             Assert.Contains(Packs + "/TitlePnl/lblVal \"980\"", shop);
             game.Click(Packs);
             Assert.True(game.RunUntil(() => game.Log.Any(l => l.Contains("\"Code\": 1") && l.Contains("5001-7"))), string.Join("\n", game.Log));

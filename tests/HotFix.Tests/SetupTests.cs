@@ -65,24 +65,27 @@ namespace HotFix.Tests
             game.ToMain();
             game.Click("mainScene/Canvas/bottomPlane/btnPanel/btnQuest");
             Assert.True(game.RunUntil(() => game.Show().Contains("mainScene/Canvas/tempPnl/QuestView/lblTime \"Refreshes in ")), game.Show());
-            // Only the Local and AD channels offer the language.
-            Environment.SetEnvironmentVariable("GAME_PLATFORM", "Local");
-            try
+            void Pick(int index, string was, string shown)
             {
-                OpenSetup(game);
+                // Only the Local and AD channels offer the language.
+                Environment.SetEnvironmentVariable("GAME_PLATFORM", "Local");
+                try
+                {
+                    OpenSetup(game);
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("GAME_PLATFORM", null);
+                }
+                Assert.Contains(Group + "locale/lblLocale/Text \"" + was + "\"", game.Show());
+                game.Click(Group + "locale/lblLocale");
+                Assert.True(game.RunUntil(() => Shows(game, "SetupScene/Canvas/LocaleSelectView/dataPnl/localePnl/" + index + "/lblLocale")), game.Show());
+                Assert.True(Shows(game, "SetupScene/Canvas/LocaleSelectView/dataPnl/localePnl/" + (index - 1) + "/imgSelect"));
+                game.Click("SetupScene/Canvas/LocaleSelectView/dataPnl/localePnl/" + index);
+                Assert.Contains(Group + "locale/lblLocale/Text \"" + shown + "\"", game.Show());
+                Assert.False(Shows(game, "SetupScene/Canvas/LocaleSelectView"));
             }
-            finally
-            {
-                Environment.SetEnvironmentVariable("GAME_PLATFORM", null);
-            }
-            Assert.Contains(Group + "locale/lblLocale/Text \"English\"", game.Show());
-            game.Click(Group + "locale/lblLocale");
-            Assert.True(game.RunUntil(() => Shows(game, "SetupScene/Canvas/LocaleSelectView/dataPnl/localePnl/1/lblLocale")), game.Show());
-            Assert.True(Shows(game, "SetupScene/Canvas/LocaleSelectView/dataPnl/localePnl/0/imgSelect"));
-            game.Click("SetupScene/Canvas/LocaleSelectView/dataPnl/localePnl/1");
-
-            Assert.Contains(Group + "locale/lblLocale/Text \"简体中文\"", game.Show());
-            Assert.False(Shows(game, "SetupScene/Canvas/LocaleSelectView"));
+            Pick(1, "English", "简体中文");
             Assert.Equal("zh-cn", PlayerPrefs.GetString("locale"));
             Assert.Contains("mainScene/Canvas/tempPnl/QuestView/lblTime \"刷新倒计时 ", game.Show());
 
@@ -91,6 +94,16 @@ namespace HotFix.Tests
             Assert.True(game.RunUntil(() => Shows(game, "mainScene/Canvas/tempPnl/MainChallengeView/btnPnl/imgDLDBtn")), game.Show());
             game.Click("mainScene/Canvas/tempPnl/MainChallengeView/btnPnl/imgDLDBtn");
             Assert.True(game.RunUntil(() => game.Show().Contains("AlertScene/Canvas/window/lblText \"5级解锁。\"")), game.Show());
+
+            // Arabic: the arena's rank name and the locked race's alert, from its tables.
+            game.Click("AlertScene/Canvas/window/btnOk");
+            Pick(2, "简体中文", "العربية");
+            Assert.Equal("ar-eg", PlayerPrefs.GetString("locale"));
+            game.Click("SetupScene/Canvas/frmWindow/btnClose");
+            game.Click("mainScene/Canvas/tempPnl/MainChallengeView/btnPnl/imgArenaBtn");
+            Assert.True(game.RunUntil(() => game.Show().Contains("ArenaScene/Canvas/LadderBg/ArenaLadderPnl/lblName \"الذهب\"")), game.Show());
+            game.Click("ArenaScene/Canvas/itemList/arena_item_3");
+            Assert.True(game.RunUntil(() => game.Show().Contains("AlertScene/Canvas/window/lblText \"اِبلغ رتبة البلاتين في الساحة لفتح هذا العرق.\"")), game.Show());
         }
 
         [Fact]
