@@ -30,6 +30,7 @@ namespace HotFix.Tests
             // The ladder's stars with the win's star added.
             Assert.True(game.RunUntil(() => game.Show().Split('\n').Contains("BattleWinScene/Canvas/frmWin/ShowLadderPnl/Ladder/ladderPnl/stars/star3")), game.Show());
             Assert.DoesNotContain("BattleWinScene/Canvas/frmWin/ShowLadderPnl/Ladder/ladderPnl/stars/star4", game.Show().Split('\n'));
+            Assert.True(game.RunUntil(() => game.Show().Contains("BattleWinScene/Canvas/frmWin/ShowLadderPnl/Ladder/ladderPnl/lblName \"Gold\"")), game.Show());
             // A won arena match advances the daily quests 1, 5 and 6; the test player's novice quests are over.
             Assert.True(game.RunUntil(() => game.Sent("quest.update_daily").Count == 1), game.Show());
             Assert.Equal("1,5,6", (string)game.Sent("quest.update_daily")[0]["id"]);
