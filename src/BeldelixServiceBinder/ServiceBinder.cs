@@ -2,8 +2,4 @@
 // calls nothing in it.
 namespace BeldelixServiceBinder
 {
-    /// <summary>The plugin's entry; nothing in this client uses it.</summary>
-    internal static class ServiceBinder
-    {
-    }
 }

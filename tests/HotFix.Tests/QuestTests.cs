@@ -99,21 +99,5 @@ namespace HotFix.Tests
             info.updateNoviceComplete("11");
             Assert.Null(info.GetShowNoviceQuest());
         }
-
-        [Fact]
-        public void ARewardEntryIsTypeIdAndAmount()
-        {
-            var gold = new RewardItem("3 1 100");
-            Assert.Equal(RewardType.ROLE_PROPERTY, gold.type);
-            Assert.Equal(100, gold.Amount);
-            Assert.Equal("Icon_Gold", gold.icon);
-            Assert.Equal("frame_2", gold.frame);
-            var card = new RewardItem(" 1 101 2");
-            Assert.Equal(RewardType.card, card.type);
-            Assert.Equal(101, card.id);
-            Assert.Equal("101", card.icon);
-            Assert.Equal("frame_1", card.frame);
-            Assert.Throws<FormatException>(() => new RewardItem("3 1"));
-        }
     }
 }

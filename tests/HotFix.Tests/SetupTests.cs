@@ -129,7 +129,7 @@ namespace HotFix.Tests
         public void ARefusedGiftCodeStaysForEditing()
         {
             using var game = new Game();
-            game.Answer("cdk.getCDK", "{\"error\":{\"code\":3,\"msg\":\"This code was used.\"},\"retval\":null}");
+            game.Answer("cdk.getCDK", "{\"error\":{\"code\":0,\"msg\":\"\"},\"retval\":{\"errorno\":1}}");
             game.ToMain();
             OpenSetup(game);
             game.Click(Group + "playerInfo/btnPlayerInfo");
@@ -139,7 +139,7 @@ namespace HotFix.Tests
             Assert.True(game.RunUntil(() => Shows(game, window + "btnOk")), game.Show());
             game.Type(window + "lblCdk", "USED-1");
             game.Click(window + "btnOk");
-            Assert.True(game.RunUntil(() => game.Show().Contains("\"This code was used.\"")), game.Show());
+            Assert.True(game.RunUntil(() => game.Show().Contains("AlertScene/Canvas/window/lblText \"Unknown error.\"")), game.Show());
             Assert.Contains(window + "lblCdk \"USED-1\" [input]", game.Show());
         }
     }
