@@ -95,8 +95,6 @@ namespace Ucss
         /// <summary>Registers the URL that a service's requests are posted to.</summary>
         public static void InitService(string serviceName, string url) => urls[serviceName] = url;
 
-        public static string GetServiceUrl(string serviceName) => urls.TryGetValue(serviceName, out var u) ? u : null;
-
         /// <summary>Sends the request; its answer or error comes back on the frame loop. Returns its transaction id.</summary>
         public static string DoRequest(string serviceName, AMFRequest request)
         {

@@ -8,7 +8,6 @@ namespace DG.Tweening
 
     public enum Ease
     {
-        Linear,
         InOutSine,
         InOutCirc,
         OutBack,
@@ -19,16 +18,12 @@ namespace DG.Tweening
     public partial class Tween
     {
         TweenCallback onComplete;
-        TweenCallback onUpdate;
-        bool killed;
 
         internal Tween(Action finish)
         {
             Engine.Post(() =>
             {
-                if (killed) return;
                 finish();
-                onUpdate?.Invoke();
                 onComplete?.Invoke();
             });
         }
@@ -39,15 +34,6 @@ namespace DG.Tweening
             onComplete = action;
             return this;
         }
-
-        public Tween OnUpdate(TweenCallback action)
-        {
-            onUpdate = action;
-            return this;
-        }
-
-        public Tween Play() => this;
-        public void Kill(bool complete = false) => killed = true;
     }
 
     public delegate T DOGetter<out T>();
@@ -56,9 +42,6 @@ namespace DG.Tweening
     public static partial class DOTween
     {
         public static Tween To(DOGetter<Vector2> getter, DOSetter<Vector2> setter, Vector2 endValue, float duration) => new Tween(() => setter(endValue));
-        public static Tween To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration) => new Tween(() => setter(endValue));
-        public static Tween To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration) => new Tween(() => setter(endValue));
-        public static Tween To(DOGetter<int> getter, DOSetter<int> setter, int endValue, float duration) => new Tween(() => setter(endValue));
     }
 
     public static partial class ShortcutExtensions

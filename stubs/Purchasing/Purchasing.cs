@@ -11,33 +11,22 @@ namespace UnityEngine.Purchasing
     public enum ProductType
     {
         Consumable,
-        NonConsumable,
-        Subscription
     }
 
     public enum InitializationFailureReason
     {
-        PurchasingUnavailable,
         NoProductsAvailable,
-        AppNotKnown
     }
 
     public enum PurchaseFailureReason
     {
-        PurchasingUnavailable,
         ExistingPurchasePending,
         ProductUnavailable,
-        SignatureInvalid,
-        UserCancelled,
-        PaymentDeclined,
-        DuplicateTransaction,
-        Unknown
     }
 
     public enum PurchaseProcessingResult
     {
         Complete,
-        Pending
     }
 
     public partial class ProductDefinition
@@ -54,15 +43,6 @@ namespace UnityEngine.Purchasing
         public ProductType type { get; }
     }
 
-    public partial class ProductMetadata
-    {
-        public string localizedPriceString { get; internal set; } = "";
-        public string localizedTitle { get; internal set; } = "";
-        public string localizedDescription { get; internal set; } = "";
-        public string isoCurrencyCode { get; internal set; } = "";
-        public decimal localizedPrice { get; internal set; }
-    }
-
     /// <summary>A product of the store; it has a receipt once it is paid for.</summary>
     public partial class Product
     {
@@ -72,11 +52,8 @@ namespace UnityEngine.Purchasing
         }
 
         public ProductDefinition definition { get; }
-        public ProductMetadata metadata { get; } = new ProductMetadata();
-        public bool availableToPurchase => true;
         public string transactionID { get; internal set; }
         public string receipt { get; internal set; }
-        public bool hasReceipt => !string.IsNullOrEmpty(receipt);
     }
 
     public partial class ProductCollection
@@ -87,8 +64,6 @@ namespace UnityEngine.Purchasing
         {
             this.products = products.ToList();
         }
-
-        public Product[] all => products.ToArray();
 
         public Product WithID(string id) => products.FirstOrDefault(p => p.definition.id == id);
     }
@@ -113,10 +88,7 @@ namespace UnityEngine.Purchasing
 
     public interface IStoreController
     {
-        ProductCollection products { get; }
-        void InitiatePurchase(Product product);
         void InitiatePurchase(string productId);
-        void ConfirmPendingPurchase(Product product);
     }
 
     public interface IStoreListener
@@ -231,11 +203,6 @@ namespace UnityEngine.Purchasing
                 return;
             }
             pending.Add(product);
-        }
-
-        /// <summary>The game has granted a purchase it processed later; the store has nothing left to do.</summary>
-        public void ConfirmPendingPurchase(Product product)
-        {
         }
     }
 }

@@ -10,7 +10,6 @@ namespace PureMVC.Interfaces
     {
         string Name { get; }
         object Body { get; set; }
-        string Type { get; set; }
     }
 
     public interface IMediator
@@ -26,7 +25,6 @@ namespace PureMVC.Interfaces
     {
         string ProxyName { get; }
         void OnRegister();
-        void OnRemove();
     }
 }
 
@@ -109,19 +107,6 @@ namespace PureMVC.Patterns
             return Registry.Proxies.TryGetValue(name, out var p) ? p : null;
         }
 
-        public bool HasProxy(string name)
-        {
-            return Registry.Proxies.ContainsKey(name);
-        }
-
-        public IProxy RemoveProxy(string name)
-        {
-            if (!Registry.Proxies.TryGetValue(name, out var p)) return null;
-            Registry.Proxies.Remove(name);
-            p.OnRemove();
-            return p;
-        }
-
         public void SendNotification(string name, object body = null, string type = null)
         {
             var note = new Notification(name, body, type);
@@ -192,10 +177,6 @@ namespace PureMVC.Patterns
         public object Data { get; set; }
 
         public virtual void OnRegister()
-        {
-        }
-
-        public virtual void OnRemove()
         {
         }
     }

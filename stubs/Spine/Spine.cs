@@ -16,7 +16,6 @@ namespace Spine
         }
 
         public string Name { get; }
-        public float Duration => 0;
     }
 
     /// <summary>One animation playing on a track.</summary>
@@ -49,9 +48,6 @@ namespace Spine
         }
 
         internal IEnumerable<TrackEntry> Tracks => tracks.Values;
-
-        /// <summary>What plays on the track, or null.</summary>
-        public TrackEntry GetCurrent(int trackIndex) => tracks.TryGetValue(trackIndex, out var e) ? e : null;
 
         /// <summary>Advances the tracks: an animation that has not looped yet reaches its end.</summary>
         public void Update(float delta)

@@ -15,8 +15,6 @@ namespace UnityEngine
 
         public void Play() => isPlaying = clip != null;
 
-        public void Stop() => isPlaying = false;
-
         public void PlayOneShot(AudioClip clip, float volumeScale = 1)
         {
         }
@@ -25,8 +23,6 @@ namespace UnityEngine
     public static partial class QualitySettings
     {
         static int level;
-
-        public static int GetQualityLevel() => level;
 
         public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) => level = index;
     }

@@ -241,10 +241,6 @@ namespace UnityEngine
         }
     }
 
-    public partial class WaitForEndOfFrame : YieldInstruction
-    {
-    }
-
     public abstract partial class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }

@@ -67,8 +67,6 @@ namespace UnityEngine
         readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
 
         public void SetTexture(string name, Texture value) => textures[name] = value;
-
-        public Texture GetTexture(string name) => textures.TryGetValue(name, out var t) ? t : null;
     }
 
     /// <summary>The pointer. Nothing moves it by itself: the host or a test sets where it is.</summary>
@@ -124,7 +122,6 @@ namespace UnityEngine
     public enum HorizontalWrapMode
     {
         Wrap,
-        Overflow
     }
 
     public partial struct Vector4

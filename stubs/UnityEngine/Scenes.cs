@@ -22,8 +22,6 @@ namespace UnityEngine.SceneManagement
 
         public string name { get; }
         public bool isLoaded { get; internal set; }
-        public bool IsValid() => isLoaded;
-        public int rootCount => GetRootGameObjects().Length;
 
         public GameObject[] GetRootGameObjects()
         {
@@ -57,8 +55,6 @@ namespace UnityEngine.SceneManagement
             sceneLoaded = null;
             sceneUnloaded = null;
         }
-
-        public static Scene GetActiveScene() => active ?? boot;
 
         public static bool SetActiveScene(Scene scene)
         {

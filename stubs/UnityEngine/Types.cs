@@ -17,22 +17,13 @@ namespace UnityEngine
             this.y = y;
         }
 
-        public static Vector2 zero => new Vector2(0, 0);
         public static Vector2 one => new Vector2(1, 1);
-        public static Vector2 up => new Vector2(0, 1);
-        public static Vector2 right => new Vector2(1, 0);
         public static Vector2 negativeInfinity => new Vector2(float.NegativeInfinity, float.NegativeInfinity);
-        public float magnitude => MathF.Sqrt(x * x + y * y);
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
-        public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-        public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-        public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
         public static bool operator ==(Vector2 a, Vector2 b) => a.x == b.x && a.y == b.y;
         public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
-        public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
-        public static Vector2 Lerp(Vector2 a, Vector2 b, float t) => a + (b - a) * Mathf.Clamp01(t);
         public override bool Equals(object o) => o is Vector2 v && v == this;
         public override int GetHashCode() => HashCode.Combine(x, y);
         public override string ToString() => $"({x:F1}, {y:F1})";
@@ -51,23 +42,14 @@ namespace UnityEngine
 
         public static Vector3 zero => new Vector3(0, 0, 0);
         public static Vector3 one => new Vector3(1, 1, 1);
-        public static Vector3 up => new Vector3(0, 1, 0);
-        public static Vector3 down => new Vector3(0, -1, 0);
-        public static Vector3 right => new Vector3(1, 0, 0);
-        public static Vector3 left => new Vector3(-1, 0, 0);
-        public static Vector3 forward => new Vector3(0, 0, 1);
         public float magnitude => MathF.Sqrt(x * x + y * y + z * z);
         public Vector3 normalized => magnitude == 0 ? zero : this / magnitude;
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-        public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
-        public static Vector3 operator *(float d, Vector3 a) => a * d;
         public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
         public static bool operator ==(Vector3 a, Vector3 b) => a.x == b.x && a.y == b.y && a.z == b.z;
         public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
-        public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
-        public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * Mathf.Clamp01(t);
         public override bool Equals(object o) => o is Vector3 v && v == this;
         public override int GetHashCode() => HashCode.Combine(x, y, z);
         public override string ToString() => $"({x:F1}, {y:F1}, {z:F1})";
@@ -133,14 +115,6 @@ namespace UnityEngine
         }
 
         public static Color white => new Color(1, 1, 1);
-        public static Color black => new Color(0, 0, 0);
-        public static Color red => new Color(1, 0, 0);
-        public static Color green => new Color(0, 1, 0);
-        public static Color blue => new Color(0, 0, 1);
-        public static Color yellow => new Color(1, 0.92f, 0.016f);
-        public static Color gray => new Color(0.5f, 0.5f, 0.5f);
-        public static Color grey => gray;
-        public static Color clear => new Color(0, 0, 0, 0);
         public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
         public static bool operator ==(Color x, Color y) => x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a;
         public static bool operator !=(Color x, Color y) => !(x == y);
@@ -159,73 +133,34 @@ namespace UnityEngine
             this.b = b;
             this.a = a;
         }
-
-        public static implicit operator Color32(Color c) => new Color32((byte)(c.r * 255), (byte)(c.g * 255), (byte)(c.b * 255), (byte)(c.a * 255));
-    }
-
-    public static partial class ColorUtility
-    {
-        public static bool TryParseHtmlString(string html, out Color color)
-        {
-            color = Color.white;
-            var h = html.TrimStart('#');
-            if (h.Length != 6 && h.Length != 8) return false;
-            try
-            {
-                var v = Convert.ToUInt32(h, 16);
-                if (h.Length == 6) v = (v << 8) | 0xff;
-                color = new Color32((byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v);
-                return true;
-            }
-            catch (FormatException)
-            {
-                return false;
-            }
-        }
     }
 
     public static partial class Mathf
     {
-        public const float PI = MathF.PI;
         public static float Clamp01(float v) => Math.Clamp(v, 0f, 1f);
-        public static float Clamp(float v, float min, float max) => Math.Clamp(v, min, max);
-        public static int Clamp(int v, int min, int max) => Math.Clamp(v, min, max);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
         public static float Abs(float v) => Math.Abs(v);
-        public static int Abs(int v) => Math.Abs(v);
-        public static float Min(float a, float b) => Math.Min(a, b);
-        public static int Min(int a, int b) => Math.Min(a, b);
-        public static float Max(float a, float b) => Math.Max(a, b);
         public static int Max(int a, int b) => Math.Max(a, b);
         public static int CeilToInt(float v) => (int)MathF.Ceiling(v);
         public static int FloorToInt(float v) => (int)MathF.Floor(v);
         public static int RoundToInt(float v) => (int)MathF.Round(v);
         public static float Ceil(float v) => MathF.Ceiling(v);
         public static float Floor(float v) => MathF.Floor(v);
-        public static float Round(float v) => MathF.Round(v);
-        public static float Pow(float a, float b) => MathF.Pow(a, b);
-        public static float Sqrt(float v) => MathF.Sqrt(v);
         public static float Sin(float v) => MathF.Sin(v);
-        public static float Cos(float v) => MathF.Cos(v);
     }
 
     public static partial class Random
     {
         static readonly System.Random rng = new System.Random();
         public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
-        public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
-        public static float value => (float)rng.NextDouble();
     }
 
     public static partial class Time
     {
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime => deltaTime;
         public static float time { get; internal set; }
-        public static float unscaledTime => time;
         public static float realtimeSinceStartup { get; internal set; }
         public static int frameCount { get; internal set; }
-        public static float timeScale { get; set; } = 1;
     }
 
     public static partial class Debug
@@ -234,11 +169,8 @@ namespace UnityEngine
         public static Action<string> Sink = _ => { };
 
         public static void Log(object message) => Sink(message?.ToString());
-        public static void LogWarning(object message) => Sink("Warning: " + message);
         public static void LogError(object message) => Sink("Error: " + message);
         public static void LogException(Exception e) => Sink("Exception: " + e);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
     }
 
     /// <summary>Saved settings, kept as JSON in a file in the working folder.</summary>
@@ -272,60 +204,17 @@ namespace UnityEngine
         }
 
         public static void Save() => File.WriteAllText(FilePath, JsonConvert.SerializeObject(Values));
-        public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key)
-        {
-            Values.Remove(key);
-            Save();
-        }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            Save();
-        }
 
         public static void SetString(string key, string v) => Set(key, v);
         public static void SetInt(string key, int v) => Set(key, v);
-        public static void SetFloat(string key, float v) => Set(key, v);
         public static string GetString(string key, string def = "") => Values.TryGetValue(key, out var v) ? v?.ToString() : def;
         public static int GetInt(string key, int def = 0) => Values.TryGetValue(key, out var v) ? Convert.ToInt32(v) : def;
-        public static float GetFloat(string key, float def = 0) => Values.TryGetValue(key, out var v) ? Convert.ToSingle(v) : def;
-    }
-
-    public enum RuntimePlatform
-    {
-        WindowsEditor,
-        WindowsPlayer,
-        OSXEditor,
-        LinuxPlayer,
-        LinuxEditor,
-        Android,
-        IPhonePlayer
-    }
-
-    public enum SystemLanguage
-    {
-        Chinese,
-        ChineseSimplified,
-        ChineseTraditional,
-        English,
-        Japanese,
-        Korean,
-        Unknown
     }
 
     public static partial class Application
     {
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static string persistentDataPath => Engine.DataFolder;
         public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "Assets");
-        public static string dataPath => AppContext.BaseDirectory;
-        public static string version => "1.0.0";
-        public static bool isEditor => false;
-        public static bool isPlaying => true;
-        public static int targetFrameRate { get; set; } = 60;
-        public static SystemLanguage systemLanguage => SystemLanguage.English;
 
         /// <summary>Set by the host when the game asks to quit.</summary>
         public static bool quitRequested { get; private set; }
@@ -339,12 +228,6 @@ namespace UnityEngine
     {
         public static int width => 1920;
         public static int height => 1080;
-        public static int sleepTimeout { get; set; }
-    }
-
-    public static partial class SleepTimeout
-    {
-        public const int NeverSleep = -1;
     }
 
     /// <summary>Blank placeholder art, named as asked.</summary>
@@ -359,13 +242,10 @@ namespace UnityEngine
         public Texture2D(int width, int height) : base(width, height)
         {
         }
-
-        public bool LoadImage(byte[] data) => true;
     }
 
     public enum SpriteMeshType
     {
-        FullRect,
         Tight
     }
 
@@ -399,48 +279,10 @@ namespace UnityEngine
         }
 
         public Shader shader { get; set; }
-        public void SetFloat(string property, float value)
-        {
-        }
-
-        public void SetColor(string property, Color value)
-        {
-        }
-    }
-
-    public partial class TextAsset : Object
-    {
-        public TextAsset(string text)
-        {
-            this.text = text;
-        }
-
-        public string text { get; }
-        public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(text);
     }
 
     [AttributeUsage(AttributeTargets.Field)]
     public partial class SerializeField : Attribute
     {
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public partial class HeaderAttribute : Attribute
-    {
-        public HeaderAttribute(string header)
-        {
-        }
-    }
-
-    public partial class Canvas : Behaviour
-    {
-        public int sortingOrder { get; set; }
-    }
-
-    public partial class CanvasGroup : Behaviour
-    {
-        public float alpha { get; set; } = 1;
-        public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
     }
 }

@@ -9,7 +9,6 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     public abstract partial class UnityEventBase
     {
@@ -21,8 +20,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call) => calls.Add(call);
         public void RemoveListener(UnityAction call) => calls.Remove(call);
         public void RemoveAllListeners() => calls.Clear();
-        public int GetPersistentEventCount() => 0;
-        public int ListenerCount => calls.Count;
 
         public void Invoke()
         {
@@ -34,9 +31,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
-        public void RemoveAllListeners() => calls.Clear();
-        public int ListenerCount => calls.Count;
 
         public void Invoke(T0 arg)
         {
@@ -57,7 +51,6 @@ namespace UnityEngine.EventSystems
 
     public partial class PointerEventData : BaseEventData
     {
-        public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
         public GameObject pointerPress { get; set; }
         public GameObject pointerEnter { get; set; }
@@ -115,8 +108,6 @@ namespace UnityEngine.EventSystems
         PointerUp = 3,
         PointerClick = 4,
         Drag = 5,
-        Drop = 6,
-        Scroll = 7,
         BeginDrag = 13,
         EndDrag = 14
     }
@@ -151,14 +142,6 @@ namespace UnityEngine.EventSystems
         public virtual void OnBeginDrag(PointerEventData eventData) => Raise(EventTriggerType.BeginDrag, eventData);
         public virtual void OnDrag(PointerEventData eventData) => Raise(EventTriggerType.Drag, eventData);
         public virtual void OnEndDrag(PointerEventData eventData) => Raise(EventTriggerType.EndDrag, eventData);
-    }
-
-    public partial class EventSystem : UIBehaviour
-    {
-        public static EventSystem current { get; set; }
-        public GameObject currentSelectedGameObject { get; set; }
-        public void SetSelectedGameObject(GameObject go) => currentSelectedGameObject = go;
-        public bool IsPointerOverGameObject() => false;
     }
 
     public static partial class ExecuteEvents
@@ -236,13 +219,8 @@ namespace UnityEngine.UI
     {
         public Color color { get; set; } = Color.white;
         public virtual Material material { get; set; }
-        public bool raycastTarget { get; set; } = true;
         public RectTransform rectTransform => transform as RectTransform;
         public void SetNativeSize()
-        {
-        }
-
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
         {
         }
     }
@@ -251,51 +229,23 @@ namespace UnityEngine.UI
     {
     }
 
-    public enum FontStyle
-    {
-        Normal,
-        Bold,
-        Italic,
-        BoldAndItalic
-    }
-
     public partial class Text : MaskableGraphic
     {
         public virtual string text { get; set; } = "";
         public int fontSize { get; set; } = 14;
         public TextAnchor alignment { get; set; }
-        public FontStyle fontStyle { get; set; }
         public float preferredWidth => text.Length * fontSize * 0.6f;
         public float preferredHeight => fontSize * 1.2f;
     }
 
     public partial class Image : MaskableGraphic
     {
-        public enum Type
-        {
-            Simple,
-            Sliced,
-            Tiled,
-            Filled
-        }
-
         public Sprite sprite { get; set; }
-        public Sprite overrideSprite { get; set; }
-        public float fillAmount { get; set; } = 1;
-        public Type type { get; set; }
-        public bool preserveAspect { get; set; }
-    }
-
-    public partial class RawImage : MaskableGraphic
-    {
-        public Texture texture { get; set; }
     }
 
     public partial class Selectable : UIBehaviour
     {
         public bool interactable { get; set; } = true;
-        public Graphic targetGraphic { get; set; }
-        public Image image => GetComponent<Image>();
     }
 
     public partial class Button : Selectable, IPointerClickHandler
@@ -365,10 +315,6 @@ namespace UnityEngine.UI
     {
         internal readonly List<Toggle> toggles = new List<Toggle>();
         public bool allowSwitchOff { get; set; }
-        public void SetAllTogglesOff()
-        {
-            foreach (var t in toggles.ToArray()) t.isOn = false;
-        }
 
         public bool AnyTogglesOn() => toggles.Exists(t => t.isOn);
     }
@@ -383,17 +329,9 @@ namespace UnityEngine.UI
         {
         }
 
-        public enum ContentType
-        {
-            Standard,
-            Password
-        }
-
         string value = "";
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
-        public ContentType contentType { get; set; }
-        public int characterLimit { get; set; }
         Text shown;
 
         /// <summary>The label that shows the text: as in the engine's input field, its child "Text".</summary>
@@ -402,8 +340,6 @@ namespace UnityEngine.UI
             get => shown ??= gameObject.fromScene ? transform.Find("Text").GetComponent<Text>() : null;
             set => shown = value;
         }
-
-        public Graphic placeholder { get; set; }
 
         public string text
         {
@@ -428,12 +364,10 @@ namespace UnityEngine.UI
 
     public partial class Scrollbar : Selectable
     {
-        float barSize = 1, position;
+        float barSize = 1;
 
         /// <summary>As in the engine, kept between 0 and 1.</summary>
         public float size { get => barSize; set => barSize = Mathf.Clamp01(value); }
-        public float value { get => position; set => position = Mathf.Clamp01(value); }
-        public UnityEvent<float> onValueChanged { get; set; } = new UnityEvent<float>();
     }
 
     public partial class Slider : Selectable
@@ -467,13 +401,8 @@ namespace UnityEngine.UI
             get => contentSet != null ? contentSet : (RectTransform)transform.Find(transform.children.Exists(c => c.name == "Viewport") ? "Viewport/Content" : "Content");
             set => contentSet = value;
         }
-        public RectTransform viewport { get; set; }
         public float verticalNormalizedPosition { get; set; } = 1;
-        public float horizontalNormalizedPosition { get; set; }
         public Vector2 normalizedPosition { get; set; }
-        public bool horizontal { get; set; } = true;
-        public bool vertical { get; set; } = true;
-        public Scrollbar verticalScrollbar { get; set; }
         public UnityEvent<Vector2> onValueChanged { get; set; } = new UnityEvent<Vector2>();
         public void StopMovement()
         {
@@ -482,36 +411,12 @@ namespace UnityEngine.UI
 
     public partial class LayoutGroup : UIBehaviour
     {
-        public RectOffset padding { get; set; } = new RectOffset();
-    }
-
-    public partial class HorizontalOrVerticalLayoutGroup : LayoutGroup
-    {
-        public float spacing { get; set; }
-    }
-
-    public partial class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
-    {
-    }
-
-    public partial class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
-    {
     }
 
     public partial class GridLayoutGroup : LayoutGroup
     {
         public Vector2 cellSize { get; set; } = new Vector2(100, 100);
         public Vector2 spacing { get; set; }
-    }
-
-    public partial class ContentSizeFitter : UIBehaviour
-    {
-    }
-
-    public partial class LayoutElement : UIBehaviour
-    {
-        public float preferredWidth { get; set; }
-        public float preferredHeight { get; set; }
     }
 
     public static partial class LayoutRebuilder
@@ -526,36 +431,13 @@ namespace UnityEngine.UI
         public Vector2 referenceResolution { get; set; } = new Vector2(1920, 1080);
         public float matchWidthOrHeight { get; set; }
     }
-
-    public partial class Mask : UIBehaviour
-    {
-    }
-
-    public partial class RectMask2D : UIBehaviour
-    {
-    }
 }
 
 namespace UnityEngine
 {
     public enum TextAnchor
     {
-        UpperLeft,
-        UpperCenter,
-        UpperRight,
         MiddleLeft,
-        MiddleCenter,
         MiddleRight,
-        LowerLeft,
-        LowerCenter,
-        LowerRight
-    }
-
-    public partial class RectOffset
-    {
-        public int left { get; set; }
-        public int right { get; set; }
-        public int top { get; set; }
-        public int bottom { get; set; }
     }
 }
