@@ -117,6 +117,11 @@ public static class Player
         {
             output.WriteLine(e.Message);
         }
+        catch (Exception e)
+        {
+            // As in the engine, a handler's exception is logged and the game goes on.
+            Debug.LogException(e);
+        }
         output.Flush();
         return true;
     }

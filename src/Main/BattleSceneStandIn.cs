@@ -14,7 +14,8 @@ using UnityEngine.UI;
 /// click ends the battle with that outcome: with a battle server the server sends GAME_RESULT for
 /// it, else the result is built from the init packet's players. It records the outcome with
 /// BattleResultUpload.Save and opens the result screen the game calls for. An adventure map's
-/// battle first opens the map's troop selection and card help over it.
+/// battle first opens the map's troop selection and card help over it. A debug battle (the debug
+/// launcher's try-out) records nothing and goes back to the debug launcher.
 /// </summary>
 public class BattleSceneStandIn
 {
@@ -80,6 +81,11 @@ public class BattleSceneStandIn
             return;
         }
         win = outcome;
+        if (UDPManager.Instance.MapInfo.Catalog == MapCatalog.Debug)
+        {
+            SimpleLoader.LoadScene("DebugScene");
+            return;
+        }
         GameInitPacket game = UDPManager.Instance.gameInitPacket;
         if (UDPManager.Instance.Linked)
         {

@@ -27,6 +27,7 @@ public class GameLauncher : MonoBehaviour
     static readonly Dictionary<string, string> FacadeOfView = new Dictionary<string, string>
     {
         { "LootRewardView", "InnFacade" },
+        { "rankingPnl", "RankingFacade" },
     };
 
     /// <summary>The facades that live for the whole run: heartbeat, server link, SDK, purchases.</summary>

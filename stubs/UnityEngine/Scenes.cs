@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.SceneManagement. Scenes are not written: a loaded scene holds one root
-// object, "Canvas" (the card info scene also its preview battlefield, "Map"). Loads finish on a
-// later frame.
+// object, "Canvas" (the card info scene also its preview battlefield, "Map"; the multiplayer
+// scene its troop picker's races, the toggles SelectTroop/group/Toggle1 to Toggle3 in their
+// group). Loads finish on a later frame.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -126,8 +127,13 @@ namespace UnityEngine.SceneManagement
                 if (p.mode == LoadSceneMode.Single || active == null) active = p.scene;
                 var keep = active;
                 active = p.scene;
-                GameObject.FromScene("Canvas", null);
+                var canvas = GameObject.FromScene("Canvas", null);
                 if (p.scene.name == "CardInfoScene") GameObject.FromScene("Map", null);
+                if (p.scene.name == "MultiplayerScene")
+                {
+                    var group = canvas.transform.Find("SelectTroop/group").GetComponent<UI.ToggleGroup>();
+                    for (int i = 1; i <= 3; i++) group.transform.Find("Toggle" + i).GetComponent<UI.Toggle>().group = group;
+                }
                 active = keep;
                 p.op.Finish();
                 sceneLoaded?.Invoke(p.scene, p.mode);

@@ -208,7 +208,8 @@ namespace UnityEngine.EventSystems
 
         /// <summary>
         /// A drag begun on the object and moved by delta, still held: a scroll view's content
-        /// moves with it.
+        /// moves with it, and its normalized position too (the content's size standing for the
+        /// length it scrolls), below 0 or above 1 past either end, as in the engine.
         /// </summary>
         public static void Drag(GameObject target, Vector2 delta)
         {
@@ -217,6 +218,8 @@ namespace UnityEngine.EventSystems
             if (target.TryGetComponent<UI.ScrollRect>(out var scroll) && scroll.content != null)
             {
                 scroll.content.anchoredPosition += delta;
+                scroll.horizontalNormalizedPosition -= delta.x / scroll.content.sizeDelta.x;
+                scroll.verticalNormalizedPosition -= delta.y / scroll.content.sizeDelta.y;
                 scroll.onValueChanged.Invoke(scroll.normalizedPosition);
             }
             foreach (var h in target.GetComponents<IDragHandler>()) h.OnDrag(data);
@@ -470,7 +473,7 @@ namespace UnityEngine.UI
         public RectTransform viewport { get; set; }
         public float verticalNormalizedPosition { get; set; } = 1;
         public float horizontalNormalizedPosition { get; set; }
-        public Vector2 normalizedPosition { get; set; }
+        public Vector2 normalizedPosition => new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition);
         public bool horizontal { get; set; } = true;
         public bool vertical { get; set; } = true;
         public Scrollbar verticalScrollbar { get; set; }

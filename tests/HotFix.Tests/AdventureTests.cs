@@ -93,17 +93,22 @@ namespace HotFix.Tests
         }
 
         [Fact]
-        public void WithoutStaminaTheStartAsksToBuySomeAndTheRankingOpens()
+        public void WithoutStaminaTheStartAsksToBuySomeAndTheRankingShowsItsRowsAndCloses()
         {
             using var game = new Game();
             game.Answer("adventure_map.getInfo", Info("0", "1000", 1));
             ToMap(game);
             Assert.True(game.RunUntil(() => game.Show().Contains(Map + "/InfoPlane/TLPnl/lblTL \"0\"")), game.Show());
             game.Click(Map + "/InfoPlane/btnRanking");
-            Assert.True(game.RunUntil(() => game.Show().Contains(Map + "/rankingPnl(Clone)")), game.Show());
-            Assert.Single(game.Sent("adventure_map.getRanking"));
-            var ranking = Assert.Single(((AdventureMapProxy)PureMVC.Patterns.Facade.Instance.RetrieveProxy("AdventureMapProxy")).Info.rankingList);
-            Assert.Equal("Level 2", ranking.Desc);
+            const string Row = Map + "/rankingPnl(Clone)/itemList/Viewport/Content/ranking_item(Clone)/";
+            Assert.True(game.RunUntil(() => game.Show().Contains(Row + "lblDesc \"Level 2\"")), game.Show());
+            Assert.Contains(Row + "lblRanking \"1\"", game.Show());
+            Assert.Contains(Row + "lblName \"Hero\"", game.Show());
+            game.Click(Map + "/rankingPnl(Clone)/btnClose");
+            Assert.DoesNotContain("rankingPnl", game.Show());
+            game.Click(Map + "/InfoPlane/btnRanking");
+            Assert.True(game.RunUntil(() => game.Show().Contains(Row + "lblName \"Hero\"")), game.Show());
+            Assert.Equal(2, game.Sent("adventure_map.getRanking").Count);
 
             ExecuteClick(Tower(2, 1));
             Assert.True(game.RunUntil(() => game.Show().Contains(Team + "/btn_ok")), game.Show());

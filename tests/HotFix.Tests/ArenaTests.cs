@@ -53,6 +53,9 @@ namespace HotFix.Tests
             game.Click("ArenaScene/Canvas/btnLadder");
             Assert.True(game.RunUntil(() => game.Show().Contains("lblName \"Mira\"")), game.Show());
             Assert.Equal(1, (int)game.Sent("ladder.getArenaLadder")[0]["page"]);
+            // Dragged past its end, the list asks for the next page.
+            Player.Run("drag LadderScene/Canvas/ladderItemList 0 150", TextWriter.Null);
+            Assert.Equal(2, (int)game.Sent("ladder.getArenaLadder")[1]["page"]);
             // The last row, Mira's, opens her season record.
             game.Click("LadderScene/Canvas/ladderItemList/Viewport/Content/ladder_item(Clone)");
             Assert.True(game.RunUntil(() => game.Show().Contains("PlayerArenaRecordView(Clone)/dataPnl/lblName \"Mira\"")), game.Show());

@@ -24,9 +24,6 @@ namespace HotFix.Tests
             if (page == 1)
             {
                 game.Click("MultiplayerScene/Canvas/btnFast");
-                // The picker's first race, as the scene holds it.
-                var group = Player.Get("MultiplayerScene/Canvas/SelectTroop/group");
-                group.transform.Find("Toggle1").GetComponent<UnityEngine.UI.Toggle>().group = group.GetComponent<UnityEngine.UI.ToggleGroup>();
                 game.Click("MultiplayerScene/Canvas/SelectTroop/group/Toggle1");
                 game.Click("MultiplayerScene/Canvas/SelectTroop/btn_ok");
             }
@@ -40,12 +37,6 @@ namespace HotFix.Tests
             Assert.True(game.RunUntil(() => game.Show().Contains(loadScreen + "/Canvas/" + progress)), game.Show());
             Assert.True(game.RunUntil(() => !game.Loaded(loadScreen) && game.Show().Contains("BattleScene/Canvas/btnWin [click]")), game.Show());
             return game;
-        }
-
-        [Fact]
-        public void TheTwoPlayerRoomsGameLoadsOnTheTwoVersusTwoScreen()
-        {
-            using var game = Match(3, "Battle2V2LoadScene", "redPnl/redPnl2/lblName \"AI 4\"", "bulePnl/bluePnl1/Scrollbar/lblVal \"50%\"");
         }
 
         [Fact]

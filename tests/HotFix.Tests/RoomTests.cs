@@ -43,9 +43,9 @@ namespace HotFix.Tests
                 tcp.ReceiveTimeout = 5000;
             }
 
-            public void Send(RoomCommand command, int roomId, RoomType type = RoomType.RoomType_1V1)
+            public void Send(RoomCommand command, int roomId, RoomType type = RoomType.RoomType_1V1, int appVersion = 100)
             {
-                var packet = new RoomPacket { Command = command, RoomId = roomId, RoomType = type, AppVersion = 100 };
+                var packet = new RoomPacket { Command = command, RoomId = roomId, RoomType = type, AppVersion = appVersion };
                 packet.Players.Add(new PlayerPacket { PlayerId = 5003, NickName = ByteString.CopyFromUtf8("Mira"), Avatar = ByteString.CopyFromUtf8("2"), Frame = 1 });
                 new NetPacket { OpCode = OpCode.Room, OpData = packet.ToByteString() }.WriteDelimitedTo(tcp.GetStream());
             }
@@ -122,11 +122,8 @@ namespace HotFix.Tests
             using var mira = new Other(game);
             mira.Send(RoomCommand.Create, 0, RoomType.RoomType_3V3);
             var room = mira.Read().RoomId;
-            game.Answer("heartbeat.read", "{\"error\":{\"code\":0,\"msg\":\"\"},\"retval\":{\"invites\":{\"char_name\":\"Mira\",\"arena_ladder\":2,\"arena_stars\":1,\"roomId\":" + room
-                + ",\"roomType\":4,\"app_version\":\"1.0\",\"res_version\":\"1\"},\"mails\":false,\"friends\":false}}");
             game.ToMain();
-            Assert.True(game.RunUntil(() => game.Show().Contains("AlertScene/Canvas/window/lblText \"A friend invites you to a battle. Join?\""), 15), game.Show());
-            game.Answer("heartbeat.read", "{\"error\":{\"code\":0,\"msg\":\"\"},\"retval\":{\"invites\":false,\"mails\":false,\"friends\":false}}");
+            Invited(game, room, 4);
             game.Click("AlertScene/Canvas/window/btnOk");
             Assert.True(game.RunUntil(() => game.Show().Contains(Room + "friendPnl/btnReady")), game.Show());
             Assert.Equal(RoomCommand.Room_Update_All, mira.Read().Command);
@@ -160,7 +157,7 @@ namespace HotFix.Tests
 
             game.Server.MatchDelay = TimeSpan.FromMilliseconds(200);
             game.Click(Room + "friendPnl/btnGo");
-            Assert.True(game.RunUntil(() => game.Loaded("BattleScene") && game.Loaded("Battle2V2LoadScene")), game.Show());
+            Assert.True(game.RunUntil(() => game.Loaded("BattleScene") && game.Show().Contains("Battle2V2LoadScene/Canvas/redPnl/redPnl2/lblName \"AI 4\"")), game.Show());
             Assert.Equal(4, UDPManager.Instance.gameInitPacket.Players.Count);
             Assert.Equal("Hero", UDPManager.Instance.gameInitPacket.Players[0].NickName.ToStringUtf8());
             Assert.Contains("GameEnter", game.Server.LobbyPackets);
@@ -172,10 +169,6 @@ namespace HotFix.Tests
             using var game = ToMultiplayer(9);
             game.Server.MatchDelay = TimeSpan.FromSeconds(30);
             game.Click("MultiplayerScene/Canvas/btnFast");
-            // The picker's second race, as the scene holds it.
-            var group = Player.Get("MultiplayerScene/Canvas/SelectTroop/group");
-            var toggle = group.transform.Find("Toggle2").GetComponent<UnityEngine.UI.Toggle>();
-            toggle.group = group.GetComponent<UnityEngine.UI.ToggleGroup>();
             game.Click("MultiplayerScene/Canvas/SelectTroop/group/Toggle2");
             game.Click("MultiplayerScene/Canvas/SelectTroop/btn_ok");
             Assert.True(game.RunUntil(() => game.Loaded("BattleWaitScene")), game.Show());
@@ -187,6 +180,38 @@ namespace HotFix.Tests
             start.SetValue(wait, (long)start.GetValue(wait) - 61);
             Assert.True(game.RunUntil(() => game.Show().Contains("BattleWaitScene/Canvas/frmWindow/lblTimeM \"1\"")), game.Show());
             Assert.Contains("Battle Matching Timeout, Exceeding 60 seconds", HotFix_Common.JsonLocalManage.Instance.GetJsonToString());
+        }
+
+        /// <summary>Mira's invitation to her room, through the heartbeat, shown once and then gone from the answer.</summary>
+        static void Invited(Game game, int room, int roomType)
+        {
+            game.Answer("heartbeat.read", "{\"error\":{\"code\":0,\"msg\":\"\"},\"retval\":{\"invites\":{\"char_name\":\"Mira\",\"arena_ladder\":2,\"arena_stars\":1,\"roomId\":" + room
+                + ",\"roomType\":" + roomType + ",\"app_version\":\"1.0\",\"res_version\":\"1\"},\"mails\":false,\"friends\":false}}");
+            Assert.True(game.RunUntil(() => game.Show().Contains("AlertScene/Canvas/window/lblText \"A friend invites you to a battle. Join?\""), 15), game.Show());
+            game.Answer("heartbeat.read", "{\"error\":{\"code\":0,\"msg\":\"\"},\"retval\":{\"invites\":false,\"mails\":false,\"friends\":false}}");
+        }
+
+        [Fact]
+        public void AnInvitationToAFullRoomOrToARoomOfAnotherVersionIsRefusedByTheLobbyAndLeadsBackToTheMainScreen()
+        {
+            using var game = new Game();
+            using var mira = new Other(game);
+            using var guest = new Other(game);
+            using var old = new Other(game);
+            mira.Send(RoomCommand.Create, 0);
+            var full = mira.Read().RoomId;
+            guest.Send(RoomCommand.Join, full);
+            old.Send(RoomCommand.Create, 0, RoomType.RoomType_3V3, 90);
+            var other = old.Read().RoomId;
+            game.ToMain();
+            foreach (var (room, type, refusal) in new[] { (full, 5, "The room is full."), (other, 4, "Your friend plays another version of the game, so you cannot join the battle.") })
+            {
+                Invited(game, room, type);
+                game.Click("AlertScene/Canvas/window/btnOk");
+                Assert.True(game.RunUntil(() => game.Show().Contains("AlertScene/Canvas/window/lblText \"" + refusal + "\"")), game.Show());
+                game.Click("AlertScene/Canvas/window/btnOk");
+                Assert.True(game.RunUntil(() => game.Loaded("mainScene") && !game.Loaded("RoomScene")), game.Show());
+            }
         }
 
         [Fact]
