@@ -407,9 +407,6 @@ namespace UnityEngine.UI
         public float verticalNormalizedPosition { get; set; } = 1;
         public float horizontalNormalizedPosition { get; set; }
         public Vector2 normalizedPosition => new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition);
-        public bool horizontal { get; set; } = true;
-        public bool vertical { get; set; } = true;
-        public Scrollbar verticalScrollbar { get; set; }
         public UnityEvent<Vector2> onValueChanged { get; set; } = new UnityEvent<Vector2>();
         public void StopMovement()
         {
