@@ -25,6 +25,7 @@ namespace HotFix_View
         private Button loginBtn;
         private Button registerBtn;
         AccountProxy proxy;
+        private bool autoLogin; // a saved-token login waits for its answer
 
 
         private GameObject _root;
@@ -88,7 +89,7 @@ namespace HotFix_View
                 userNameText.text = XMLManage.Instance.getVal("username");
                 // A saved token triggers auto-login with the stored username and an empty
                 // password. If that fails, AUTO_LOGIN_FAIL brings up the form.
-                bool autoLogin = XMLManage.Instance.getVal("token") != "" ? true : false;
+                autoLogin = XMLManage.Instance.getVal("token") != "" ? true : false;
                 if (autoLogin)
                 {
                     proxy.Login(userNameText.text, "");
@@ -259,9 +260,9 @@ namespace HotFix_View
         /// <returns>The notification interests.</returns>
         public override IList<string> ListNotificationInterests()
         {
-            // PLATFORM_LOGIN_SUCCESSED carries the mediator name as a prefix. The other two names
+            // PLATFORM_LOGIN_SUCCESSED carries the mediator name as a prefix. The other names
             // are plain strings that must match the sender exactly.
-            List<string> result = new List<string> { "ACCOUNT_LOGIN_SUCCESS", "AUTO_LOGIN_FAIL", PLATFORM_LOGIN_SUCCESSED };
+            List<string> result = new List<string> { "ACCOUNT_LOGIN_SUCCESS", "AUTO_LOGIN_FAIL", PLATFORM_LOGIN_SUCCESSED, NotifyConst.SERVICE_LINK_ERROR };
             return result;
         }
 
@@ -276,6 +277,7 @@ namespace HotFix_View
             switch (notification.Name)
             {
                 case "ACCOUNT_LOGIN_SUCCESS":
+                    autoLogin = false;
                     if (SDKManager.Instance.GetPlatformId() == SDKBase.Platform.playit)
                     {
                         // The username is saved only on playit, so the form can pre-fill it next
@@ -329,6 +331,14 @@ namespace HotFix_View
                     break;
                 case "AUTO_LOGIN_FAIL":
                     showPnl(true);
+                    break;
+                case NotifyConst.SERVICE_LINK_ERROR:
+                    // A refused saved-token login brings up the form.
+                    if (autoLogin)
+                    {
+                        autoLogin = false;
+                        SendNotification(AccountProxy.AUTO_LOGIN_FAIL);
+                    }
                     break;
                 case PLATFORM_LOGIN_SUCCESSED:
                     // An empty UID means the player still has to press a login button. Taptap and

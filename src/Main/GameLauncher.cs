@@ -96,9 +96,13 @@ public class GameLauncher : MonoBehaviour
         {
             Call(facade.OnUpdate);
         }
-        foreach (Hooks facade in new List<Hooks>(sceneFacades.Values))
+        foreach (Scene scene in new List<Scene>(sceneFacades.Keys))
         {
-            Call(facade.OnUpdate);
+            // A facade whose scene was unloaded earlier in this pass is not called.
+            if (sceneFacades.TryGetValue(scene, out Hooks facade))
+            {
+                Call(facade.OnUpdate);
+            }
         }
     }
 

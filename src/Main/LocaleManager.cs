@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 
@@ -121,7 +122,7 @@ public static class LocaleManager
         return value?.ToObject<string[]>();
     }
 
-    /// <summary>Text set right to left where the locale reads that way.</summary>
+    /// <summary>Text set right to left where the locale reads that way; numbers keep their own order.</summary>
     public static string GetRTLSupportText(string text)
     {
         if (GetCurrentLocale() != "ar-eg" || string.IsNullOrEmpty(text))
@@ -130,6 +131,11 @@ public static class LocaleManager
         }
         char[] chars = text.ToCharArray();
         Array.Reverse(chars);
-        return new string(chars);
+        return Regex.Replace(new string(chars), @"\d+(\.\d+)*", m =>
+        {
+            char[] digits = m.Value.ToCharArray();
+            Array.Reverse(digits);
+            return new string(digits);
+        });
     }
 }

@@ -6,9 +6,9 @@ using UnityEngine.SceneManagement;
 /// <summary>
 /// The platform SDK behind one face: sign-in, store, account and links. The platform is the
 /// setting "platform". On playit the game's own username and password form signs in, so there is
-/// no SDK (sdk is null) and the UID is the account the form signed in with. The other platforms'
-/// SDKs are not part of this build: a stand-in signs in at once as the account the setting
-/// "sdk_account" names (none by default).
+/// no SDK (sdk is null) and the UID is the saved "username", the account signed in or registered.
+/// The other platforms' SDKs are not part of this build: a stand-in signs in at once as the
+/// account the setting "sdk_account" names (none by default).
 /// </summary>
 public class SDKManager
 {
@@ -41,7 +41,7 @@ public class SDKManager
 
     public string GetUID()
     {
-        return uid;
+        return sdk == null ? XMLManage.Instance.getVal("username") : uid;
     }
 
     public void SetIdCard(string idcard)
@@ -58,13 +58,9 @@ public class SDKManager
         Loom.QueueOnMainThread(() => PureMVC.Patterns.Facade.Instance.SendNotification("LoginMediator.PLATFORM_LOGIN_SUCCESSED"));
     }
 
-    /// <summary>Told when the account login was answered; on playit the form's user name becomes the UID.</summary>
+    /// <summary>Told when the account login was answered.</summary>
     public void SDKLoginSuccessed(object data)
     {
-        if (sdk == null)
-        {
-            uid = SceneManager.GetSceneByName("LoginScene").GetRootGameObjects()[0].transform.Find("frmLogin/UserName").GetComponent<UnityEngine.UI.InputField>().text;
-        }
     }
 
     /// <summary>Tells the SDK which role entered which realm.</summary>

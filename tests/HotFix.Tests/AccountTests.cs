@@ -36,6 +36,26 @@ namespace HotFix.Tests
         }
 
         [Fact]
+        public void ARefusedSavedTokenBringsUpTheFormWithTheSavedNameToSignInAgain()
+        {
+            using var game = new Game(boot: false);
+            XMLManage.Instance.Change("token", "t-old");
+            XMLManage.Instance.Change("username", "bob");
+            string accepted = game.Read("account.login");
+            game.Answer("account.login", "{\"error\":{\"code\":7,\"msg\":\"Token expired\"},\"retval\":null}");
+            Player.Boot();
+            Assert.True(game.RunUntil(() => game.Show().Contains("AlertScene/Canvas/window/lblText \"Token expired\"")), game.Show());
+            game.ToLogin();
+            Assert.Contains("LoginScene/Canvas/frmLogin/UserName \"bob\" [input]", game.Show());
+            game.Click("AlertScene/Canvas/window/btnOk");
+            game.Answer("account.login", accepted);
+            game.Type("LoginScene/Canvas/frmLogin/Password", "secret");
+            game.Click("LoginScene/Canvas/frmLogin/loginBtn");
+            Assert.True(game.RunUntil(() => game.Loaded("RealmScene")), game.Show());
+            Assert.Equal("secret", (string)game.Sent("account.login")[1]["password"]);
+        }
+
+        [Fact]
         public void OnAnSdkPlatformTheSdksAccountSignsInAndTheSettingsOfferTheLanguage()
         {
             Environment.SetEnvironmentVariable("GAME_PLATFORM", "Local");
@@ -98,7 +118,7 @@ namespace HotFix.Tests
         }
 
         [Fact]
-        public void RegisteringChecksTheFormThenSendsItAndAsksForTheIdentityCheck()
+        public void RegisteringChecksTheFormThenSendsItAsksForTheIdentityCheckAndADeletionNamesTheNewAccount()
         {
             using var game = new Game();
             game.ToLogin();
@@ -127,6 +147,19 @@ namespace HotFix.Tests
             Assert.True(game.RunUntil(() => game.Loaded("RealmScene") && !game.Loaded("CertificationScene")), game.Show());
             var check = Assert.Single(game.Sent("account.certification"));
             Assert.Equal("110101199001011234", (string)check["idcard"]);
+
+            // Deleting the new account from its profile names it to the SDK.
+            game.Click("RealmScene/Canvas/btnGo");
+            Assert.True(game.RunUntil(() => game.Loaded("mainScene") && !game.Loaded("LoadingGame1Scene"), 20), game.Show());
+            game.Click("mainScene/Canvas/InfoPlane/TopRightPanel/btnSetup");
+            Assert.True(game.RunUntil(() => game.Show().Contains("SetupScene/Canvas/frmWindow/group/playerInfo/btnPlayerInfo [click]")), game.Show());
+            game.Click("SetupScene/Canvas/frmWindow/group/playerInfo/btnPlayerInfo");
+            Assert.True(game.RunUntil(() => game.Show().Contains("PlayerInfoScene/Canvas/typePnl/btnType5 [click]")), game.Show());
+            game.Click("PlayerInfoScene/Canvas/typePnl/btnType5");
+            Assert.True(game.RunUntil(() => game.Show().Contains("AlertScene/Canvas/window/btnOk [click]")), game.Show());
+            game.Click("AlertScene/Canvas/window/btnOk");
+            Assert.True(game.RunUntil(() => game.Show().Contains("LoginScene/Canvas/frmLogin/loginBtn [click]")), game.Show());
+            Assert.Contains("SDKDeleteAccount newplayer Hero", game.Log);
         }
 
         [Fact]

@@ -23,6 +23,9 @@ namespace HotFix.Tests
                 game.Click("DebugScene/Canvas/btnOk");
                 Assert.True(game.RunUntil(() => game.Show().Contains("BattleLoadScene/Canvas/playerPanel/lblName \"Hero\"")), game.Show());
                 Assert.True(game.RunUntil(() => game.Show().Contains("BattleScene/Canvas/btnWin [click]") && !game.Loaded("DebugScene") && !game.Loaded("BattleLoadScene")), game.Show());
+                // The closed load screen's progress reaches none of its objects again.
+                game.RunUntil(() => false, 0.3f);
+                Assert.DoesNotContain("BattleScene/Scrollbar", game.Show());
                 // A try-out: nothing is recorded, and another packet can be pasted.
                 game.Click("BattleScene/Canvas/btnWin");
                 Assert.True(game.RunUntil(() => game.Show().Contains("DebugScene/Canvas/btnOk [click]") && !game.Loaded("BattleScene")), game.Show());

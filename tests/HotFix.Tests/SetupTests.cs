@@ -95,11 +95,14 @@ namespace HotFix.Tests
             game.Click("mainScene/Canvas/tempPnl/MainChallengeView/btnPnl/imgDLDBtn");
             Assert.True(game.RunUntil(() => game.Show().Contains("AlertScene/Canvas/window/lblText \"5级解锁。\"")), game.Show());
 
-            // Arabic: the arena's rank name and the locked race's alert, from its tables.
+            // Arabic: the inn's draws left (the number in its own order), the arena's rank name and the
+            // locked race's alert, from its tables.
             game.Click("AlertScene/Canvas/window/btnOk");
             Pick(2, "简体中文", "العربية");
             Assert.Equal("ar-eg", PlayerPrefs.GetString("locale"));
             game.Click("SetupScene/Canvas/frmWindow/btnClose");
+            game.Click("mainScene/Canvas/tempPnl/MainChallengeView/leftBtnPnl/InnBtn");
+            Assert.True(game.RunUntil(() => game.Show().Contains("LootRewardView(Clone)/btnPnl/btnBuy5/lblTips \"10 :مويلا يقبتملا\"")), game.Show());
             game.Click("mainScene/Canvas/tempPnl/MainChallengeView/btnPnl/imgArenaBtn");
             Assert.True(game.RunUntil(() => game.Show().Contains("ArenaScene/Canvas/LadderBg/ArenaLadderPnl/lblName \"الذهب\"")), game.Show());
             game.Click("ArenaScene/Canvas/itemList/arena_item_3");
