@@ -151,10 +151,7 @@ namespace HotFix.Tests
             // Deleting the new account from its profile names it to the SDK.
             game.Click("RealmScene/Canvas/btnGo");
             Assert.True(game.RunUntil(() => game.Loaded("mainScene") && !game.Loaded("LoadingGame1Scene"), 20), game.Show());
-            game.Click("mainScene/Canvas/InfoPlane/TopRightPanel/btnSetup");
-            Assert.True(game.RunUntil(() => game.Show().Contains("SetupScene/Canvas/frmWindow/group/playerInfo/btnPlayerInfo [click]")), game.Show());
-            game.Click("SetupScene/Canvas/frmWindow/group/playerInfo/btnPlayerInfo");
-            Assert.True(game.RunUntil(() => game.Show().Contains("PlayerInfoScene/Canvas/typePnl/btnType5 [click]")), game.Show());
+            PlayerInfoTests.OpenProfile(game, logIn: false);
             game.Click("PlayerInfoScene/Canvas/typePnl/btnType5");
             Assert.True(game.RunUntil(() => game.Show().Contains("AlertScene/Canvas/window/btnOk [click]")), game.Show());
             game.Click("AlertScene/Canvas/window/btnOk");

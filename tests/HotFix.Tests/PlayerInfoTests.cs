@@ -10,10 +10,13 @@ namespace HotFix.Tests
 
         static bool Shows(Game game, string path) => game.Show().Split('\n').Any(l => l == path || l.StartsWith(path + " "));
 
-        /// <summary>From the main screen through the settings to the profile.</summary>
-        static void OpenProfile(Game game)
+        /// <summary>Logs in (unless the game is at the main screen already), then through the settings to the profile.</summary>
+        internal static void OpenProfile(Game game, bool logIn = true)
         {
-            game.ToMain();
+            if (logIn)
+            {
+                game.ToMain();
+            }
             game.Click("mainScene/Canvas/InfoPlane/TopRightPanel/btnSetup");
             Assert.True(game.RunUntil(() => Shows(game, "SetupScene/Canvas/frmWindow/group/playerInfo/btnPlayerInfo")), game.Show());
             game.Click("SetupScene/Canvas/frmWindow/group/playerInfo/btnPlayerInfo");

@@ -8,6 +8,7 @@ namespace HotFix.Tests
     public class SetupTests
     {
         const string Group = "SetupScene/Canvas/frmWindow/group/";
+        const string CdkWindow = "CdkScene/Canvas/frmWindow/";
 
         static bool Shows(Game game, string path) => game.Show().Split('\n').Any(l => l == path || l.StartsWith(path + " "));
 
@@ -119,27 +120,32 @@ namespace HotFix.Tests
             Assert.True(Shows(game, Group + "playerInfo/btnPlayerInfo"));
         }
 
-        [Fact]
-        public void TheGiftCodeWindowSendsTheTypedCodeAndRefusesAnEmptyOne()
+        /// <summary>From the main screen through the settings and the profile to the gift code window.</summary>
+        static void OpenGiftCode(Game game)
         {
-            using var game = new Game();
             game.ToMain();
             OpenSetup(game);
             game.Click(Group + "playerInfo/btnPlayerInfo");
             Assert.True(game.RunUntil(() => Shows(game, "PlayerInfoScene/Canvas/infoPnl/btnCdk")), game.Show());
             game.Click("PlayerInfoScene/Canvas/infoPnl/btnCdk");
-            const string window = "CdkScene/Canvas/frmWindow/";
-            Assert.True(game.RunUntil(() => Shows(game, window + "btnOk")), game.Show());
+            Assert.True(game.RunUntil(() => Shows(game, CdkWindow + "btnOk")), game.Show());
+        }
 
-            game.Click(window + "btnOk");
+        [Fact]
+        public void TheGiftCodeWindowSendsTheTypedCodeAndRefusesAnEmptyOne()
+        {
+            using var game = new Game();
+            OpenGiftCode(game);
+
+            game.Click(CdkWindow + "btnOk");
             game.RunUntil(() => false, 0.3f);
             Assert.Empty(game.Sent("cdk.getCDK"));
 
-            game.Type(window + "lblCdk", "GIFT-2024");
-            game.Click(window + "btnOk");
-            Assert.True(game.RunUntil(() => game.Show().Contains(window + "lblCdk [input]")), game.Show());
+            game.Type(CdkWindow + "lblCdk", "GIFT-2024");
+            game.Click(CdkWindow + "btnOk");
+            Assert.True(game.RunUntil(() => game.Show().Contains(CdkWindow + "lblCdk [input]")), game.Show());
             Assert.Equal("GIFT-2024", (string)Assert.Single(game.Sent("cdk.getCDK"))["cdkey"]);
-            game.Click(window + "btnClose");
+            game.Click(CdkWindow + "btnClose");
             Assert.True(game.RunUntil(() => !game.Loaded("CdkScene") && Shows(game, "PlayerInfoScene/Canvas/infoPnl/btnCdk")), game.Show());
         }
 
@@ -148,17 +154,11 @@ namespace HotFix.Tests
         {
             using var game = new Game();
             game.Answer("cdk.getCDK", "{\"error\":{\"code\":0,\"msg\":\"\"},\"retval\":{\"errorno\":1}}");
-            game.ToMain();
-            OpenSetup(game);
-            game.Click(Group + "playerInfo/btnPlayerInfo");
-            Assert.True(game.RunUntil(() => Shows(game, "PlayerInfoScene/Canvas/infoPnl/btnCdk")), game.Show());
-            game.Click("PlayerInfoScene/Canvas/infoPnl/btnCdk");
-            const string window = "CdkScene/Canvas/frmWindow/";
-            Assert.True(game.RunUntil(() => Shows(game, window + "btnOk")), game.Show());
-            game.Type(window + "lblCdk", "USED-1");
-            game.Click(window + "btnOk");
+            OpenGiftCode(game);
+            game.Type(CdkWindow + "lblCdk", "USED-1");
+            game.Click(CdkWindow + "btnOk");
             Assert.True(game.RunUntil(() => game.Show().Contains("AlertScene/Canvas/window/lblText \"Unknown error.\"")), game.Show());
-            Assert.Contains(window + "lblCdk \"USED-1\" [input]", game.Show());
+            Assert.Contains(CdkWindow + "lblCdk \"USED-1\" [input]", game.Show());
         }
     }
 }
