@@ -105,9 +105,10 @@ namespace HotFix.Tests
         {
             using var game = new Game();
             ToArena(game);
-            Assert.True(game.RunUntil(() => game.Show().Contains("ArenaScene/Canvas/itemList/arena_item_3/imgLock")), game.Show());
-            var shown = game.Show().Split('\n');
             const string stars = "ArenaScene/Canvas/LadderBg/ArenaLadderPnl/stars/";
+            // The race list and the ladder come from two answers.
+            Assert.True(game.RunUntil(() => game.Show().Contains("ArenaScene/Canvas/itemList/arena_item_3/imgLock") && game.Show().Contains(stars + "star2")), game.Show());
+            var shown = game.Show().Split('\n');
             Assert.Contains(stars + "star2", shown);
             Assert.DoesNotContain(stars + "star3", shown);
             game.Click("ArenaScene/Canvas/itemList/arena_item_3");

@@ -75,7 +75,12 @@ namespace HotFix.Tests
 
         public void Type(string path, string text) => Player.Type(path + " " + text);
 
-        public void Click(string path) => Player.Click(path);
+        /// <summary>Clicks the object at the path once it is active, as a player clicks what a screen has filled from an answer.</summary>
+        public void Click(string path)
+        {
+            if (Player.Find(path) == null) RunUntil(() => Player.Find(path) != null);
+            Player.Click(path);
+        }
 
         /// <summary>Logs in from the form with the answers as they stand, to the realm screen.</summary>
         public void LogIn()
