@@ -15,7 +15,9 @@ public class SDKManager
     public static readonly SDKManager Instance = new SDKManager();
 
     /// <summary>The platform's SDK; null where the platform has none.</summary>
-    public PlatformSDK sdk => GetPlatformId() == Platform.playit ? null : new SignInStandIn();
+    public PlatformSDK sdk => GetPlatformId() == Platform.playit ? null : signIn;
+
+    static readonly PlatformSDK signIn = new SignInStandIn();
 
     /// <summary>Stand-in of the platforms' sign-in SDK: started as soon as it is asked.</summary>
     class SignInStandIn : PlatformSDK
