@@ -47,7 +47,7 @@ namespace HotFix_Common
             Data = new ArenaDetail(o);
 
             // This is the same notification name the other proxies send when their init finishes.
-            SendNotification("PROXY_INIT_SUCCESS", "QuestProxy_ init");
+            SendNotification("PROXY_INIT_SUCCESS", "ArenaProxy_ init");
             // Data must be assigned first, because the ladder and stars saved as the "old" values
             // come from the season just loaded.
             LadderShowUtils.Instance().old_arena_ladder = Data.NowSeason.ArenaLadder;

@@ -167,9 +167,9 @@ public class CharacterInfo
             HeadDetail head = this.Head_list[i];
             if (head_id == head.Head_id)
             {
-                // Returns the first entry with this id whose Overdue_stamp is 0 or less than the
+                // Returns the first entry with this id whose Overdue_stamp is 0 or later than the
                 // current server time. Otherwise it returns null.
-                if (head.Overdue_stamp == 0 || head.Overdue_stamp < sertime)
+                if (head.Overdue_stamp == 0 || head.Overdue_stamp > sertime)
                 {
                     return head;
                 }

@@ -170,8 +170,8 @@ namespace HotFix_Common
             if (head_result.ContainsKey("id"))
             {
                 Data.AddHead(int.Parse(head_result["id"].ToString()));
+                SendNotification(BUY_HEAD_CHANGE,int.Parse(head_result["id"].ToString()));
             }
-            SendNotification(BUY_HEAD_CHANGE,int.Parse(head_result["id"].ToString()));
         }
         #endregion
 

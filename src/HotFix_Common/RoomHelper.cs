@@ -92,9 +92,9 @@ namespace HotFix_Common
 
         private void OnTCPClientInited(bool successed)
         {
-            // This is set whether or not the connection succeeded. Only a success resumes the
-            // pending CreateRoom.
-            m_bTCPInited = true;
+            // Only a success resumes the pending CreateRoom; after a failure the next CreateRoom
+            // opens the socket again.
+            m_bTCPInited = successed;
             if (successed)
             {
                 CreateRoom(MultiplayerRaceType);
@@ -166,8 +166,8 @@ namespace HotFix_Common
             roomPacket.RoomType = m_roomType;
             // Versions go as scaled integers: app "1.25" becomes 125, and res "2.5" becomes 25.
             // The cast truncates any remaining fraction.
-            roomPacket.AppVersion = (int)(float.Parse(VersionConfig.app_version) * (100f));
-            roomPacket.ResVersion = (int)(float.Parse(VersionConfig.res_version) * (10f));
+            roomPacket.AppVersion = (int)(float.Parse(VersionConfig.app_version, System.Globalization.CultureInfo.InvariantCulture) * (100f));
+            roomPacket.ResVersion = (int)(float.Parse(VersionConfig.res_version, System.Globalization.CultureInfo.InvariantCulture) * (10f));
 
             RoleProxy roleProxy = Facade.RetrieveProxy("RoleProxy") as RoleProxy;
 

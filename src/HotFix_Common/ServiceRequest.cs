@@ -170,6 +170,7 @@ namespace HotFix_Common
                 LoadingManager.Instance.close();
             }
             RemoteClient.Instance.LinkError = false;
+            errorIdx = 0;
             if (Btn != null)
             {
                 Btn.GetComponent<Image>().material = null;

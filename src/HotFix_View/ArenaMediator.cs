@@ -611,8 +611,8 @@ namespace HotFix_View
             roomPacket.Players.Add(player);
             // Versions are sent as scaled integers. For example, app_version "2.5" gives 250 and
             // res_version "1.5" gives 15.
-            roomPacket.AppVersion = (int)(float.Parse(VersionConfig.app_version) * 100);
-            roomPacket.ResVersion = (int)(float.Parse(VersionConfig.res_version) * 10);
+            roomPacket.AppVersion = (int)(float.Parse(VersionConfig.app_version, System.Globalization.CultureInfo.InvariantCulture) * 100);
+            roomPacket.ResVersion = (int)(float.Parse(VersionConfig.res_version, System.Globalization.CultureInfo.InvariantCulture) * 10);
             SendData(roomPacket, OpCode.Room);
         }
 

@@ -53,6 +53,9 @@ namespace HotFix.Tests
         public void AnAvatarIsBoughtThenUsed()
         {
             using var game = new Game();
+            // The player had this avatar for a time that is over by the server's clock.
+            var now = (long)Newtonsoft.Json.Linq.JObject.Parse(game.Read("config.get"))["retval"]["server_time"];
+            game.Answer("role.login", game.Read("role.login").Replace("\"head\":1,", "\"head\":1,\"head_list\":[{\"head_id\":3,\"catalog\":4,\"overdue_stamp\":" + (now - 60) + "}],"));
             OpenProfile(game);
             game.Click(Screen + "typePnl/btnType2");
             const string grid = Screen + "headPnl/itemList/Viewport/Content/New Game Object/";
@@ -65,11 +68,22 @@ namespace HotFix.Tests
             Assert.Contains(Screen + "showPnl/lblDesc \"The rogue, bought with stone.\"", game.Show());
             Assert.False(Shows(game, Screen + "showPnl/btnUse"));
 
+            // A purchase the server answers without the avatar leaves it for sale.
+            game.Answer("role.buyHead", Answer("{}"));
+            game.Click(Screen + "showPnl/btnBuy");
+            Assert.True(game.RunUntil(() => game.Show().Contains("\"Buy this avatar?\"")), game.Show());
+            game.Click("AlertScene/Canvas/window/btnOk");
+            Assert.True(game.RunUntil(() => game.Sent("role.buyHead").Count == 1 && !game.Loaded("AlertScene")), game.Show());
+            game.RunUntil(() => false, 0.5f);
+            Assert.DoesNotContain(game.Log, l => l.StartsWith("Exception"));
+            Assert.True(Shows(game, item + "/imgLock") && Shows(game, Screen + "showPnl/btnBuy"));
+
+            game.Answer("role.buyHead", Answer("{\"id\":3}"));
             game.Click(Screen + "showPnl/btnBuy");
             Assert.True(game.RunUntil(() => game.Show().Contains("\"Buy this avatar?\"")), game.Show());
             game.Click("AlertScene/Canvas/window/btnOk");
             Assert.True(game.RunUntil(() => Shows(game, Screen + "showPnl/btnUse") && !Shows(game, item + "/imgLock")), game.Show());
-            Assert.Equal(3, (int)Assert.Single(game.Sent("role.buyHead"))["id"]);
+            Assert.Equal(3, (int)game.Sent("role.buyHead")[1]["id"]);
             Assert.NotNull(Role.Data.GetHeadById(3));
 
             game.Click(Screen + "showPnl/btnUse");

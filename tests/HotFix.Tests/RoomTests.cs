@@ -124,8 +124,18 @@ namespace HotFix.Tests
             var room = mira.Read().RoomId;
             game.ToMain();
             Invited(game, room, 4);
-            game.Click("AlertScene/Canvas/window/btnOk");
-            Assert.True(game.RunUntil(() => game.Show().Contains(Room + "friendPnl/btnReady")), game.Show());
+            // On a device whose numbers take a decimal comma, the game still sends its version as 100.
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                game.Click("AlertScene/Canvas/window/btnOk");
+                Assert.True(game.RunUntil(() => game.Show().Contains(Room + "friendPnl/btnReady")), game.Show());
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
             Assert.Equal(RoomCommand.Room_Update_All, mira.Read().Command);
             var show = game.Show();
             Assert.Contains("txtName \"Mira\"", show);
@@ -180,6 +190,25 @@ namespace HotFix.Tests
             start.SetValue(wait, (long)start.GetValue(wait) - 61);
             Assert.True(game.RunUntil(() => game.Show().Contains("BattleWaitScene/Canvas/frmWindow/lblTimeM \"1\"")), game.Show());
             Assert.Contains("Battle Matching Timeout, Exceeding 60 seconds", HotFix_Common.JsonLocalManage.Instance.GetJsonToString());
+        }
+
+        [Fact]
+        public void AQuickMatchWhoseLobbyLinkFailedLinksAgainOnTheNextTry()
+        {
+            using var game = ToMultiplayer(9);
+            game.Server.MatchDelay = TimeSpan.FromSeconds(30);
+            var lobby = Environment.GetEnvironmentVariable("GAME_LOBBY_ADDRESS");
+            Environment.SetEnvironmentVariable("GAME_LOBBY_ADDRESS", "127.0.0.1:" + GameServer.Server.FreePort());
+            game.Click("MultiplayerScene/Canvas/btnFast");
+            game.Click("MultiplayerScene/Canvas/SelectTroop/group/Toggle1");
+            game.Click("MultiplayerScene/Canvas/SelectTroop/btn_ok");
+            Assert.True(game.RunUntil(() => TCPClientUtils.ErrorMessage != ""), game.Show());
+
+            Environment.SetEnvironmentVariable("GAME_LOBBY_ADDRESS", lobby);
+            game.Click("MultiplayerScene/Canvas/btnFast");
+            game.Click("MultiplayerScene/Canvas/SelectTroop/group/Toggle1");
+            game.Click("MultiplayerScene/Canvas/SelectTroop/btn_ok");
+            Assert.True(game.RunUntil(() => game.Loaded("BattleWaitScene")), game.Show());
         }
 
         /// <summary>Mira's invitation to her room, through the heartbeat, shown once and then gone from the answer.</summary>
