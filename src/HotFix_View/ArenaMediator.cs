@@ -78,6 +78,7 @@ namespace HotFix_View
             {
                 // Go stays disabled until the room closes or the socket fails. The zero-based
                 // troop index is saved so the next visit preselects it.
+                if (m_selectedTroop == null) return;
                 m_btnGO.enabled = false;
                 XMLManage.Instance.Change("SELECT_RACE_ARENA", (m_selectedTroop.Troop_id - 1).ToString());
                 CreateRoom();

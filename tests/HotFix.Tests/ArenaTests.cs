@@ -50,6 +50,25 @@ namespace HotFix.Tests
         }
 
         [Fact]
+        public void GoPressedBeforeTheTroopsAreInDoesNothingAndStartsAMatchOnceTheyAre()
+        {
+            using var game = new Game();
+            using var troops = new ManualResetEventSlim();
+            // The troop list answers late, as a slow server would.
+            game.Server.OnRequest = (command, request) =>
+            {
+                if (command == "troop.getList") troops.Wait(10000);
+            };
+            game.ToMain();
+            game.Click("mainScene/Canvas/tempPnl/MainChallengeView/btnPnl/imgArenaBtn");
+            game.Click("ArenaScene/Canvas/btnGo");
+            troops.Set();
+            Assert.True(game.RunUntil(() => game.Show().Contains("ArenaScene/Canvas/itemList/arena_item_3/imgLock")), game.Show());
+            game.Click("ArenaScene/Canvas/btnGo");
+            Assert.True(game.RunUntil(() => game.Show().Contains("BattleWaitScene/Canvas/frmWindow/lblTimeS")), game.Show());
+        }
+
+        [Fact]
         public void TheLadderPagesAndTheSeasonRecordOfAPlayer()
         {
             using var game = new Game();
