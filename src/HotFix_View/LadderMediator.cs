@@ -87,6 +87,8 @@ namespace HotFix_View {
             // select_type_ starts at 0.
             if (select_type_ != type) {
                 page = 1;
+                // The first page, too, holds the load flag until it has been drawn.
+                bLoadLadder = true;
                 // The rank counters restart so the new list is numbered from 1.
                 arena_ladder_idx = 0;
                 map_ladder_idx = 0;
@@ -103,6 +105,7 @@ namespace HotFix_View {
 
                 LblTips.gameObject.SetActive(true);
 
+                StopCoroutine_();
                 for (int i = 0; i < ItemViewList.Count; i++) {
                     UnityEngine.GameObject.Destroy(ItemViewList[i]);
                 }
@@ -208,8 +211,8 @@ namespace HotFix_View {
 
                     LadderAdUtils.Set(go.transform.Find("imgLadder"), p.ArenaLadder, p.Ad_idx, p.Ranking);
 
-                    // The tab can change between frames while this coroutine runs, so the row is
-                    // only attached while tab 1 is still selected.
+                    // A tab switch stops this coroutine, and the row is only attached while tab 1 is
+                    // still selected.
                     if (select_type_ == 1) {
                         item.GetComponent<Transform>().SetParent(parent.GetComponent<Transform>(), false);
                         ItemViewList.Add(item);

@@ -76,7 +76,8 @@ namespace HotFix.Tests
             game.Click("ArenaScene/Canvas/btnLadder");
             Assert.True(game.RunUntil(() => game.Show().Contains("lblName \"Mira\"")), game.Show());
             Assert.Equal(1, (int)game.Sent("ladder.getArenaLadder")[0]["page"]);
-            // Dragged past its end, the list asks for the next page.
+            // Dragged past its end once its page is drawn, the list asks for the next page.
+            game.RunUntil(() => false, 0.2f);
             Player.Run("drag LadderScene/Canvas/ladderItemList 0 150", TextWriter.Null);
             Assert.Equal(2, (int)game.Sent("ladder.getArenaLadder")[1]["page"]);
             // The last row, Mira's, opens her season record.
@@ -88,6 +89,28 @@ namespace HotFix.Tests
             game.Click("LadderScene/Canvas/topPlane/btnClose");
             game.Click("ArenaScene/Canvas/btnRecord");
             Assert.True(game.RunUntil(() => game.Loaded("ArenaRecordScene")), game.Show());
+        }
+
+        [Fact]
+        public void TheLadderDraggedWhileItsFirstPageIsDrawnDrawsThatPageWholeBeforeTheNext()
+        {
+            using var game = new Game();
+            // A first page of forty rows, drawn one a frame.
+            var rows = Enumerable.Range(1, 40).Select(i => "{\"guid\":" + (6000 + i) + ",\"char_name\":\"P" + i + "\",\"level\":3,\"arena_stars\":1,\"arena_ladder\":2,\"frame\":1,\"head\":1,\"ranking\":" + i + ",\"idx\":0,\"bVip\":0}");
+            game.Answer("ladder.getArenaLadder", "{\"error\":{\"code\":0,\"msg\":\"\"},\"retval\":{\"list\":[" + string.Join(",", rows) + "]}}");
+            ToArena(game);
+            const string names = "LadderScene/Canvas/ladderItemList/Viewport/Content/ladder_item(Clone)/ActionPnl/lblName ";
+            game.Click("ArenaScene/Canvas/btnLadder");
+            Assert.True(game.RunUntil(() => game.Show().Contains(names + "\"P1\"")), game.Show());
+            Player.Run("drag LadderScene/Canvas/ladderItemList 0 150", TextWriter.Null);
+            Assert.True(game.RunUntil(() => game.Show().Contains(names + "\"P40\"")), game.Show());
+            game.RunUntil(() => false, 0.5f);
+            Assert.Single(game.Sent("ladder.getArenaLadder"));
+            Assert.Equal(40, game.Show().Split('\n').Count(l => l.StartsWith(names)));
+            // Once it is drawn, the next page follows it, ranked on from 41.
+            Player.Run("drag LadderScene/Canvas/ladderItemList 0 150", TextWriter.Null);
+            Assert.True(game.RunUntil(() => game.Show().Contains("ladder_item(Clone)/ActionPnl/lblLadder \"80\"")), game.Show());
+            Assert.Equal(80, game.Show().Split('\n').Count(l => l.StartsWith(names)));
         }
 
         [Fact]
