@@ -193,6 +193,7 @@ namespace HotFix_View
         void OnBeginDrag(PointerEventData eventData)
         {
             bStartDrag = true;
+            iDrag = 0;
         }
         void OnEndDrag(PointerEventData eventData)
         {
@@ -492,19 +493,20 @@ namespace HotFix_View
                 m_btnReady.gameObject.SetActive(false);
 
                 // GO becomes clickable only when no player in the latest packet has Ready == 0,
-                // the host included. The early return leaves it disabled for this frame. With no
-                // packet yet, or an empty player list, the loop is skipped and GO is enabled.
+                // the host included. With no packet yet, or an empty player list, the loop is
+                // skipped and GO is enabled.
+                bool allReady = true;
                 if (m_roomPacket != null && m_roomPacket.Players.Count > 0)
                 {
                     for (int i = 0; i < m_roomPacket.Players.Count; i++)
                     {
                         if (m_roomPacket.Players[i].Ready == 0)
                         {
-                            return;
+                            allReady = false;
                         }
                     }
                 }
-                m_btnGO.interactable = true;
+                m_btnGO.interactable = allReady;
             }
             if (bStartDrag)
             {

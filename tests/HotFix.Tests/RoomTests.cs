@@ -116,6 +116,23 @@ namespace HotFix.Tests
         }
 
         [Fact]
+        public void TheOwnerRefreshesTheFriendListByPullingItWhileAPlayerIsNotReady()
+        {
+            using var game = ToMultiplayer(9, 3);
+            using var mira = new Other(game);
+            mira.Send(RoomCommand.Join, RoomId());
+            Assert.Equal(RoomCommand.Join, mira.Read().Command);
+            Assert.True(game.RunUntil(() => game.Show().Contains(Room + "pnlPlayers/pnlPlayer(Clone)/txtName \"Mira\"")), game.Show());
+            // The friend list that the join refreshed is in.
+            game.RunUntil(() => false, 1);
+            var asked = game.Sent("friend.getListByRoom").Count;
+            Player.Run("drag " + Room + "friendPnl/friendList 0 -100", TextWriter.Null);
+            Assert.True(game.RunUntil(() => game.Show().Contains(Room + "friendPnl/lblDragTips \"Release to refresh\"")), game.Show());
+            Player.Run("drop " + Room + "friendPnl/friendList", TextWriter.Null);
+            Assert.Equal(asked + 1, game.Sent("friend.getListByRoom").Count);
+        }
+
+        [Fact]
         public void AnInvitationThroughTheHeartbeatOpensTheRoomToReadyCancelAndLeave()
         {
             using var game = new Game();
