@@ -62,13 +62,13 @@ namespace HotFix_View
             // before it, the 15th of this month. Example: 20 March targets 15 April.
             if (Now.Day >= 15)
             {
-                NextMonth = System.DateTime.Now.AddMonths(1);
+                NextMonth = Now.AddMonths(1);
                 NextMonth = Convert.ToDateTime(NextMonth.ToString("yyyy-MM") + "-15");//赛季结束时间竞技场的下次赛季开始时间
 
             }
             else
             {
-                NextMonth = Convert.ToDateTime(DateTime.Now.ToString("yyyy-MM") + "-15");//赛季结束时间竞技场的下次赛季开始时间
+                NextMonth = Convert.ToDateTime(Now.ToString("yyyy-MM") + "-15");//赛季结束时间竞技场的下次赛季开始时间
             }
             TimeSpan ts = NextMonth - Now;
 
