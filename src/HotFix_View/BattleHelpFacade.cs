@@ -18,7 +18,7 @@ namespace HotFix_View
         }
         public void OnRemove()
         {
-            RemoveMediator(BattleLoadMediator.NAME);
+            RemoveMediator(BattleHelpMediator.NAME);
         }
 
         public void OnUpdate()

@@ -30,6 +30,9 @@ namespace HotFix.Tests
             using var game = new Game();
             game.Answer("arena.getWinReward", "{\"error\":{\"code\":0,\"msg\":\"\"},\"retval\":{\"up_ladder_reward\":\"3 1 50\"}}");
             ToHelpBattle(game);
+            // The help screen, gone with the battle's start, took its own mediator with it.
+            Assert.False(game.Loaded("BattleHelpScene"));
+            Assert.Null(PureMVC.Patterns.Facade.Instance.RetrieveMediator("BattleHelpMediator"));
             int asked = game.Sent("arena.getWinReward").Count;
             game.Click("BattleScene/Canvas/btnWin");
             Assert.True(game.RunUntil(() => game.Show().Contains("BattleWinScene/Canvas/frmWin/btnClose [click]")), game.Show());
