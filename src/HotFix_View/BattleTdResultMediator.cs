@@ -70,13 +70,12 @@ namespace  HotFix_View
             {
                 GameResultPacket.Types.PlayerScorePacket score = UDPManager.Instance.GameResult.Scores[i];
                 
-                ArenaProxy proxy = Facade.RetrieveProxy(ArenaProxy.NAME) as ArenaProxy;
-                proxy.Get3v3WinRewards(score.Win);
-                // The loop stops at the local player's score: Win == 1 shows winPanel and anything
-                // else shows losePanel. Get3v3WinRewards runs for every score up to and including
-                // that one.
+                // The loop stops at the local player's score: Get3v3WinRewards runs for that one
+                // only, and Win == 1 shows winPanel and anything else shows losePanel.
                 if(UDPManager.Instance.PlayerId == score.PlayerId)
                 {
+                    ArenaProxy proxy = Facade.RetrieveProxy(ArenaProxy.NAME) as ArenaProxy;
+                    proxy.Get3v3WinRewards(score.Win);
                     if(score.Win == 1)
                     {
                         m_winPanel.SetActive(true);

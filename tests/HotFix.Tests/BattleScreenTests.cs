@@ -1,3 +1,7 @@
+using System.Net;
+using System.Net.Sockets;
+using Google.Protobuf;
+using Packet;
 using Xunit;
 
 namespace HotFix.Tests
@@ -70,6 +74,36 @@ namespace HotFix.Tests
             Assert.Empty(game.Sent("quest.update_daily"));
             game.Click("BattleTdResultScene/Canvas/btnClose");
             Assert.True(game.RunUntil(() => game.Loaded("MultiplayerScene") && !game.Loaded("BattleScene")), game.Show());
+        }
+
+        [Fact]
+        public void ATeamResultAsksOnceForThePlayersOwnRewardWhenATeammateIsListedFirst()
+        {
+            using var game = new Game();
+            game.Answer("role.login", game.Read("role.login").Replace("\"level\":3", "\"level\":9"));
+            game.Server.MatchDelay = TimeSpan.FromSeconds(30);
+            game.ToMain();
+            game.Click("mainScene/Canvas/tempPnl/MainChallengeView/btnPnl/imgDLDBtn");
+            Assert.True(game.RunUntil(() => game.Loaded("MultiplayerScene")), game.Show());
+            game.Click("MultiplayerScene/Canvas/btnPage1");
+            game.Click("MultiplayerScene/Canvas/btnFast");
+            game.Click("MultiplayerScene/Canvas/SelectTroop/group/Toggle1");
+            game.Click("MultiplayerScene/Canvas/SelectTroop/btn_ok");
+            Assert.True(game.RunUntil(() => game.Loaded("BattleWaitScene")), game.Show());
+            // Mira's room of four asks to match while the player waits, and is matched first: she
+            // comes first in the player's team.
+            game.Server.MatchDelay = TimeSpan.FromMilliseconds(200);
+            using var mira = new TcpClient();
+            mira.Connect(IPAddress.Loopback, game.Server.LobbyPort);
+            var room = new RoomPacket { Command = RoomCommand.Create, RoomType = RoomType.RoomType_3, AppVersion = 100 };
+            room.Players.Add(new PlayerPacket { PlayerId = 5003, NickName = ByteString.CopyFromUtf8("Mira"), Avatar = ByteString.CopyFromUtf8("2"), Frame = 1 });
+            new NetPacket { OpCode = OpCode.Room, OpData = room.ToByteString() }.WriteDelimitedTo(mira.GetStream());
+            new NetPacket { OpCode = OpCode.Hall, OpData = new HallPacket { Command = HallCommand.Match }.ToByteString() }.WriteDelimitedTo(mira.GetStream());
+            Assert.True(game.RunUntil(() => !game.Loaded("BattleLoadScene") && game.Show().Contains("BattleScene/Canvas/btnLose [click]")), game.Show());
+            game.Click("BattleScene/Canvas/btnLose");
+            Assert.True(game.RunUntil(() => game.Show().Contains("BattleTdResultScene/Canvas/btnClose [click]")), game.Show());
+            Assert.Contains("BattleTdResultScene/Canvas/Panel/teamPnl/item1/txtName \"Mira\"", game.Show());
+            Assert.Equal("0", (string)Assert.Single(game.Sent("arena.get3v3WinReward"))["win"]);
         }
     }
 }
