@@ -153,7 +153,7 @@ namespace HotFix_View
                                     pageList.Add(pageObject);
                                     pageObject.GetComponent<Button>().onClick.AddListener(() =>
                                     {
-                                        int poage_idx=int.Parse(pageObject.name.Substring(pageObject.name.Length-1));
+                                        int poage_idx=int.Parse(pageObject.name.Substring("pageBtn_".Length));
                                         ChangeShow(poage_idx);
                                     });
                                 }
@@ -181,7 +181,7 @@ namespace HotFix_View
             // page.
             if (x < -40f)
             {
-                if (_idx < BasicCardHelp.Count - 1)
+                if (BasicCardHelp != null && _idx < BasicCardHelp.Count - 1)
                 {
                     _idx += 1;
                 }

@@ -144,6 +144,7 @@ namespace HotFix_View
 			bTimeLeft = false;
 			selectIdxList.Add(idx);
 			AMFObject card_obj = AddCardInList(idx);
+			rounds++;
 			SingletonAutoMono<ABManager>.getInstance().LoadPrefabAsync(ABManager.PrefabCommon, "card_item", delegate (GameObject item) {
 				GameObject clone = UnityEngine.Object.Instantiate<GameObject>(item);
 				setCardShow(clone, card_obj);
@@ -186,8 +187,7 @@ namespace HotFix_View
 		{
 			this.LevelUp.gameObject.SetActive(false);
 			this.LevelUp.GetComponent<SkeletonGraphic>().AnimationState.Complete -= this.OnCompletes;
-			// The round only advances once the effect finishes, so the next pair appears after it.
-			rounds++;
+			// The next pair appears once the effect finishes.
 			ShowSelect();
 		}
 

@@ -143,6 +143,19 @@ namespace HotFix.Tests
         }
 
         [Fact]
+        public void ACardPickedAndClosedAtOnceIsNotPickedAgainForItsRound()
+        {
+            using var game = new Game();
+            ToBattle(game);
+            // Closed before the pick's effect has played: only the round after it is filled.
+            game.Click(Select + "/selectPnl/card_item2");
+            game.Click(Select + "/btnClose");
+            var picked = MapSelectCardsUtils.Instance.ListSelectCard.Select(c => c.CardId + "/" + c.Level);
+            Assert.Equal(new[] { "102/1", "102/2" }, picked);
+            Assert.True(game.RunUntil(() => game.Show().Contains(Help + "/btnClose")), game.Show());
+        }
+
+        [Fact]
         public void TheCardHelpPagesByDragWhileTheGameIsPaused()
         {
             using var game = new Game();
@@ -164,6 +177,23 @@ namespace HotFix.Tests
             game.Click(Help + "/btnClose");
             Assert.False(GameData.g_bPause);
             Assert.DoesNotContain(Help, game.Show());
+        }
+
+        [Fact]
+        public void APageDotPastTheTenthOpensItsOwnPage()
+        {
+            using var game = new Game();
+            ToMap(game);
+            // Map 3's help as a table of twelve pages.
+            var pages = (Newtonsoft.Json.Linq.JArray)((AdventureMapProxy)PureMVC.Patterns.Facade.Instance.RetrieveProxy("AdventureMapProxy")).basicCardHelp[2];
+            while (pages.Count < 12) pages.Add(pages[0].DeepClone());
+            Start(game);
+            Assert.True(game.RunUntil(() => Player.Find(Select + "/btnClose") != null), game.Show());
+            game.Click(Select + "/btnClose");
+            Assert.True(game.RunUntil(() => game.Show().Contains(Help + "/pagePnl/pageBtn_11")), game.Show());
+            var content = (RectTransform)Player.Get(Help + "/itemList/Viewport/Content").transform;
+            game.Click(Help + "/pagePnl/pageBtn_11");
+            Assert.True(game.RunUntil(() => content.anchoredPosition.x == -11 * 1660 && Player.Get(Help + "/pagePnl/pageBtn_11").GetComponent<Image>().sprite?.name == "ad_ch_page_2.png"), game.Show());
         }
 
         [Fact]
