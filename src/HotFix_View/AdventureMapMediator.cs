@@ -222,7 +222,7 @@ namespace HotFix_View
                 // entry of mapList belong to the highest level.
                 for (int i = 1; i <= 20; i++)
                 {
-                    GameObject levelPnl = _root.transform.Find("mapList/Viewport/levelPnl/level" + i).gameObject;
+                    Transform levelPnl = _root.transform.Find("mapList/Viewport/levelPnl/level" + i);
                     if (levelPnl)
                     {
                         List<AdventureSysDetail> list = proxy.Info.GetSysDetailsByLevel(i);
@@ -803,6 +803,7 @@ namespace HotFix_View
             list.Add("SERVICE_LINK_ERROR");
             list.Add("GET_RANKING_SUCCESS");
             list.Add("GET_INFO_SUCCESS");
+            list.Add("AD_BUY_TILI_SUCCESS");
             return list;
         }
 
