@@ -137,14 +137,19 @@ namespace HotFix_View
                 GameUtility.GetChildComponent<Image>(_root, "imgTipNull").gameObject.SetActive(true);
             }
             // Stops a build that is still running, so two coroutines never add rows to the same
-            // content at once.
+            // content at once. A load asked for while another is pending starts no second build:
+            // the first builds the newest list.
             if (m_coroutine != null)
             {
                 CoroutineManager.StopCoroutine(m_coroutine);
+                m_coroutine = null;
             }
             SingletonAutoMono<ABManager>.getInstance().LoadPrefabAsync(ABManager.PrefabCommon, "battlelog_item", delegate (GameObject item)
             {
-                m_coroutine = CoroutineManager.DoCoroutine(ShowLog(item));
+                if (m_coroutine == null)
+                {
+                    m_coroutine = CoroutineManager.DoCoroutine(ShowLog(item));
+                }
             });
         }
 
@@ -317,9 +322,13 @@ namespace HotFix_View
 
         public override void OnRemove()
         {
-            // Also unregisters the detail mediator and sets bRemove, so a row build that has not
-            // started yet exits at once.
-            Facade.RemoveMediator(_battleLogDetail.MediatorName);
+            // Also unregisters the detail mediator, when there is one, stops a row build that is
+            // running and sets bRemove, so a row build that has not started yet exits at once.
+            if (_battleLogDetail != null)
+            {
+                Facade.RemoveMediator(_battleLogDetail.MediatorName);
+            }
+            CoroutineManager.StopCoroutine(m_coroutine);
             bRemove = true;
 
         }
