@@ -66,8 +66,8 @@ namespace HotFix_View
                     obj.gameObject.SetActive(false);
                 }
             }
-            // Unlike the 1v1 and 2v2 screens, the ready notification is sent from Show. It is sent
-            // only when at least 6 players are known.
+            // Unlike the 1v1 and 2v2 screens, the ready notification is sent from Show, once the
+            // packet holds a player for each view.
             Show();
         }
 
@@ -105,9 +105,9 @@ namespace HotFix_View
 
         public void Show()
         {
-            // With fewer than 6 players the views stay empty and LOADDER_INIT_SUCCESSED is never
-            // sent.
-            if (UDPManager.Instance.gameInitPacket != null && UDPManager.Instance.gameInitPacket.Players.Count >= 6)
+            // Without a player for each view the views stay empty and LOADDER_INIT_SUCCESSED is
+            // never sent.
+            if (UDPManager.Instance.gameInitPacket != null && UDPManager.Instance.gameInitPacket.Players.Count >= m_listViews.Count)
             {
                 for (int i = 0; i < m_listViews.Count; i++)
                 {
