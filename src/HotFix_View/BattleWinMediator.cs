@@ -58,10 +58,13 @@ namespace HotFix_View {
                         if (view != null) {
                             m_cardJumpOut = view.GetComponentInChildren<CardJumpOut>();
                             m_cardJumpOut.SetRewardsData(m_getRewards);
+                        } else {
+                            Close();
                         }
                     });
+                    // Taps before the chest view is there do nothing.
                     GameUtility.GetChildComponent<Button>(root, "pnlBG").onClick.AddListener(delegate {
-                        if (m_cardJumpOut.ShowNext()) {
+                        if (m_cardJumpOut != null && m_cardJumpOut.ShowNext()) {
                             Close();
                         }
                     });
