@@ -147,7 +147,11 @@ namespace HotFix_View
             _select_btn = ItemTypeList[select_idx];
             SimpleLoader.InstantiateGameObjectAsync(ABManager.UiMainScenes, id, (view) =>
             {
-                if(bRemove) return;
+                if(bRemove)
+                {
+                    Object.Destroy(view);
+                    return;
+                }
                 bChangePnl = true;
                 SimpleLoader.LoadSpriteAsync(ABManager.ImagesUi, "ac_type_btn_select", _select_btn, (sprite) =>
                 {
@@ -243,8 +247,8 @@ namespace HotFix_View
                     break;
                 case CMD.ZERO_UPDATE_GAME:
                     // Calls ChangeFun directly, so the current panel is rebuilt even though its
-                    // index has not changed.
-                    ChangeFun();
+                    // index has not changed; with no panel selected yet there is none to rebuild.
+                    if (select_idx >= 0 && select_idx < System_Activity_List.Count) ChangeFun();
                     CoroutineManager.DoCoroutine(UpdateSelectBtnTips());
                     break;
                 default:

@@ -45,6 +45,23 @@ namespace HotFix.Tests
         }
 
         [Fact]
+        public void ANewDayWithNoActivityOnShowPassesTheScreenWithoutAFault()
+        {
+            using var game = new Game();
+            // Every activity's show time is over, and the server's clock is 25 seconds before midnight.
+            game.Answer("activityReward.getRewardActivity", game.Read("activityReward.getRewardActivity").Replace("2030-01-01", "2025-02-01"));
+            var config = Newtonsoft.Json.Linq.JObject.Parse(game.Read("config.get"));
+            config["retval"]["server_time"] = new DateTimeOffset(new DateTime(2025, 10, 11)).ToUnixTimeSeconds() - 25;
+            game.Answer("config.get", config.ToString());
+            game.ToMain();
+            game.Click("mainScene/Canvas/tempPnl/MainChallengeView/leftBtnPnl/ActivityBtn");
+            Assert.True(game.RunUntil(() => game.Loaded("ActivityScene")), game.Show());
+            // The new day fetches the quests again and tells the screens.
+            Assert.True(game.RunUntil(() => game.Sent("quest.getInfo").Count == 2, 40), game.Show());
+            Assert.DoesNotContain(game.Log, l => l.StartsWith("Exception"));
+        }
+
+        [Fact]
         public void UnpaidTheFirstChargeGoesToTheShopAndPaidItClaims()
         {
             using var game = new Game();
