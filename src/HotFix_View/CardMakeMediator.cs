@@ -86,8 +86,8 @@ namespace HotFix_View
             pnlSell = _root.transform.Find("pnlSell").gameObject;
             _root.transform.Find("btnHecheng").GetComponent<Button>().onClick.AddListener(() =>
             {
-                // bShowAnimation is set here and cleared only in OnCompletes. Until then, both
-                // compose and break-down clicks are ignored.
+                // bShowAnimation is set here and cleared in OnCompletes, or when the request
+                // fails. Until then, both compose and break-down clicks are ignored.
                 if (!bShowAnimation)
                 {
                     bShowAnimation = true;
@@ -163,6 +163,7 @@ namespace HotFix_View
             var listNotifications = new List<string>();
             listNotifications.Add("CARD_COMPOSE_SUCCESS");
             listNotifications.Add("CARD_FENJIE_SUCCESS");
+            listNotifications.Add("SERVICE_LINK_ERROR");
 
             return listNotifications;
         }
@@ -188,6 +189,15 @@ namespace HotFix_View
                     // Break-down plays no effect, so the view refreshes at once.
                     Show();
                     questProxy.updateNovice("10", 1);
+                    break;
+
+                case "SERVICE_LINK_ERROR":
+                    // A refused compose sends no success, so clicks are taken again; a failure
+                    // while the effect plays leaves that to OnCompletes.
+                    if (bColose)
+                    {
+                        bShowAnimation = false;
+                    }
                     break;
             }
         }

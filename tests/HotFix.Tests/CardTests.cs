@@ -98,6 +98,21 @@ namespace HotFix.Tests
         }
 
         [Fact]
+        public void AComposeTheServerRefusesCanBeTriedAgain()
+        {
+            using var game = CardTab();
+            game.Answer("card.compose", "{\"error\":{\"code\":0,\"msg\":\"\"},\"retval\":{\"errorno\":1}}");
+            Open(game, "Footman");
+            game.Click(Info + "btnMake");
+            Assert.True(game.RunUntil(() => game.Loaded("CardMakeScene")), game.Show());
+            game.Click(Make + "btnHecheng");
+            Assert.True(game.RunUntil(() => game.Show().Contains("AlertScene/Canvas/window/lblText \"Unknown error.\"")), game.Show());
+            game.Click("AlertScene/Canvas/window/btnOk");
+            game.Click(Make + "btnHecheng");
+            Assert.True(game.RunUntil(() => game.Sent("card.compose").Count == 2), game.Show());
+        }
+
+        [Fact]
         public void ACardAtTheTopLevelIsNotLevelledUpAndAnUnheldOneHasNoButton()
         {
             using var game = CardTab("[{\"card_id\":101,\"level\":3,\"amount\":4}]");
