@@ -196,19 +196,24 @@ namespace HotFix_View
                 //初始激活类型对象有值
                 if (select_type_btn_ != null)
                 {
-                    SimpleLoader.LoadSpriteAsync(ABManager.ImagesUi, "race_" + select_type, _root, delegate(Sprite sprite)
+                    // The class is chosen at once, so level-up and the next click act on it while
+                    // the old button's sprites load.
+                    int old_type = select_type;
+                    select_type = type;
+                    SimpleLoader.LoadSpriteAsync(ABManager.ImagesUi, "race_" + old_type, _root, delegate(Sprite sprite)
                     {
                         //上一个选中的图片
-                        GameUtility.GetChildComponent<Image>(_root, "racePnl/btnRace" + select_type).sprite = sprite;
+                        GameUtility.GetChildComponent<Image>(_root, "racePnl/btnRace" + old_type).sprite = sprite;
                         //上一个选中文字图片隐藏
-                        GameUtility.GetChildComponent<Image>(_root, "racePnl/btnRace" + select_type + "/imgSelect").gameObject.SetActive(false);
+                        GameUtility.GetChildComponent<Image>(_root, "racePnl/btnRace" + old_type + "/imgSelect").gameObject.SetActive(false);
                 
                         //激活英雄选中状态
-                        SimpleLoader.LoadSpriteAsync(ABManager.LocaleImages, "race_text_race_" + select_type, _root, delegate(Sprite sprite1)
+                        SimpleLoader.LoadSpriteAsync(ABManager.LocaleImages, "race_text_race_" + old_type, _root, delegate(Sprite sprite1)
                         {
-                            GameUtility.GetChildComponent<Image>(_root, "racePnl/btnRace" + (select_type) + "/imgText").sprite = sprite1;
+                            GameUtility.GetChildComponent<Image>(_root, "racePnl/btnRace" + (old_type) + "/imgText").sprite = sprite1;
                 
-                            select_type = type;
+                            // A later click has chosen another class, whose own loads highlight it.
+                            if (select_type != type) return;
                             select_type_btn_ = GameUtility.GetChildComponent<Button>(_root, "racePnl/btnRace" + (select_type));
                             SimpleLoader.LoadSpriteAsync(ABManager.ImagesUi, "race_" + select_type + "_select", _root, (sprite2) =>
                             {
@@ -333,6 +338,7 @@ namespace HotFix_View
             else
             {
                 ImgIcon.gameObject.SetActive(true);
+                GameUtility.GetChild(btnLevelUp.gameObject, "lblGold").gameObject.SetActive(true);
                 imgText.gameObject.SetActive(true);
                 GameUtility.GetChildComponent<TextMeshProUGUI>(btnLevelUp.gameObject, "imgFull").gameObject.SetActive(false);
                 btnLevelUp.enabled = true;

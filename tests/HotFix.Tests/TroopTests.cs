@@ -112,6 +112,23 @@ namespace HotFix.Tests
         }
 
         [Fact]
+        public void ALevelUpPressedRightAfterChoosingClassesGoesToTheLastOneChosen()
+        {
+            using var game = new Game();
+            game.ToMain();
+            game.Click("mainScene/Canvas/tempPnl/MainChallengeView/leftBtnPnl/HeroBtn");
+            Assert.True(game.RunUntil(() => Shows(game, Race + "btnLevelUp/lblGold \"300\"")), game.Show());
+            game.Click(Race + "racePnl/btnRace2");
+            game.Click(Race + "racePnl/btnRace3");
+            game.Click(Race + "btnLevelUp");
+            Assert.Equal(3, (int)Assert.Single(game.Sent("race.level_up"))["race_id"]);
+            Assert.True(game.RunUntil(() => Shows(game, Race + "racePnl/btnRace3/imgSelect")), game.Show());
+            game.RunUntil(() => false, 0.3f);
+            Assert.False(Shows(game, Race + "racePnl/btnRace1/imgSelect"));
+            Assert.False(Shows(game, Race + "racePnl/btnRace2/imgSelect"));
+        }
+
+        [Fact]
         public void ACardAtItsCapIsNotAddedAndOneDraggedBackLeavesTheTroop()
         {
             using var game = Troop("101 3,102 1");
@@ -151,7 +168,7 @@ namespace HotFix.Tests
         public void AHeroClassAtTheTopLevelIsFull()
         {
             using var game = new Game();
-            game.Answer("race.getInfo", Answer("{\"list\":[{\"race_id\":1,\"level\":3},{\"race_id\":2,\"level\":3},{\"race_id\":3,\"level\":3}]}"));
+            game.Answer("race.getInfo", Answer("{\"list\":[{\"race_id\":1,\"level\":3},{\"race_id\":2,\"level\":1},{\"race_id\":3,\"level\":3}]}"));
             game.ToMain();
             game.Click("mainScene/Canvas/tempPnl/MainChallengeView/leftBtnPnl/HeroBtn");
             Assert.True(game.RunUntil(() => Shows(game, Race + "btnLevelUp/imgFull")), game.Show());
@@ -159,6 +176,9 @@ namespace HotFix.Tests
             game.Click(Race + "btnLevelUp");
             game.RunUntil(() => false, 0.5f);
             Assert.Empty(game.Sent("race.level_up"));
+            // A class below the top level shows its cost again.
+            game.Click(Race + "racePnl/btnRace2");
+            Assert.True(game.RunUntil(() => Shows(game, Race + "btnLevelUp/lblGold \"300\"")), game.Show());
         }
     }
 }
