@@ -134,6 +134,7 @@ namespace HotFix_View
 
             GameObject go1 = GameObject.CreatePrimitive(PrimitiveType.Plane);
             go1.GetComponent<Renderer>();
+            UnityEngine.Object.Destroy(go1);
 
             // Defaults to 0 if the key was never stored.
             select_troop_id = PlayerPrefs.GetInt("select_troop_id");
@@ -247,6 +248,7 @@ namespace HotFix_View
                             else
                                 select_card_consum_btn_ = null;
 
+                            _card_page = 1;
                             show();
                         },".png");
                     }
@@ -273,6 +275,7 @@ namespace HotFix_View
                             select_card_consum_btn_ = null;
 
 
+                        _card_page = 1;
                         show();
 
                     }
@@ -519,8 +522,9 @@ namespace HotFix_View
                 GameObject go = countPnl.transform.Find("energyPnl" + (i + 1)).gameObject;
                 GameUtility.GetChildComponent<TextMeshProUGUI>(go, "TroopCountScrollbar/Slider01_Icon2/Text").text =
                     num.ToString();
-                // Each bar is the share of all cards in the deck. Lerp clamps it to 0..1.
-                float percent = num / (float) all_card;
+                // Each bar is the share of all cards in the deck. Lerp clamps it to 0..1. An empty
+                // deck counts as one card, so its bars and average show 0.
+                float percent = num / (float) Mathf.Max(all_card, 1);
                 GameUtility.GetChildComponent<Slider>(go, "TroopCountScrollbar").value = Mathf.Lerp(0, 1, percent);
             }
 
@@ -530,14 +534,14 @@ namespace HotFix_View
                 GameObject go = countPnl.transform.Find("typePnl" + (i + 1)).gameObject;
                 GameUtility.GetChildComponent<TextMeshProUGUI>(go, "TroopCountScrollbar/Slider01_Icon2/Text").text =
                     num.ToString();
-                float percent = num / (float) all_card;
+                float percent = num / (float) Mathf.Max(all_card, 1);
                 GameUtility.GetChildComponent<Slider>(go, "TroopCountScrollbar").value = Mathf.Lerp(0, 1, percent);
             }
 
 
             // Average energy cost per card, e.g. costs 1+1+3 over 3 cards gives 1.67.
             GameUtility.GetChildComponent<Text>(countPnl, "lblVal").text =
-                string.Format("{0:F}", all_cost / (float) all_card);
+                string.Format("{0:F}", all_cost / (float) Mathf.Max(all_card, 1));
         }
 
         //显示牌组预览
@@ -741,7 +745,7 @@ namespace HotFix_View
                         {
                             // Picked entries are removed, so no copy is used twice and each card's
                             // cap holds.
-                            int index = Random.Range(0, spare_list.Count - 1);
+                            int index = Random.Range(0, spare_list.Count);
                             updateTroopCard(spare_list[index], 1);
                             spare_list.RemoveAt(index);
                         }

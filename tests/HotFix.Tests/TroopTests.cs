@@ -165,6 +165,17 @@ namespace HotFix.Tests
         }
 
         [Fact]
+        public void AnEmptyTroopsCountsShowNoughtAndNoAverage()
+        {
+            using var game = GroupTab();
+            game.Click(Group + "item2");
+            Assert.True(game.RunUntil(() => Shows(game, Amount + " \"0/25\"")), game.Show());
+            game.Click("TroopScene/Canvas/typePnl/btnType2");
+            Assert.True(game.RunUntil(() => Shows(game, "TroopScene/Canvas/countPnl/lblVal \"0.00\"")), game.Show());
+            Assert.Equal(0, Player.Get("TroopScene/Canvas/countPnl/energyPnl1/TroopCountScrollbar").GetComponent<UnityEngine.UI.Slider>().value);
+        }
+
+        [Fact]
         public void AHeroClassAtTheTopLevelIsFull()
         {
             using var game = new Game();
