@@ -262,11 +262,11 @@ namespace HotFix_View
 		{
 			if (builder.npc == null)
 			{
+				textBg.gameObject.SetActive(false);
+				goClickNext.gameObject.SetActive(false);
+				mText.gameObject.SetActive(false);
 				if (!string.IsNullOrEmpty(builder.Text))
 				{
-					textBg.gameObject.SetActive(false);
-					goClickNext.gameObject.SetActive(false);
-					mText.gameObject.SetActive(false);
 					// When the step has a sprite, the text goes into the sprite's bubble and the
 					// bottom text box stays hidden.
 					if (!builder.spritePosition.Equals(Vector2.negativeInfinity))
