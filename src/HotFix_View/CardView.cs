@@ -369,6 +369,11 @@ namespace HotFix_View
 
 		IEnumerator ShowCard()
 		{
+			// A filter tapped before the card prefab has loaded waits for it.
+			while (item == null)
+			{
+				yield return null;
+			}
 			for (var i = 0; i < itemList.Count; i++)
 			{
 				GameObject.Destroy(itemList[i]);

@@ -279,13 +279,15 @@ namespace HotFix_View
                     if (SelectImg != null)
                     {
 
-                        // The new highlight is loaded only after the old icon is reset, and
-                        // SelectImg moves only when that second load finishes. The quality change
-                        // below is applied immediately.
-                        SimpleLoader.LoadSpriteAsync(ABManager.ImagesUi, "sp_icon_1", SelectImg, (sprite) => {
-                            SelectImg.sprite = sprite;
-                            Image imgCur = qualityPnl.transform.Find("Btn_" + type + "/icon").GetComponent<Image>();
-                            SimpleLoader.LoadSpriteAsync(ABManager.ImagesUi, "sp_icon_1_select", imgCur, (sprite1) => { imgCur.sprite = sprite1; SelectImg = imgCur; });
+                        // The new highlight is loaded only after the old icon is reset. SelectImg
+                        // moves at once, so a quick second tap resets this icon and its pending
+                        // highlight is skipped. The quality change below is applied immediately.
+                        Image imgOld = SelectImg;
+                        Image imgCur = qualityPnl.transform.Find("Btn_" + type + "/icon").GetComponent<Image>();
+                        SelectImg = imgCur;
+                        SimpleLoader.LoadSpriteAsync(ABManager.ImagesUi, "sp_icon_1", imgOld, (sprite) => {
+                            imgOld.sprite = sprite;
+                            SimpleLoader.LoadSpriteAsync(ABManager.ImagesUi, "sp_icon_1_select", imgCur, (sprite1) => { if (SelectImg == imgCur) imgCur.sprite = sprite1; });
                         });
                        
                     }

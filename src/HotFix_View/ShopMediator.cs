@@ -250,7 +250,8 @@ namespace HotFix_View
             if (timmer >= M_Time)
             {
                 timmer = 0;
-                if (!bRemove)
+                // lblTime exists once the shop info has built the panels.
+                if (!bRemove && lblTime != null)
                 {
                     lblTime.text = UpdateTimeOverMethod();
                 }
