@@ -163,7 +163,9 @@ namespace HotFix_View
             }
             FriendItemList = new List<GameObject>();
             // This stop runs before the prefab load completes. The new builder starts only in the
-            // load callback.
+            // load callback, and only for the latest refresh: an earlier load that ends after a
+            // later refresh has replaced the list builds nothing.
+            List<GameObject> rows = FriendItemList;
             if (m_coroutine != null)
             {
                 CoroutineManager.StopCoroutine(m_coroutine);
@@ -171,7 +173,10 @@ namespace HotFix_View
 
             SingletonAutoMono<ABManager>.getInstance().LoadPrefabAsync(ABManager.PrefabCommon, "friend_item", (GameObject item) =>
             {
-                m_coroutine = CoroutineManager.DoCoroutine(ShowFriend(item));
+                if (rows == FriendItemList)
+                {
+                    m_coroutine = CoroutineManager.DoCoroutine(ShowFriend(item));
+                }
             });
 
         }
@@ -264,7 +269,7 @@ namespace HotFix_View
 
         /// <summary>
         /// Same pattern as updateFriend: show the empty hint, clear the old rows, stop any running
-        /// builder, then build from the loaded prefab.
+        /// builder, then build from the loaded prefab if no later refresh came meanwhile.
         /// </summary>
         void updateApply()
         {
@@ -282,13 +287,17 @@ namespace HotFix_View
                 GameObject.Destroy(ApplyItemList[i]);
             }
             ApplyItemList = new List<GameObject>();
+            List<GameObject> rows = ApplyItemList;
             if (m_coroutine != null)
             {
                 CoroutineManager.StopCoroutine(m_coroutine);
             }
             SingletonAutoMono<ABManager>.getInstance().LoadPrefabAsync(ABManager.PrefabCommon, "friend_apply_item", (GameObject item) =>
             {
-                m_coroutine = CoroutineManager.DoCoroutine(ShowApply(item));
+                if (rows == ApplyItemList)
+                {
+                    m_coroutine = CoroutineManager.DoCoroutine(ShowApply(item));
+                }
             });
         }
 
@@ -336,13 +345,17 @@ namespace HotFix_View
                 GameObject.Destroy(AddItemList[i]);
             }
             AddItemList = new List<GameObject>();
+            List<GameObject> rows = AddItemList;
             if (m_coroutine != null)
             {
                 CoroutineManager.StopCoroutine(m_coroutine);
             }
             SingletonAutoMono<ABManager>.getInstance().LoadPrefabAsync(ABManager.PrefabCommon, "friend_add_item", (GameObject item) =>
             {
-                m_coroutine = CoroutineManager.DoCoroutine(ShowAdd(item));
+                if (rows == AddItemList)
+                {
+                    m_coroutine = CoroutineManager.DoCoroutine(ShowAdd(item));
+                }
             });
         }
 
@@ -427,12 +440,20 @@ namespace HotFix_View
                     break;
                 case "FRIEND_GET_APPLY_SUCCESS":
                     {
-                        updateApply();
+                        // A reply that comes after the player left its tab builds nothing, so it
+                        // does not stop the shown tab's builder. Opening the tab again asks again.
+                        if (select_type == 2)
+                        {
+                            updateApply();
+                        }
                     }
                     break;
                 case "FRIEND_GET_ADD_SUCCESS":
                     {
-                        updateAdd();
+                        if (select_type == 3)
+                        {
+                            updateAdd();
+                        }
                     }
                     break;
                 case "FRIEND_SEND_APPLY_SUCCESS":
@@ -449,8 +470,14 @@ namespace HotFix_View
                                 PlayerDetail p = _addList[i];
                                 if (p.GUID == d_guid)
                                 {
-                                    // Row i is taken to belong to add_list entry i. This relies on
-                                    // ShowAdd having built one row per entry in list order.
+                                    // Row i is taken to belong to add_list entry i, as ShowAdd
+                                    // builds one row per entry in list order. A row not built yet
+                                    // reads b_apply when ShowAdd reaches it, and a row destroyed
+                                    // by a tab switch has nothing to change.
+                                    if (i >= AddItemList.Count || AddItemList[i] == null)
+                                    {
+                                        return;
+                                    }
                                     var newItemChild = AddItemList[i].transform.Find("ActionPnl").gameObject;
                                     if (p.b_apply)
                                     {
@@ -490,7 +517,10 @@ namespace HotFix_View
                     break;
                 case "FRIEND_SOLVE_APPLY_SUCCESS":
                     {
-                        updateApply();
+                        if (select_type == 2)
+                        {
+                            updateApply();
+                        }
                     }
                     break;
             }

@@ -101,6 +101,61 @@ namespace HotFix.Tests
             Assert.Equal(new[] { 5003 }, info.friend_list.Select(f => f.player.GUID));
         }
 
+        [Fact]
+        public void TwoRefusalsAnsweredTogetherListTheRemainingRequestOnce()
+        {
+            using var game = new Game();
+            game.Answer("friend.getApply", game.Read("friend.getApply").Replace("]}}", ",{\"id\":2,\"d_playerguid\":5006,\"char_name\":\"Bea\",\"level\":2,\"arena_stars\":0,\"arena_ladder\":1,\"frame\":1,\"head\":3,\"ranking\":0,\"idx\":1,\"bVip\":0,\"stamp\":1760003600}" + "]}}"));
+            game.Answer("friend.solveApply", "{\"error\":{\"code\":0,\"msg\":\"\"},\"retval\":{\"id\":2}}");
+            OpenFriends(game, Friends + "5003/ActionPnl/btnChat");
+            game.Click(Window + "tabs/GameObject/btnType2");
+            Assert.True(game.RunUntil(() => game.Show().Contains(Applies + "lblName \"Bea\"")), game.Show());
+            // A double tap on Bea's refusal; both answers are in before the next frame.
+            game.Click(Applies + "btnReFuse");
+            game.Click(Applies + "btnReFuse");
+            Assert.Equal(2, game.Sent("friend.solveApply").Count);
+            Assert.True(game.RunUntil(() => !game.Show().Contains("\"Bea\"") && game.Show().Contains(Applies + "lblName \"Toma\"")), game.Show());
+            game.RunUntil(() => false, 0.3f);
+            Assert.Single(game.Show().Split('\n'), l => l == Applies + "lblName \"Toma\"");
+        }
+
+        [Fact]
+        public void LeavingTheRequestsTabBeforeItsListArrivesLeavesTheFriendListWhole()
+        {
+            using var game = new Game();
+            game.Answer("friend.getList", game.Read("friend.getList").Replace("]}}", ",{\"d_playerguid\":5006,\"char_name\":\"Bea\",\"level\":2,\"arena_stars\":0,\"arena_ladder\":1,\"frame\":1,\"head\":3,\"heart\":0,\"ranking\":0,\"idx\":2,\"bVip\":0,\"gift\":0,\"stamp\":0,\"chat_idx\":0}" + "]}}"));
+            OpenFriends(game, Friends + "5006/ActionPnl/btnChat");
+            // The server holds the request list until the friend rows are being built again.
+            using var held = new ManualResetEventSlim();
+            game.Server.OnRequest = (command, request) =>
+            {
+                if (command == "friend.getApply") held.Wait(5000);
+            };
+            game.Click(Window + "tabs/GameObject/btnType2");
+            game.Click(Window + "tabs/GameObject/btnType1");
+            Assert.True(game.RunUntil(() => game.Show().Contains(Friends + "5003/ActionPnl/lblName \"Mira\"")), game.Show());
+            held.Set();
+            Assert.Single(game.Sent("friend.getApply"));
+            Assert.True(game.RunUntil(() => game.Show().Contains(Friends + "5006/ActionPnl/lblName \"Bea\"")), game.Show());
+        }
+
+        [Fact]
+        public void AnInviteAnsweredAfterANewSearchIsShownOnTheNewRows()
+        {
+            using var game = new Game();
+            OpenFriends(game, Friends + "5003/ActionPnl/btnChat");
+            game.Click(Window + "tabs/GameObject/btnType3");
+            Assert.True(game.RunUntil(() => game.Show().Contains(Found + "btnApply")), game.Show());
+            // Lark is invited from the old rows while a new search is on its way; the search is
+            // answered first, the invite before the new rows are built.
+            game.Click(Window + "listPanel/addPnl/btnSearch");
+            Assert.Equal(2, game.Sent("friend.search").Count);
+            game.Click(Found + "btnApply");
+            Assert.Single(game.Sent("friend.sendApply"));
+            Assert.True(game.RunUntil(() => game.Show().Contains(Found + "lblName \"Lark\"") && !game.Show().Contains(Found + "btnApply")), game.Show());
+            Assert.DoesNotContain(game.Log, l => l.StartsWith("Exception"));
+        }
+
         /// <summary>Keeps the body of each notification of one name.</summary>
         class Listener : Mediator
         {
