@@ -84,11 +84,17 @@ namespace HotFix_View
             GameUtility.GetChildComponent<Button>(root, "imgAgeTips").onClick.AddListener(delegate
             {
                 // Only one age panel at a time. Close destroys it and clears the field, so the
-                // next tap loads it again.
+                // next tap loads it again. A panel from a second tap made while the first one
+                // loaded is dropped.
                 if (AgeTipsView == null)
                 {
                     SimpleLoader.InstantiateGameObjectAsync(ABManager.UiFirst, "ageTipsPnl", delegate(GameObject view)
                     {
+                        if (AgeTipsView != null)
+                        {
+                            UnityEngine.GameObject.Destroy(view);
+                            return;
+                        }
                         AgeTipsView = view;
                         AgeTipsView.GetComponent<Transform>().SetParent(_root.GetComponent<Transform>(),false);
                         GameUtility.GetChildComponent<Text>(AgeTipsView, "window/sv/Viewport/lblText").text = a_proxy.Age_Tips;

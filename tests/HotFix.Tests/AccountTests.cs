@@ -160,6 +160,20 @@ namespace HotFix.Tests
         }
 
         [Fact]
+        public void TwoQuickTapsOnTheAgeTipsOpenOnePanelThatItsCloseButtonCloses()
+        {
+            using var game = new Game();
+            game.LogIn();
+            Assert.True(game.RunUntil(() => game.Show().Contains("NoticeScene/Canvas/imgBg/btnClose")), game.Show());
+            const string panel = "RealmScene/Canvas/ageTipsPnl(Clone)";
+            game.Click("RealmScene/Canvas/imgAgeTips");
+            game.Click("RealmScene/Canvas/imgAgeTips");
+            Assert.True(game.RunUntil(() => game.Show().Contains(panel + "/window/sv/Viewport/lblText \"Suitable for players aged 12 and over.\"")), game.Show());
+            game.Click(panel + "/window/btnClose");
+            Assert.True(game.RunUntil(() => !game.Show().Contains(panel)), game.Show());
+        }
+
+        [Fact]
         public void APendingDeletionAsksFirstAndStartingUndoesIt()
         {
             using var game = new Game();
