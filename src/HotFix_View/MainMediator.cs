@@ -33,8 +33,8 @@ namespace HotFix_View
 
         /// <summary>
         /// Static, so the room query, order check and product query in the constructor run once
-        /// across mediator instances, until ResetQuery clears the flag. Any packet from the battle
-        /// server also sets it.
+        /// across mediator instances, until ResetQuery or a failed connection clears the flag. Any
+        /// packet from the battle server also sets it.
         /// </summary>
         private static bool m_bIsQuery = false;
 
@@ -178,9 +178,12 @@ namespace HotFix_View
             // MainTypeScene must hold an integer tab number, or int.Parse throws. ShowPnl writes
             // it on every switch.
             int type = int.Parse(PlayerPrefs.GetString("MainTypeScene"));
+            // One slot per tab, filled as each view arrives.
+            viewList.AddRange(new GameObject[path_list.Length - 1]);
             for (int i = 1; i < path_list.Length; i++)
             {
                 string path = path_list[i];
+                int idx = i - 1;
                 Transform target = tempPnl.transform.Find(path);
                 if (target == null)
                 {
@@ -193,11 +196,11 @@ namespace HotFix_View
                         {
                             view.SetActive(false);
                             view.GetComponent<Transform>().SetParent(tempPnl.GetComponent<Transform>(), false);
-                            viewList.Add(view);
-                            // viewList is filled in the order the loads finish, and ShowPnl takes
-                            // viewList[tag - 1] as the view for tab tag. The saved tab is switched
-                            // to once, when the list first reaches that many entries.
-                            if (viewList.Count == type && !bChange)
+                            viewList[idx] = view;
+                            // Each view goes to its own tab's slot whatever order the loads finish
+                            // in, and ShowPnl takes viewList[tag - 1] as the view for tab tag. The
+                            // saved tab is switched to once, when its view is in.
+                            if (viewList[type - 1] != null && !bChange)
                             {
                                 bChange = true;
                                 changePnl(type);
@@ -207,9 +210,9 @@ namespace HotFix_View
                 }
                 else
                 {
-                    viewList.Add(target.gameObject);
+                    viewList[idx] = target.gameObject;
                     target.gameObject.SetActive(false);
-                    if (viewList.Count == type && !bChange)
+                    if (viewList[type - 1] != null && !bChange)
                     {
                         bChange = true;
                         changePnl(type);
@@ -467,8 +470,8 @@ namespace HotFix_View
         private void ShowPnl(int tag)
         {
             // A tab whose view is not yet in viewList is ignored. InitPnlList applies the saved
-            // tab once enough views have arrived.
-            if (tag <= viewList.Count)
+            // tab once its view has arrived.
+            if (tag <= viewList.Count && viewList[tag - 1] != null)
             {
                 select_idx = tag;
                 switch (select_idx)
@@ -565,8 +568,10 @@ namespace HotFix_View
             else
             {
                 SceneState = MainMediatorState.Idle;
-                // Dropping the client lets the next RoomQuery build a fresh one.
+                // Dropping the client lets the next RoomQuery build a fresh one. The query was
+                // not answered, so entering the arena queries again.
                 m_tcpClient = null;
+                m_bIsQuery = false;
                 if (!bSlient)
                 {
                     // The alert is queued through Loom to run on the main thread.

@@ -37,6 +37,20 @@ namespace HotFix.Tests
         }
 
         [Fact]
+        public void WithTheLobbyUnreachableTheArenaButtonShowsTheLinkErrorInsteadOfEntering()
+        {
+            using var game = new Game();
+            // Nothing listens at this address, and a new run has asked the lobby nothing yet.
+            Environment.SetEnvironmentVariable("GAME_LOBBY_ADDRESS", "127.0.0.1:" + GameServer.Server.FreePort());
+            HotFix_View.MainMediator.ResetQuery();
+            game.ToMain();
+            Assert.True(game.RunUntil(() => game.Log.Contains("OnTCPClientInited: False")), string.Join("\n", game.Log));
+            game.Click("mainScene/Canvas/tempPnl/MainChallengeView/btnPnl/imgArenaBtn");
+            Assert.True(game.RunUntil(() => game.Show().Contains("AlertScene/Canvas/window/lblText \"Could not reach the server. Please check your network.\"")), game.Show());
+            Assert.False(game.Loaded("ArenaScene"));
+        }
+
+        [Fact]
         public void AMatchCanBeCancelledInTheWaitWindow()
         {
             using var game = new Game();
