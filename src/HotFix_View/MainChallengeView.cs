@@ -309,7 +309,7 @@ namespace HotFix_View
                 {
                     DateTime oldTime = ConfigDataUtils.Instance().GetDateTimeByStamp(stamp);
                     DateTime nowTime = ConfigDataUtils.Instance().GetDateTimeByStamp(ConfigDataUtils.Instance().GetNowTime());
-                    if (oldTime.Day != nowTime.Day)
+                    if (oldTime.Date != nowTime.Date)
                     {
                         ishave = true;
                     }
