@@ -486,6 +486,16 @@ namespace HotFix_View
                         }
                     }
                     break;
+                case "HEAD_CHANGE":
+                case "FRAME_CHANGE":
+                    {
+                        // The head and frame as the constructor sets them.
+                        if (_root.transform.Find("TopLetfPanel/imgHead"))
+                        {
+                            PlayerHeadUtils.Set(_root.transform.Find("TopLetfPanel").gameObject, proxy.Data.info.Head.ToString(), proxy.Data.info.Frame.ToString(), 0);
+                        }
+                    }
+                    break;
 			}
 		}
 	}
