@@ -151,5 +151,15 @@ namespace HotFix_View
                 }
             }
         }
+
+        public override void OnRemove()
+        {
+            // The rows' coroutine runs on the shared CoroutineManager, so it is stopped with the
+            // window.
+            if (m_coroutine != null)
+            {
+                CoroutineManager.StopCoroutine(m_coroutine);
+            }
+        }
     }
 }

@@ -85,6 +85,9 @@ namespace HotFix_View
             }
         }
         void Show() {
+            if (m_coroutine != null) {
+                CoroutineManager.StopCoroutine(m_coroutine);
+            }
             // Old rows are destroyed first so each rebuild after a claim doesn't duplicate
             // entries.
             for (int i = 0; i < ItemViewList.Count; i++) {
@@ -299,6 +302,10 @@ namespace HotFix_View
             // Checked by update and by async callbacks so they stop touching the removed view.
             bRemove = true;
             bUpdate = false;
+            if (m_coroutine != null)
+            {
+                CoroutineManager.StopCoroutine(m_coroutine);
+            }
         }
     }
 }

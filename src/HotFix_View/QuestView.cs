@@ -65,6 +65,10 @@ namespace HotFix_View
         /// </summary>
         void Show()
         {
+            if (m_coroutine != null)
+            {
+                CoroutineManager.StopCoroutine(m_coroutine);
+            }
             for (int j = 0; j < ItemViewList.Count; j++)
             {
                 GameObject.Destroy(ItemViewList[j]);
