@@ -100,6 +100,15 @@ namespace HotFix.Tests
             var go = Player.Get(Room + "friendPnl/btnGo").GetComponent<UnityEngine.UI.Button>();
             Assert.False(go.interactable);
 
+            // While she is not ready, the owner refreshes the friend list by pulling it, once the
+            // list that the join refreshed is in.
+            game.RunUntil(() => false, 1);
+            var asked = game.Sent("friend.getListByRoom").Count;
+            Player.Run("drag " + Room + "friendPnl/friendList 0 -100", TextWriter.Null);
+            Assert.True(game.RunUntil(() => game.Show().Contains(Room + "friendPnl/lblDragTips \"Release to refresh\"")), game.Show());
+            Player.Run("drop " + Room + "friendPnl/friendList", TextWriter.Null);
+            Assert.Equal(asked + 1, game.Sent("friend.getListByRoom").Count);
+
             // The owner picks the last troop's race; the room tells the other player.
             game.Click(Room + "troopList/3v3_troop_item(Clone)");
             var race = mira.Read();
@@ -113,23 +122,6 @@ namespace HotFix.Tests
             game.Click(Room + "pnlPlayers/pnlPlayer(Clone)/btnRemove");
             Assert.Equal(RoomCommand.Kick, mira.Read().Command);
             Assert.True(game.RunUntil(() => !game.Show().Contains("pnlPlayer(Clone)/txtName \"Mira\"")), game.Show());
-        }
-
-        [Fact]
-        public void TheOwnerRefreshesTheFriendListByPullingItWhileAPlayerIsNotReady()
-        {
-            using var game = ToMultiplayer(9, 3);
-            using var mira = new Other(game);
-            mira.Send(RoomCommand.Join, RoomId());
-            Assert.Equal(RoomCommand.Join, mira.Read().Command);
-            Assert.True(game.RunUntil(() => game.Show().Contains(Room + "pnlPlayers/pnlPlayer(Clone)/txtName \"Mira\"")), game.Show());
-            // The friend list that the join refreshed is in.
-            game.RunUntil(() => false, 1);
-            var asked = game.Sent("friend.getListByRoom").Count;
-            Player.Run("drag " + Room + "friendPnl/friendList 0 -100", TextWriter.Null);
-            Assert.True(game.RunUntil(() => game.Show().Contains(Room + "friendPnl/lblDragTips \"Release to refresh\"")), game.Show());
-            Player.Run("drop " + Room + "friendPnl/friendList", TextWriter.Null);
-            Assert.Equal(asked + 1, game.Sent("friend.getListByRoom").Count);
         }
 
         [Fact]
