@@ -23,9 +23,9 @@ namespace HotFix_Common
         /// </summary>
         public object GetVal(string key)
         {
-            if (((Hashtable)Obj).ContainsKey(key))
+            if (Obj.ContainsKey(key))
             {
-                return ((Hashtable)Obj)[key];
+                return Obj[key];
             }
             return null;
         }

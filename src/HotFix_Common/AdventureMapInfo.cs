@@ -32,7 +32,7 @@ namespace HotFix_Common
             AdSysList = new List<AdventureSysDetail>();
 
             // A missing or non-enumerable sys_info leaves AdSysList empty.
-            IEnumerable ie = ((Hashtable)obj)["sys_info"] as IEnumerable;
+            IEnumerable ie = obj["sys_info"] as IEnumerable;
             if (ie != null)
             {
                 foreach (object entry in ie)

@@ -18,12 +18,12 @@ namespace HotFix_Common
         public string Lien = "";
         public AdventureSysDetail(AMFObject obj)
         {
-            Id = int.Parse(((Hashtable)obj)["id"].ToString());
-            Level = int.Parse(((Hashtable)obj)["level"].ToString());
-            Sort = int.Parse(((Hashtable)obj)["sort"].ToString());
-            MapId = int.Parse(((Hashtable)obj)["map_id"].ToString());
-            Lien = ((Hashtable)obj)["line"].ToString();
-            Condition = ((Hashtable)obj)["condition"].ToString();
+            Id = int.Parse(obj["id"].ToString());
+            Level = int.Parse(obj["level"].ToString());
+            Sort = int.Parse(obj["sort"].ToString());
+            MapId = int.Parse(obj["map_id"].ToString());
+            Lien = obj["line"].ToString();
+            Condition = obj["condition"].ToString();
         }
     }
 }

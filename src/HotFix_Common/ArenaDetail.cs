@@ -25,20 +25,20 @@ namespace HotFix_Common
         /// </summary>
         public ArenaDetail(AMFObject obj)
         {
-            BestLadder = int.Parse(((Hashtable)obj)["best_ladder"].ToString());
-            BestStars = int.Parse(((Hashtable)obj)["best_stars"].ToString());
-            AllTimes = int.Parse(((Hashtable)obj)["all_times"].ToString());
-            AllWin = int.Parse(((Hashtable)obj)["all_win"].ToString());
-            SumReward = ((Hashtable)obj)["sum_reward"].ToString();
-            SumVipReward = ((Hashtable)obj)["sum_vip_reward"].ToString();
-            if (((Hashtable)obj).ContainsKey("lose_streak"))
+            BestLadder = int.Parse(obj["best_ladder"].ToString());
+            BestStars = int.Parse(obj["best_stars"].ToString());
+            AllTimes = int.Parse(obj["all_times"].ToString());
+            AllWin = int.Parse(obj["all_win"].ToString());
+            SumReward = obj["sum_reward"].ToString();
+            SumVipReward = obj["sum_vip_reward"].ToString();
+            if (obj.ContainsKey("lose_streak"))
             {
-                LoseStreak = int.Parse(((Hashtable)obj)["lose_streak"].ToString());
+                LoseStreak = int.Parse(obj["lose_streak"].ToString());
             }
 
-            if (((Hashtable)obj).ContainsKey("best_ranking"))
+            if (obj.ContainsKey("best_ranking"))
             {
-                BestRanking = int.Parse(((Hashtable)obj)["best_ranking"].ToString());
+                BestRanking = int.Parse(obj["best_ranking"].ToString());
             }
             else
             {
@@ -49,7 +49,7 @@ namespace HotFix_Common
             NowSeason = new SeasonDetail(obj);
             // lastArena must be present with the season keys, because SeasonDetail reads it
             // without a null check.
-            LastSeason = new SeasonDetail(((Hashtable)obj)["lastArena"] as AMFObject);
+            LastSeason = new SeasonDetail(obj["lastArena"] as AMFObject);
 
         }
     }
@@ -73,30 +73,30 @@ namespace HotFix_Common
         /// </summary>
         public SeasonDetail(AMFObject obj)
         {
-            ArenaLadder = int.Parse(((Hashtable)obj)["arena_ladder"].ToString());
-            ArenaStars = int.Parse(((Hashtable)obj)["arena_stars"].ToString());
-            Win = int.Parse(((Hashtable)obj)["win"].ToString());
+            ArenaLadder = int.Parse(obj["arena_ladder"].ToString());
+            ArenaStars = int.Parse(obj["arena_stars"].ToString());
+            Win = int.Parse(obj["win"].ToString());
 
-            if (((Hashtable)obj).ContainsKey("win_streak"))
+            if (obj.ContainsKey("win_streak"))
             {
-                WinStreak = int.Parse(((Hashtable)obj)["win_streak"].ToString());
+                WinStreak = int.Parse(obj["win_streak"].ToString());
             }
             else
             {
                 WinStreak = 0;
             }
-            if (((Hashtable)obj).ContainsKey("ad_idx"))
+            if (obj.ContainsKey("ad_idx"))
             {
-                Ad_idx = int.Parse(((Hashtable)obj)["ad_idx"].ToString());
+                Ad_idx = int.Parse(obj["ad_idx"].ToString());
             }
             else
             {
                 Ad_idx = 0;
             }
-            Times = int.Parse(((Hashtable)obj)["times"].ToString());
+            Times = int.Parse(obj["times"].ToString());
 
-            if (((Hashtable)obj).ContainsKey("ranking"))
-                Ranking = int.Parse(((Hashtable)obj)["ranking"].ToString());
+            if (obj.ContainsKey("ranking"))
+                Ranking = int.Parse(obj["ranking"].ToString());
             else
                 Ranking = 0;
         }

@@ -42,7 +42,7 @@ namespace HotFix_Common
         /// </summary>
         private void InitAreneCallBack(object data)
         {
-            var o = (AMFObject)((Hashtable)(AMFObject)data)["arena"];
+            var o = (AMFObject)((AMFObject)data)["arena"];
 
             Data = new ArenaDetail(o);
 

@@ -51,25 +51,25 @@ namespace HotFix_Common
         private void readBack(object data)
         {
             var o = (AMFObject)data;
-            var array = ((Hashtable)o)["retval"] as IEnumerable;
+            var array = o["retval"] as IEnumerable;
             // The cursor is updated before any message is parsed.
-            index_ = int.Parse(((Hashtable)o)["index"].ToString());
+            index_ = int.Parse(o["index"].ToString());
             if (array != null)
             {
                 foreach (AMFObject a in array)
                 {
-                    int channel = int.Parse(((Hashtable)a)["channel"].ToString());
+                    int channel = int.Parse(a["channel"].ToString());
                     if (list[channel] == null)
                     {
                         list[channel] = new List<ChatroomDetail>();
                     }
                     ChatroomDetail item = new ChatroomDetail(
-                          int.Parse(((Hashtable)a)["head"].ToString())
-                        , int.Parse(((Hashtable)a)["frame"].ToString())
-                        , int.Parse(((Hashtable)a)["guid"].ToString())
-                        , ((Hashtable)a)["content"].ToString()
-                        , ((Hashtable)a)["name"].ToString()
-                        , int.Parse(((Hashtable)a)["channel"].ToString()));
+                          int.Parse(a["head"].ToString())
+                        , int.Parse(a["frame"].ToString())
+                        , int.Parse(a["guid"].ToString())
+                        , a["content"].ToString()
+                        , a["name"].ToString()
+                        , int.Parse(a["channel"].ToString()));
                     // Messages are only appended, so each list keeps growing across reads.
                     list[channel].Add(item);
                 }
@@ -118,7 +118,7 @@ namespace HotFix_Common
         private void redPrivateBack(object data)
         {
             var o = (AMFObject)data;
-            var list = ((Hashtable)o)["list"] as IEnumerable;
+            var list = o["list"] as IEnumerable;
             List<AMFObject> li = new List<AMFObject>();
             if (list != null)
             {
@@ -147,9 +147,9 @@ namespace HotFix_Common
         {
             var o = (AMFObject)data;
             // The conversation is refreshed only when the reply echoes d_guid.
-            if (((Hashtable)o).ContainsKey("d_guid"))
+            if (o.ContainsKey("d_guid"))
             {
-                int d_guid = int.Parse(((Hashtable)o)["d_guid"].ToString());
+                int d_guid = int.Parse(o["d_guid"].ToString());
                 readPrivate(d_guid);
             }
         }
