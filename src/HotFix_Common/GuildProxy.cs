@@ -294,8 +294,7 @@ namespace HotFix_Common
         private void getApplyCallBack(object data)
         {
             AMFObject obj = (AMFObject)data;
-            IEnumerable apply_list = obj["list"] as IEnumerable;
-            setApplyList(apply_list);
+            setApplyList(obj["list"] as IEnumerable);
             SendNotification(GUILD_APPLY_GET_SUCCESS);
         }
 
