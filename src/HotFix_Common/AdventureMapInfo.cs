@@ -140,7 +140,7 @@ namespace HotFix_Common
         /// </summary>
         public int GetOpenLineSortByID(int id,int level)
         {
-            int num = 0;
+            int count = 0;
             List<AdventureSysDetail> list = GetSysDetailsByLevel(level);
             for (int i = 0; i < list.Count; i++)
             {
@@ -153,9 +153,9 @@ namespace HotFix_Common
                         int d = int.Parse(a);
                         if (d==id)
                         {
-                            num++;
+                            count++;
                             if (GetCompletedByIdx(detail.Id - 1) == 1)
-                                return num;
+                                return count;
                         }
                     }
                 }

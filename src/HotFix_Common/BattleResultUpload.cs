@@ -40,16 +40,16 @@ namespace HotFix_Common
                         // counts every arena match.
                         proxy.updateDaily("1,5,6", 1);
                     }
-                    string bl = XMLManage.Instance.getVal("SELECT_RACE_ARENA");
-                    int index1 = 0;
+                    string savedRace = XMLManage.Instance.getVal("SELECT_RACE_ARENA");
+                    int raceIndex = 0;
                     // A missing or empty setting falls back to index 0. Any stored value must be
                     // 0, 1 or 2 to index the three novice ids.
-                    if (bl != null && bl != "")
+                    if (savedRace != null && savedRace != "")
                     {
-                        index1 = int.Parse(bl);
+                        raceIndex = int.Parse(savedRace);
                     }
                     List<string> ids = new List<string>() { "1", "3", "5" };
-                    proxy.updateNovice(ids[index1], 1);
+                    proxy.updateNovice(ids[raceIndex], 1);
                     break;
                 case RoomType.PVE_BATTLE:
                 case RoomType.PVP_BATTLE:

@@ -51,12 +51,12 @@ namespace HotFix_Common
         private void readBack(object data)
         {
             var o = (AMFObject)data;
-            var array = o["retval"] as IEnumerable;
+            var messages = o["retval"] as IEnumerable;
             // The cursor is updated before any message is parsed.
             index_ = int.Parse(o["index"].ToString());
-            if (array != null)
+            if (messages != null)
             {
-                foreach (AMFObject a in array)
+                foreach (AMFObject a in messages)
                 {
                     int channel = int.Parse(a["channel"].ToString());
                     if (list[channel] == null)

@@ -96,10 +96,10 @@ public class GuildInfo
         member_list = new List<GuildMember>();
         // A missing or non-list "members" value leaves an empty member list. Each call replaces
         // the previous list.
-        IEnumerable guild = obj["members"] as IEnumerable;
-        if (guild != null)
+        IEnumerable members = obj["members"] as IEnumerable;
+        if (members != null)
         {
-            foreach (var item in guild)
+            foreach (var item in members)
             {
                 GuildMember gmember = new GuildMember((AMFObject)item);
                 this.member_list.Add(gmember);
