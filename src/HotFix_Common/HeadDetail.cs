@@ -37,9 +37,9 @@ namespace HotFix_Common
         /// </summary>
         public HeadDetail(AMFObject obj)
         {
-            Head_id = int.Parse(((Hashtable)obj)["head_id"].ToString());
-            Overdue_stamp = int.Parse(((Hashtable)obj)["overdue_stamp"].ToString());
-            Catalog = int.Parse(((Hashtable)obj)["catalog"].ToString());
+            Head_id = int.Parse(obj["head_id"].ToString());
+            Overdue_stamp = int.Parse(obj["overdue_stamp"].ToString());
+            Catalog = int.Parse(obj["catalog"].ToString());
         }
 
         /// <summary>

@@ -29,7 +29,7 @@ namespace HotFix_Common
                 {
                     foreach (object entry in ie)
                     {
-                        Hashtable ht = (Hashtable)(AMFObject)entry;
+                        Hashtable ht = (AMFObject)entry;
                         int id = int.Parse(ht["item_id"].ToString());
                         int amount = int.Parse(ht["amount"].ToString());
                         ItemDetail item = new ItemDetail(id, amount);

@@ -35,7 +35,7 @@ namespace HotFix_Common
         private void initItemsCallBack(object amfData)
         {
             // "list" must be an AMFObject; the direct cast throws otherwise.
-            AMFObject info1 = (AMFObject)((Hashtable)(AMFObject)amfData)["list"];
+            AMFObject info1 = (AMFObject)((AMFObject)amfData)["list"];
             this.info = new ItemInfo(info1);
             SendNotification("PROXY_INIT_SUCCESS", "ItemProxy_ init");
         }

@@ -37,7 +37,7 @@ namespace HotFix_Common
 		{
 			// If the reply has no "list", the previous Log_list is kept. Only a reply that has one
 			// replaces it.
-			System.Collections.IEnumerable list = (((Hashtable)((AMFObject)data))["list"]) as System.Collections.IEnumerable;
+			System.Collections.IEnumerable list = (((AMFObject)data)["list"]) as System.Collections.IEnumerable;
 			if (list != null) 
 			{
 				Log_list = new List<LogDetail>();
@@ -65,7 +65,7 @@ namespace HotFix_Common
 			// Unlike getArenaLogCallback, this clears the list first, so a reply without "list"
 			// leaves it empty.
 			Log_list = new List<LogDetail>();
-			System.Collections.IEnumerable list = (((Hashtable)((AMFObject)data))["list"]) as System.Collections.IEnumerable;
+			System.Collections.IEnumerable list = (((AMFObject)data)["list"]) as System.Collections.IEnumerable;
 			if (list != null) 
 			{
 				foreach (AMFObject itemOjb in list) {

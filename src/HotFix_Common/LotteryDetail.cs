@@ -34,23 +34,23 @@ namespace HotFix_Common
         public LotteryDetail(int tag, AMFObject data)
         {
             Tag = tag;
-            Icon_type = int.Parse(((Hashtable)data)["icon_type"].ToString());
-            Icon = ((Hashtable)data)["icon"].ToString();
-            Loots = ((Hashtable)data)["loots"].ToString();
-            Frame = ((Hashtable)data)["frame"].ToString();
-            Box = int.Parse(((Hashtable)data)["box"].ToString());
+            Icon_type = int.Parse(data["icon_type"].ToString());
+            Icon = data["icon"].ToString();
+            Loots = data["loots"].ToString();
+            Frame = data["frame"].ToString();
+            Box = int.Parse(data["box"].ToString());
         }
         /// <summary>
         /// Requires "tag" plus the same five keys; a missing key makes ToString throw.
         /// </summary>
         public LotteryDetail(AMFObject data)
         {
-            Tag = int.Parse(((Hashtable)data)["tag"].ToString());
-            Icon_type = int.Parse(((Hashtable)data)["icon_type"].ToString());
-            Icon = ((Hashtable)data)["icon"].ToString();
-            Loots = ((Hashtable)data)["loots"].ToString();
-            Frame = ((Hashtable)data)["frame"].ToString();
-            Box = int.Parse(((Hashtable)data)["box"].ToString());
+            Tag = int.Parse(data["tag"].ToString());
+            Icon_type = int.Parse(data["icon_type"].ToString());
+            Icon = data["icon"].ToString();
+            Loots = data["loots"].ToString();
+            Frame = data["frame"].ToString();
+            Box = int.Parse(data["box"].ToString());
         }
     }
 }

@@ -69,7 +69,7 @@ namespace HotFix_Common
 			// The list is replaced before parsing, so a reply without "list" gives an empty list,
 			// not null.
 			list_ = new List<MailDetail>();
-			System.Collections.IEnumerable arr = (((Hashtable)(data as AMFObject))["list"]) as System.Collections.IEnumerable;
+			System.Collections.IEnumerable arr = ((data as AMFObject)["list"]) as System.Collections.IEnumerable;
 			if (arr != null) {
 				foreach (AMFObject itemOjb in arr) {
 					MailDetail temp = new MailDetail (itemOjb);
