@@ -35,8 +35,8 @@ namespace HotFix_Common
         private void initItemsCallBack(object amfData)
         {
             // "list" must be an AMFObject; the direct cast throws otherwise.
-            AMFObject info1 = (AMFObject)((AMFObject)amfData)["list"];
-            this.info = new ItemInfo(info1);
+            AMFObject list = (AMFObject)((AMFObject)amfData)["list"];
+            this.info = new ItemInfo(list);
             SendNotification("PROXY_INIT_SUCCESS", "ItemProxy_ init");
         }
     }

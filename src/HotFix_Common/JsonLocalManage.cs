@@ -17,8 +17,8 @@ namespace HotFix_Common
         /// <summary>Adds an entry: what failed, its kind and the command.</summary>
         public void Change(string error, string type, string command)
         {
-            string text = GetJsonToString();
-            JArray log = text == "" ? new JArray() : JArray.Parse(text);
+            string json = GetJsonToString();
+            JArray log = json == "" ? new JArray() : JArray.Parse(json);
             log.Add(new JObject { { "error", error }, { "type", type }, { "command", command }, { "time", System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() } });
             ResetJson(log.ToString());
         }

@@ -58,7 +58,7 @@ namespace HotFix_Common
                     // Arena rows pass fixed values for the last two constructor arguments, where
                     // adventure rows read "max_level" and "type". Every other field must be
                     // present and numeric.
-                    PlayerDetail friend = new PlayerDetail(
+                    PlayerDetail player = new PlayerDetail(
                         int.Parse(col["guid"].ToString()),
                         col["char_name"].ToString(),
                         int.Parse(col["level"].ToString()),
@@ -73,7 +73,7 @@ namespace HotFix_Common
                         0,
                         1);
 
-                    List.Add(friend);
+                    List.Add(player);
                 }
 
             }
@@ -101,7 +101,7 @@ namespace HotFix_Common
                 {
                     // Same row shape as the arena ladder, except that "max_level" and "type" come
                     // from the response and must be present.
-                    PlayerDetail friend = new PlayerDetail(
+                    PlayerDetail player = new PlayerDetail(
                         int.Parse(col["guid"].ToString()),
                         col["char_name"].ToString(),
                         int.Parse(col["level"].ToString()),
@@ -116,7 +116,7 @@ namespace HotFix_Common
                         int.Parse(col["max_level"].ToString()),
                         int.Parse(col["type"].ToString()));
 
-                    List.Add(friend);
+                    List.Add(player);
                 }
 
             }
