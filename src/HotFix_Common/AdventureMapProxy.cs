@@ -38,10 +38,10 @@ namespace HotFix_Common
 		private void InitCallBack(object data)
 		{
 			AMFObject result = (AMFObject)data;
-			AMFObject info = ((Hashtable)result)["info"] as AMFObject;
+			AMFObject info = result["info"] as AMFObject;
 			// Every key read here must be present: a missing key makes ToString throw on null, and
 			// int.Parse throws on non-integer text. completed_idxs is kept as raw text.
-			this.Info = new AdventureMapInfo(int.Parse(((Hashtable)info)["hp"].ToString()), ((Hashtable)info)["completed_idxs"].ToString(), int.Parse(((Hashtable)info)["troop_idx"].ToString()), int.Parse(((Hashtable)info)["max_level"].ToString()), int.Parse(((Hashtable)info)["win_all"].ToString()), int.Parse(((Hashtable)info)["type"].ToString()), result);
+			this.Info = new AdventureMapInfo(int.Parse(info["hp"].ToString()), info["completed_idxs"].ToString(), int.Parse(info["troop_idx"].ToString()), int.Parse(info["max_level"].ToString()), int.Parse(info["win_all"].ToString()), int.Parse(info["type"].ToString()), result);
 			// PROXY_INIT_SUCCESS is sent only after the help file has loaded, so listeners always
 			// find basicCardHelp filled.
 			SimpleLoader.LoadTextAsync("Json/basic_adventure_card_help.json", delegate(string CardHelpJson)
@@ -62,9 +62,9 @@ namespace HotFix_Common
 		private void getAdInfoCallBack(object data)
 		{
 			AMFObject result = (AMFObject)data;
-			AMFObject info = ((Hashtable)result)["info"] as AMFObject;
+			AMFObject info = result["info"] as AMFObject;
 			// Same parsing as InitCallBack, but the help file is not reloaded.
-			this.Info = new AdventureMapInfo(int.Parse(((Hashtable)info)["hp"].ToString()), ((Hashtable)info)["completed_idxs"].ToString(), int.Parse(((Hashtable)info)["troop_idx"].ToString()), int.Parse(((Hashtable)info)["max_level"].ToString()), int.Parse(((Hashtable)info)["win_all"].ToString()), int.Parse(((Hashtable)info)["type"].ToString()), result);
+			this.Info = new AdventureMapInfo(int.Parse(info["hp"].ToString()), info["completed_idxs"].ToString(), int.Parse(info["troop_idx"].ToString()), int.Parse(info["max_level"].ToString()), int.Parse(info["win_all"].ToString()), int.Parse(info["type"].ToString()), result);
 			base.SendNotification(AdventureMapProxy.GET_INFO_SUCCESS);
 		}
 
@@ -72,9 +72,9 @@ namespace HotFix_Common
 		{
 			List<object> param = new List<object>();
 			AMFObject ao = new AMFObject();
-			((Hashtable)ao).Add("troop_id", troopId);
-			((Hashtable)ao).Add("id", id);
-			((Hashtable)ao).Add("map_select_troop_idx", map_select_troop_idx);
+			ao.Add("troop_id", troopId);
+			ao.Add("id", id);
+			ao.Add("map_select_troop_idx", map_select_troop_idx);
 			param.Add(ao);
 			RemoteClient.Instance.doCall("adventure_map.getMapInfo", param, new Action<object>(this.getMapInfoCallBack), "", true, false, btn);
 		}
@@ -83,86 +83,86 @@ namespace HotFix_Common
 		{
 			AMFObject result = (AMFObject)data;
 			MapInfo mapInfo = new MapInfo();
-			mapInfo.Catalog = (MapCatalog)int.Parse(((Hashtable)result)["catalog"].ToString());
-			mapInfo.MapId = int.Parse(((Hashtable)result)["map_id"].ToString());
-			mapInfo.Ad_id = int.Parse(((Hashtable)result)["ad_id"].ToString());
-			mapInfo.victory = new MapVictoryCondition(int.Parse(((Hashtable)result)["victory"].ToString()));
+			mapInfo.Catalog = (MapCatalog)int.Parse(result["catalog"].ToString());
+			mapInfo.MapId = int.Parse(result["map_id"].ToString());
+			mapInfo.Ad_id = int.Parse(result["ad_id"].ToString());
+			mapInfo.victory = new MapVictoryCondition(int.Parse(result["victory"].ToString()));
 			mapInfo.IsAdventure = true;
 			// Troop_idx is overwritten from the reply before the select-cards key below uses it,
 			// so this line must stay ahead of it.
-			this.Info.Troop_idx = int.Parse(((Hashtable)result)["troop_id"].ToString());
+			this.Info.Troop_idx = int.Parse(result["troop_id"].ToString());
 			GameInitPacket gameInitPacket = new GameInitPacket();
 			gameInitPacket.GameType = RoomType.Campaign;
-			gameInitPacket.Map = int.Parse(((Hashtable)result)["map"].ToString());
+			gameInitPacket.Map = int.Parse(result["map"].ToString());
 			gameInitPacket.Treasure = 0;
 			mapInfo.MapSkin = gameInitPacket.Map;
 			// The seed is the current Unix time in milliseconds, so each map request yields a
 			// different seed.
 			gameInitPacket.Randomseed = (long)((DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalMilliseconds);
-			if (((Hashtable)result).ContainsKey("select_cards"))
+			if (result.ContainsKey("select_cards"))
 			{
 				// The troop key is offset by 3000, for example troop_id 2 gives 3002.
-				MapSelectCardsUtils.Instance.SetData(mapInfo.MapId, this.Info.Troop_idx + 3000, ((Hashtable)result)["select_cards"] as object[]);
+				MapSelectCardsUtils.Instance.SetData(mapInfo.MapId, this.Info.Troop_idx + 3000, result["select_cards"] as object[]);
 			}
-			IEnumerable entries = ((Hashtable)result)["players"] as IEnumerable;
+			IEnumerable entries = result["players"] as IEnumerable;
 			if (entries != null)
 			{
 				foreach (object playerEntry in entries)
 				{
 					AMFObject player = (AMFObject)playerEntry;
 					PlayerPacket playerPacket = new PlayerPacket();
-					playerPacket.PlayerId = int.Parse(((Hashtable)player)["playerId"].ToString());
-					playerPacket.NickName = ByteString.CopyFromUtf8(((Hashtable)player)["nickName"].ToString());
-					playerPacket.Avatar = ByteString.CopyFromUtf8(((Hashtable)player)["avatar"].ToString());
-					playerPacket.Frame = int.Parse(((Hashtable)player)["frame"].ToString());
-					playerPacket.Race = int.Parse(((Hashtable)player)["race"].ToString());
-					playerPacket.Team = int.Parse(((Hashtable)player)["team"].ToString());
-					playerPacket.Base = int.Parse(((Hashtable)player)["base"].ToString());
+					playerPacket.PlayerId = int.Parse(player["playerId"].ToString());
+					playerPacket.NickName = ByteString.CopyFromUtf8(player["nickName"].ToString());
+					playerPacket.Avatar = ByteString.CopyFromUtf8(player["avatar"].ToString());
+					playerPacket.Frame = int.Parse(player["frame"].ToString());
+					playerPacket.Race = int.Parse(player["race"].ToString());
+					playerPacket.Team = int.Parse(player["team"].ToString());
+					playerPacket.Base = int.Parse(player["base"].ToString());
 					// Default ladder when the entry has no arenaLadder.
 					playerPacket.ArenaLadder = 13;
 					RoleProxy roleProxy = (RoleProxy)base.Facade.RetrieveProxy("RoleProxy");
 					// Month card status comes from the local role and is applied to every player
 					// entry, opponents included.
 					playerPacket.MonthCard = ((roleProxy.Data.Month_stamp() > 0L) ? 1 : 0);
-					if (((Hashtable)player).ContainsKey("arenaLadder"))
+					if (player.ContainsKey("arenaLadder"))
 					{
-						playerPacket.ArenaLadder = int.Parse(((Hashtable)player)["arenaLadder"].ToString());
+						playerPacket.ArenaLadder = int.Parse(player["arenaLadder"].ToString());
 					}
-					if (((Hashtable)player).ContainsKey("arenaStars"))
+					if (player.ContainsKey("arenaStars"))
 					{
-						playerPacket.ArenaStars = int.Parse(((Hashtable)player)["arenaStars"].ToString());
+						playerPacket.ArenaStars = int.Parse(player["arenaStars"].ToString());
 					}
-					if (((Hashtable)player).ContainsKey("aiOpen"))
+					if (player.ContainsKey("aiOpen"))
 					{
-						playerPacket.AiOpen = int.Parse(((Hashtable)player)["aiOpen"].ToString());
+						playerPacket.AiOpen = int.Parse(player["aiOpen"].ToString());
 					}
-					if (((Hashtable)player).ContainsKey("unit_effects"))
+					if (player.ContainsKey("unit_effects"))
 					{
-						playerPacket.UnitEffects = ByteString.CopyFromUtf8(((Hashtable)player)["unit_effects"].ToString());
+						playerPacket.UnitEffects = ByteString.CopyFromUtf8(player["unit_effects"].ToString());
 					}
-					if (((Hashtable)player).ContainsKey("energyRecovery"))
+					if (player.ContainsKey("energyRecovery"))
 					{
-						playerPacket.EnergyFreq = int.Parse(((Hashtable)player)["energyRecovery"].ToString());
+						playerPacket.EnergyFreq = int.Parse(player["energyRecovery"].ToString());
 					}
-					if (((Hashtable)player).ContainsKey("cardAddFreq"))
+					if (player.ContainsKey("cardAddFreq"))
 					{
-						playerPacket.CardAddFreq = int.Parse(((Hashtable)player)["cardAddFreq"].ToString());
+						playerPacket.CardAddFreq = int.Parse(player["cardAddFreq"].ToString());
 					}
-					if (((Hashtable)player).ContainsKey("aiTime"))
+					if (player.ContainsKey("aiTime"))
 					{
-						playerPacket.AiTime = int.Parse(((Hashtable)player)["aiTime"].ToString());
+						playerPacket.AiTime = int.Parse(player["aiTime"].ToString());
 					}
-					if (((Hashtable)player).ContainsKey("adventure"))
+					if (player.ContainsKey("adventure"))
 					{
-						playerPacket.Adventure = int.Parse(((Hashtable)player)["adventure"].ToString());
+						playerPacket.Adventure = int.Parse(player["adventure"].ToString());
 					}
-					if (((Hashtable)player).ContainsKey("arenaLevel"))
+					if (player.ContainsKey("arenaLevel"))
 					{
-						playerPacket.ArenaLevel = int.Parse(((Hashtable)player)["arenaLevel"].ToString());
+						playerPacket.ArenaLevel = int.Parse(player["arenaLevel"].ToString());
 					}
-					if (((Hashtable)player).ContainsKey("boss_id"))
+					if (player.ContainsKey("boss_id"))
 					{
-						playerPacket.BossUnitId = int.Parse(((Hashtable)player)["boss_id"].ToString());
+						playerPacket.BossUnitId = int.Parse(player["boss_id"].ToString());
 					}
 					RoleProxy roleProxy2 = (RoleProxy)base.Facade.RetrieveProxy("RoleProxy");
 					// On map 4 the local player's boss is forced to 3001. This runs after boss_id
@@ -173,33 +173,33 @@ namespace HotFix_Common
 					}
 					// The skin is applied only when the key exists and its value is non-null;
 					// otherwise BossSkin keeps its default.
-					if (((Hashtable)player).ContainsKey("boss_skin") && ((Hashtable)player)["boss_skin"] != null)
+					if (player.ContainsKey("boss_skin") && player["boss_skin"] != null)
 					{
-						playerPacket.BossSkin = ByteString.CopyFromUtf8(((Hashtable)player)["boss_skin"].ToString());
+						playerPacket.BossSkin = ByteString.CopyFromUtf8(player["boss_skin"].ToString());
 					}
-					if (((Hashtable)player).ContainsKey("boss_level"))
+					if (player.ContainsKey("boss_level"))
 					{
-						playerPacket.RaceLevel = int.Parse(((Hashtable)player)["boss_level"].ToString());
+						playerPacket.RaceLevel = int.Parse(player["boss_level"].ToString());
 					}
 					// Scale falls back to 1 when the server omits it.
-					if (((Hashtable)player).ContainsKey("boss_scale"))
+					if (player.ContainsKey("boss_scale"))
 					{
-						playerPacket.BossScale = float.Parse(((Hashtable)player)["boss_scale"].ToString());
+						playerPacket.BossScale = float.Parse(player["boss_scale"].ToString());
 					}
 					else
 					{
 						playerPacket.BossScale = 1f;
 					}
 					// A player with no "cards" list enters the game with an empty deck.
-					IEnumerable cards = ((Hashtable)player)["cards"] as IEnumerable;
+					IEnumerable cards = player["cards"] as IEnumerable;
 					if (cards != null)
 					{
 						foreach (object cardEntry in cards)
 						{
 							AMFObject card = (AMFObject)cardEntry;
 							CardPacket cardPacket = new CardPacket();
-							cardPacket.CardId = int.Parse(((Hashtable)card)["cardId"].ToString());
-							cardPacket.Level = int.Parse(((Hashtable)card)["level"].ToString());
+							cardPacket.CardId = int.Parse(card["cardId"].ToString());
+							cardPacket.Level = int.Parse(card["level"].ToString());
 							playerPacket.Cards.Add(cardPacket);
 						}
 					}
@@ -214,7 +214,7 @@ namespace HotFix_Common
 				// RespawnList1 is always created for these catalogs, even without data.
 				// RespawnList2, CardList1 and CardList2 stay null when their key is absent.
 				mapInfo.RespawnList1 = new List<MapRespawnList>();
-				entries = (((Hashtable)result)["respawnlist1"] as IEnumerable);
+				entries = (result["respawnlist1"] as IEnumerable);
 				if (entries != null)
 				{
 					Fix64 totalTime1 = Fix64.Zero;
@@ -224,12 +224,12 @@ namespace HotFix_Common
 						MapRespawnList mapRespawnList = new MapRespawnList();
 						// "time" is a delay since the previous entry, and time holds the running
 						// total. Example: delays 5, 3, 10 give times 5, 8, 18.
-						mapRespawnList.incTime = (Fix64)((long)int.Parse(((Hashtable)respawn)["time"].ToString()));
+						mapRespawnList.incTime = (Fix64)((long)int.Parse(respawn["time"].ToString()));
 						totalTime1 += mapRespawnList.incTime;
 						mapRespawnList.time = totalTime1;
 						// "card" is JSON text of pairs; only the first two values of each pair are
 						// read.
-						JArray units = JArray.Parse(((Hashtable)respawn)["card"].ToString());
+						JArray units = JArray.Parse(respawn["card"].ToString());
 						for (int i = 0; i < units.Count; i++)
 						{
 							mapRespawnList.List.Add(new MapRespawnUnit(int.Parse(units[i][0].ToString()), int.Parse(units[i][1].ToString())));
@@ -237,7 +237,7 @@ namespace HotFix_Common
 						mapInfo.RespawnList1.Add(mapRespawnList);
 					}
 				}
-				entries = (((Hashtable)result)["respawnlist2"] as IEnumerable);
+				entries = (result["respawnlist2"] as IEnumerable);
 				if (entries != null)
 				{
 					mapInfo.RespawnList2 = new List<MapRespawnList>();
@@ -246,10 +246,10 @@ namespace HotFix_Common
 					{
 						AMFObject respawn = (AMFObject)entry;
 						MapRespawnList mapRespawnList2 = new MapRespawnList();
-						mapRespawnList2.incTime = (Fix64)((long)int.Parse(((Hashtable)respawn)["time"].ToString()));
+						mapRespawnList2.incTime = (Fix64)((long)int.Parse(respawn["time"].ToString()));
 						totalTime2 += mapRespawnList2.incTime;
 						mapRespawnList2.time = totalTime2;
-						JArray units = JArray.Parse(((Hashtable)respawn)["card"].ToString());
+						JArray units = JArray.Parse(respawn["card"].ToString());
 						for (int j = 0; j < units.Count; j++)
 						{
 							mapRespawnList2.List.Add(new MapRespawnUnit(int.Parse(units[j][0].ToString()), int.Parse(units[j][1].ToString())));
@@ -257,7 +257,7 @@ namespace HotFix_Common
 						mapInfo.RespawnList2.Add(mapRespawnList2);
 					}
 				}
-				entries = (((Hashtable)result)["cardList1"] as IEnumerable);
+				entries = (result["cardList1"] as IEnumerable);
 				if (entries != null)
 				{
 					mapInfo.CardList1 = new List<MapCardList>();
@@ -266,10 +266,10 @@ namespace HotFix_Common
 					{
 						AMFObject cardGroup = (AMFObject)entry;
 						MapCardList mapCardList = new MapCardList();
-						mapCardList.incTime = (Fix64)((long)int.Parse(((Hashtable)cardGroup)["time"].ToString()));
+						mapCardList.incTime = (Fix64)((long)int.Parse(cardGroup["time"].ToString()));
 						totalTime3 += mapCardList.incTime;
 						mapCardList.time = totalTime3;
-						JArray mapCards = JArray.Parse(((Hashtable)cardGroup)["card"].ToString());
+						JArray mapCards = JArray.Parse(cardGroup["card"].ToString());
 						for (int k = 0; k < mapCards.Count; k++)
 						{
 							mapCardList.List.Add(new MapCard(int.Parse(mapCards[k][0].ToString()), int.Parse(mapCards[k][1].ToString())));
@@ -277,7 +277,7 @@ namespace HotFix_Common
 						mapInfo.CardList1.Add(mapCardList);
 					}
 				}
-				entries = (((Hashtable)result)["cardList2"] as IEnumerable);
+				entries = (result["cardList2"] as IEnumerable);
 				if (entries != null)
 				{
 					mapInfo.CardList2 = new List<MapCardList>();
@@ -286,10 +286,10 @@ namespace HotFix_Common
 					{
 						AMFObject cardGroup = (AMFObject)entry;
 						MapCardList mapCardList2 = new MapCardList();
-						mapCardList2.incTime = (Fix64)((long)int.Parse(((Hashtable)cardGroup)["time"].ToString()));
+						mapCardList2.incTime = (Fix64)((long)int.Parse(cardGroup["time"].ToString()));
 						totalTime4 += mapCardList2.incTime;
 						mapCardList2.time = totalTime4;
-						JArray mapCards = JArray.Parse(((Hashtable)cardGroup)["card"].ToString());
+						JArray mapCards = JArray.Parse(cardGroup["card"].ToString());
 						for (int l = 0; l < mapCards.Count; l++)
 						{
 							mapCardList2.List.Add(new MapCard(int.Parse(mapCards[l][0].ToString()), int.Parse(mapCards[l][1].ToString())));
@@ -306,8 +306,8 @@ namespace HotFix_Common
 		{
 			List<object> param = new List<object>();
 			AMFObject ao = new AMFObject();
-			((Hashtable)ao).Add("id", ad_id);
-			((Hashtable)ao).Add("win", win);
+			ao.Add("id", ad_id);
+			ao.Add("win", win);
 			param.Add(ao);
 			// A battle result; win is sent as an int.
 			RemoteClient.Instance.doCall("adventure_map.battle", param, new Action<object>(this.logSaveCallBack), "", false, false, null);
@@ -317,41 +317,41 @@ namespace HotFix_Common
 		{
 			AMFObject result = (AMFObject)data;
 			// Only fields present in the reply are updated; absent ones keep their earlier values.
-			if (((Hashtable)result).ContainsKey("hp"))
+			if (result.ContainsKey("hp"))
 			{
-				this.Info.Hp = int.Parse(((Hashtable)result)["hp"].ToString());
+				this.Info.Hp = int.Parse(result["hp"].ToString());
 			}
-			if (((Hashtable)result).ContainsKey("completed_idxs"))
+			if (result.ContainsKey("completed_idxs"))
 			{
 				// Each character of the string becomes one entry.
-				this.Info.Completed_idxs = ((Hashtable)result)["completed_idxs"].ToString().ToCharArray();
+				this.Info.Completed_idxs = result["completed_idxs"].ToString().ToCharArray();
 			}
 			// ad_type is updated before the reward key is built, so the key uses the new type.
-			if (((Hashtable)result).ContainsKey("type"))
+			if (result.ContainsKey("type"))
 			{
-				this.Info.ad_type = int.Parse(((Hashtable)result)["type"].ToString());
+				this.Info.ad_type = int.Parse(result["type"].ToString());
 			}
-			if (((Hashtable)result).ContainsKey("sys_info"))
+			if (result.ContainsKey("sys_info"))
 			{
-				this.Info.SetAdSysList(((Hashtable)result)["sys_info"]);
+				this.Info.SetAdSysList(result["sys_info"]);
 			}
-			if (((Hashtable)result).ContainsKey("max_level"))
+			if (result.ContainsKey("max_level"))
 			{
-				this.Info.Max_level = int.Parse(((Hashtable)result)["max_level"].ToString());
+				this.Info.Max_level = int.Parse(result["max_level"].ToString());
 			}
 			// Example: type 2 and idx 5 give "2_5". The reply must contain "idx", or ToString
 			// throws on null.
-			string rewardKey = this.Info.ad_type.ToString() + "_" + ((Hashtable)result)["idx"].ToString();
+			string rewardKey = this.Info.ad_type.ToString() + "_" + result["idx"].ToString();
 			bool alreadyRewarded = this.MapRewardList.Contains(rewardKey);
 			if (!alreadyRewarded)
 			{
 				this.MapRewardList.Add(rewardKey);
 			}
 			// Loot is processed only when the reply carries both err_special and loots.
-			if (((Hashtable)result).ContainsKey("err_special") && ((Hashtable)result).ContainsKey("loots"))
+			if (result.ContainsKey("err_special") && result.ContainsKey("loots"))
 			{
 				// Comma-separated entries, each parsed by RewardItem.
-				string[] loots = ((Hashtable)result)["loots"].ToString().Split(new char[]
+				string[] loots = result["loots"].ToString().Split(new char[]
 				{
 					','
 				});
@@ -415,14 +415,14 @@ namespace HotFix_Common
 			AMFObject result = (AMFObject)data;
 			// The list is replaced on every call and is empty when the reply has no "list".
 			this.Info.rankingList = new List<RankingDetail>();
-			IEnumerable entries = ((Hashtable)result)["list"] as IEnumerable;
+			IEnumerable entries = result["list"] as IEnumerable;
 			if (entries != null)
 			{
 				foreach (object entry in entries)
 				{
 					AMFObject row = (AMFObject)entry;
 					// Every field of a row is required; a missing or non-numeric value throws.
-					RankingDetail detail = new RankingDetail(new PlayerDetail(int.Parse(((Hashtable)row)["d_playerguid"].ToString()), ((Hashtable)row)["char_name"].ToString(), int.Parse(((Hashtable)row)["level"].ToString()), int.Parse(((Hashtable)row)["arena_stars"].ToString()), int.Parse(((Hashtable)row)["arena_ladder"].ToString()), int.Parse(((Hashtable)row)["frame"].ToString()), int.Parse(((Hashtable)row)["head"].ToString()), long.Parse(((Hashtable)row)["heart"].ToString()), int.Parse(((Hashtable)row)["ranking"].ToString()), int.Parse(((Hashtable)row)["idx"].ToString()), int.Parse(((Hashtable)row)["bVip"].ToString()), 0, 1), ((Hashtable)row)["desc"].ToString());
+					RankingDetail detail = new RankingDetail(new PlayerDetail(int.Parse(row["d_playerguid"].ToString()), row["char_name"].ToString(), int.Parse(row["level"].ToString()), int.Parse(row["arena_stars"].ToString()), int.Parse(row["arena_ladder"].ToString()), int.Parse(row["frame"].ToString()), int.Parse(row["head"].ToString()), long.Parse(row["heart"].ToString()), int.Parse(row["ranking"].ToString()), int.Parse(row["idx"].ToString()), int.Parse(row["bVip"].ToString()), 0, 1), row["desc"].ToString());
 					this.Info.rankingList.Add(detail);
 				}
 			}
@@ -442,9 +442,9 @@ namespace HotFix_Common
 			AMFObject result = (AMFObject)data;
 			// Hp changes only when the reply includes it, but the success notification is sent
 			// either way.
-			if (((Hashtable)result).ContainsKey("hp"))
+			if (result.ContainsKey("hp"))
 			{
-				this.Info.Hp = int.Parse(((Hashtable)result)["hp"].ToString());
+				this.Info.Hp = int.Parse(result["hp"].ToString());
 			}
 			base.SendNotification(AdventureMapProxy.AD_BUY_TILI_SUCCESS);
 		}
