@@ -45,15 +45,15 @@ namespace HotFix_Common
 
                 // Each init rebuilds the list. A reply without "list" gives an empty list.
                 info.List = new List<RaceDetail>();
-                System.Collections.IEnumerable list = (((Hashtable)(AMFObject)data)["list"]) as System.Collections.IEnumerable;
+                System.Collections.IEnumerable list = (((AMFObject)data)["list"]) as System.Collections.IEnumerable;
                 if (list != null)
                 {
                     foreach (AMFObject itemOjb in list)
                     {
                         // race_id and level arrive as values whose text must parse as int;
                         // anything else throws.
-                        RaceDetail temp = new RaceDetail(int.Parse(((Hashtable)itemOjb)["race_id"].ToString()),
-                            int.Parse(((Hashtable)itemOjb)["level"].ToString()));
+                        RaceDetail temp = new RaceDetail(int.Parse(itemOjb["race_id"].ToString()),
+                            int.Parse(itemOjb["level"].ToString()));
                         info.List.Add(temp);
                     }
                 }

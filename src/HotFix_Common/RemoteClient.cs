@@ -64,7 +64,7 @@ namespace HotFix_Common
                 UnityTools.Log("AMFObject: null");
                 return;
             }
-            foreach (DictionaryEntry item in (Hashtable)obj)
+            foreach (DictionaryEntry item in obj)
             {
                 UnityTools.Log(item.Key + " : " + item.Value);
             }

@@ -21,11 +21,11 @@ namespace HotFix_Common
         /// </summary>
         public RoleRewardDetail(AMFObject obj)
         {
-            Id = int.Parse(((Hashtable)obj)["id"].ToString());
-            Sort = int.Parse(((Hashtable)obj)["sort"].ToString());
-            Extra = ((Hashtable)obj)["extra"].ToString();
-            Data = ((Hashtable)obj)["data"].ToString();
-            Stamp = long.Parse(((Hashtable)obj)["stamp"].ToString());
+            Id = int.Parse(obj["id"].ToString());
+            Sort = int.Parse(obj["sort"].ToString());
+            Extra = obj["extra"].ToString();
+            Data = obj["data"].ToString();
+            Stamp = long.Parse(obj["stamp"].ToString());
         }
     }
 }

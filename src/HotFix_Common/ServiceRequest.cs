@@ -48,7 +48,7 @@ namespace HotFix_Common
             {
                 Btn.GetComponent<Image>().material = LoadPreloadRes.getInstance().Gray;
             }
-            ((Hashtable)(data[0] as AMFObject)).Add("locale", LocaleManager.GetCurrentLocaleSuffix());
+            (data[0] as AMFObject).Add("locale", LocaleManager.GetCurrentLocaleSuffix());
             // With a named service only locale is added. Platform, guid, version and account
             // fields go out only through the default service.
             if (services != "")
@@ -60,17 +60,17 @@ namespace HotFix_Common
             else
             {
                 // platform is the one key checked first, so a caller may supply its own.
-                if (!((Hashtable)(data[0] as AMFObject)).ContainsKey(@"platform"))
+                if (!(data[0] as AMFObject).ContainsKey(@"platform"))
                 {
-                    ((Hashtable)(data[0] as AMFObject)).Add("platform", SDKManager.Instance.GetPlatformName());
+                    (data[0] as AMFObject).Add("platform", SDKManager.Instance.GetPlatformName());
                 }
                 // A guid of zero or less is left out of the payload.
                 if (guid > 0)
                 {
-                    ((Hashtable)(data[0] as AMFObject)).Add("guid", guid);    
+                    (data[0] as AMFObject).Add("guid", guid);    
                 }
-                ((Hashtable)(data[0] as AMFObject)).Add("app_version", VersionConfig.app_version);
-                ((Hashtable)(data[0] as AMFObject)).Add("res_version", VersionConfig.res_version);
+                (data[0] as AMFObject).Add("app_version", VersionConfig.app_version);
+                (data[0] as AMFObject).Add("res_version", VersionConfig.res_version);
 
                 AccountProxy accountProxy = Facade.Instance.RetrieveProxy("AccountProxy") as AccountProxy;
                 if(accountProxy != null)
@@ -78,11 +78,11 @@ namespace HotFix_Common
                     // Account fields are sent only when set: sig_uid non-zero, auth_key non-empty.
                     if (accountProxy.sig_uid != 0)
                     {
-                        ((Hashtable)(data[0] as AMFObject)).Add("sig_uid", accountProxy.sig_uid);
+                        (data[0] as AMFObject).Add("sig_uid", accountProxy.sig_uid);
                     }
                     if (accountProxy.auth_key != "")
                     {
-                        ((Hashtable)(data[0] as AMFObject)).Add("auth_key", accountProxy.auth_key);
+                        (data[0] as AMFObject).Add("auth_key", accountProxy.auth_key);
                     }
                 }
                 // With bAdvanced set, the payload is filled in but this method sends nothing and
@@ -393,7 +393,7 @@ namespace HotFix_Common
                                                 + "|";
                                         // The log line carries the command and every non-null
                                         // request field.
-                                        foreach (DictionaryEntry item in (Hashtable)(_data[0] as AMFObject))
+                                        foreach (DictionaryEntry item in _data[0] as AMFObject)
                                         {
                                             if (item.Value != null)
                                             {
@@ -581,7 +581,7 @@ namespace HotFix_Common
             Facade.Instance.SendNotification("SERVICE_LINK_ERROR");
             if (obj != null)
             {
-                foreach (DictionaryEntry item in (Hashtable)obj)
+                foreach (DictionaryEntry item in obj)
                 {
                     if (item.Value != null)
                     {
