@@ -32,7 +32,7 @@ namespace HotFix_Common
 			List<object> param = new List<object>();
 			AMFObject ao = new AMFObject();
 			param.Add(ao);
-			RemoteClient.Instance.doCall("adventure_map.getInfo", param, new Action<object>(this.InitCallBack), "", true, false, null);
+			RemoteClient.Instance.doCall("adventure_map.getInfo", param, this.InitCallBack, "", true, false, null);
 		}
 
 		private void InitCallBack(object data)
@@ -56,7 +56,7 @@ namespace HotFix_Common
 			List<object> param = new List<object>();
 			AMFObject ao = new AMFObject();
 			param.Add(ao);
-			RemoteClient.Instance.doCall("adventure_map.getInfo", param, new Action<object>(this.getAdInfoCallBack), "", true, false, null);
+			RemoteClient.Instance.doCall("adventure_map.getInfo", param, this.getAdInfoCallBack, "", true, false, null);
 		}
 
 		private void getAdInfoCallBack(object data)
@@ -76,7 +76,7 @@ namespace HotFix_Common
 			ao.Add("id", id);
 			ao.Add("map_select_troop_idx", map_select_troop_idx);
 			param.Add(ao);
-			RemoteClient.Instance.doCall("adventure_map.getMapInfo", param, new Action<object>(this.getMapInfoCallBack), "", true, false, btn);
+			RemoteClient.Instance.doCall("adventure_map.getMapInfo", param, this.getMapInfoCallBack, "", true, false, btn);
 		}
 
 		private void getMapInfoCallBack(object data)
@@ -310,7 +310,7 @@ namespace HotFix_Common
 			ao.Add("win", win);
 			param.Add(ao);
 			// A battle result; win is sent as an int.
-			RemoteClient.Instance.doCall("adventure_map.battle", param, new Action<object>(this.logSaveCallBack), "", false, false, null);
+			RemoteClient.Instance.doCall("adventure_map.battle", param, this.logSaveCallBack, "", false, false, null);
 		}
 
 		private void logSaveCallBack(object data)
@@ -407,7 +407,7 @@ namespace HotFix_Common
 			List<object> param = new List<object>();
 			AMFObject ao = new AMFObject();
 			param.Add(ao);
-			RemoteClient.Instance.doCall("adventure_map.getRanking", param, new Action<object>(this.getAdRankingCallBack), "", true, false, null);
+			RemoteClient.Instance.doCall("adventure_map.getRanking", param, this.getAdRankingCallBack, "", true, false, null);
 		}
 
 		private void getAdRankingCallBack(object data)
@@ -434,7 +434,7 @@ namespace HotFix_Common
 			List<object> param = new List<object>();
 			AMFObject ao = new AMFObject();
 			param.Add(ao);
-			RemoteClient.Instance.doCall("adventure_map.buyTL", param, new Action<object>(this.buyTiLiCallBack), "", true, false, null);
+			RemoteClient.Instance.doCall("adventure_map.buyTL", param, this.buyTiLiCallBack, "", true, false, null);
 		}
 
 		private void buyTiLiCallBack(object data)

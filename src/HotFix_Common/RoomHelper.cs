@@ -341,13 +341,13 @@ namespace HotFix_Common
                     case RoomCommand.AppVersionIncorrect:
                         Loom.QueueOnMainThread(delegate
                         {
-                            AlertRequest.Instance.show(AlertRequest.ButtonType.ONE_BUTTON, new AlertRequest.callBack(CloseScene), LocaleManager.GetStringById(LocaleManager.SYSTEM, "Alert", "DifferentVersions"), "", "", true);
+                            AlertRequest.Instance.show(AlertRequest.ButtonType.ONE_BUTTON, CloseScene, LocaleManager.GetStringById(LocaleManager.SYSTEM, "Alert", "DifferentVersions"), "", "", true);
                         });
                         break;
                     case RoomCommand.RoomIsFull:
                         Loom.QueueOnMainThread(delegate
                         {
-                            AlertRequest.Instance.show(AlertRequest.ButtonType.ONE_BUTTON, new AlertRequest.callBack(CloseScene), LocaleManager.GetStringById(LocaleManager.SYSTEM, "Alert", "RoomIsFull"), "", "", true);
+                            AlertRequest.Instance.show(AlertRequest.ButtonType.ONE_BUTTON, CloseScene, LocaleManager.GetStringById(LocaleManager.SYSTEM, "Alert", "RoomIsFull"), "", "", true);
                         });
                         break;
                 }
@@ -356,7 +356,7 @@ namespace HotFix_Common
             {
                 Loom.QueueOnMainThread(delegate
                 {
-                    AlertRequest.Instance.show(AlertRequest.ButtonType.ONE_BUTTON, new AlertRequest.callBack(CloseScene), LocaleManager.GetStringById(LocaleManager.SYSTEM, "Alert", "RoomIsCancelled"), "", "", true);
+                    AlertRequest.Instance.show(AlertRequest.ButtonType.ONE_BUTTON, CloseScene, LocaleManager.GetStringById(LocaleManager.SYSTEM, "Alert", "RoomIsCancelled"), "", "", true);
                 });
 
             }

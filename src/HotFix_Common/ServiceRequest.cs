@@ -104,8 +104,8 @@ namespace HotFix_Common
         void DoRequest()
         {
             AMFRequest adequest = new AMFRequest(_target, _data, "");
-            adequest.successCallback = new EventHandlerAMFSuccess(AMFReturnAnswer);
-            adequest.onError = new EventHandlerServiceError(AMFErroError);
+            adequest.successCallback = AMFReturnAnswer;
+            adequest.onError = AMFErroError;
             adequest.timeOut = 10;
             UCSS.DoRequest(serviceName, adequest);
         }
