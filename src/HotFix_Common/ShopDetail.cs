@@ -54,8 +54,7 @@ namespace HotFix_Common
         {
             get
             {
-                int index = this.Box;
-                return LocaleManager.GetStringById(LocaleManager.SHOP_BOX_NAME, null, index.ToString());
+                return LocaleManager.GetStringById(LocaleManager.SHOP_BOX_NAME, null, this.Box.ToString());
             }
         }
         public string GetName() { return this.Name; }
@@ -64,8 +63,7 @@ namespace HotFix_Common
         {
             get
             {
-                int index = this.Box;
-                return LocaleManager.GetStringById(LocaleManager.SHOP_BOX_DESC, null, index.ToString());
+                return LocaleManager.GetStringById(LocaleManager.SHOP_BOX_DESC, null, this.Box.ToString());
             }
         }
         public string Loot;
