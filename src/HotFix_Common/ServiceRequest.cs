@@ -118,7 +118,7 @@ namespace HotFix_Common
             ErrorTips("LinkError", "OnAMFTimeOut");
             UCSS.RemoveTransaction(serviceName, transactionId);
         }
-        IEnumerator EnterLoginScene()
+        IEnumerator RetryAfterDelay()
         {
             // The delay grows by 200 ms per failure: after failures 1 to 4 the resend waits 0.2,
             // 0.4, 0.6 and 0.8 seconds.
@@ -145,7 +145,7 @@ namespace HotFix_Common
             UCSS.RemoveTransaction(serviceName, transactionId);
             if (errorIdx < ErrorLinkTimes)
             {
-                CoroutineManager.DoCoroutine(EnterLoginScene());
+                CoroutineManager.DoCoroutine(RetryAfterDelay());
             }
             else
             {
@@ -313,14 +313,14 @@ namespace HotFix_Common
                                             // sent even when neither is present.
                                             if (retVal.ContainsKey("role_exp_ret"))
                                             {
-                                                AMFObject obj1 = (AMFObject)retVal["role_exp_ret"];
-                                                if (obj1.ContainsKey("level"))
+                                                AMFObject roleExpRet = (AMFObject)retVal["role_exp_ret"];
+                                                if (roleExpRet.ContainsKey("level"))
                                                 {
-                                                    mRoleProxy.Data.SetLevel(int.Parse(obj1["level"].ToString()));
+                                                    mRoleProxy.Data.SetLevel(int.Parse(roleExpRet["level"].ToString()));
                                                 }
-                                                if (obj1.ContainsKey("exp"))
+                                                if (roleExpRet.ContainsKey("exp"))
                                                 {
-                                                    mRoleProxy.Data.Exp = int.Parse(obj1["exp"].ToString());
+                                                    mRoleProxy.Data.Exp = int.Parse(roleExpRet["exp"].ToString());
                                                 }
                                                 Facade.Instance.SendNotification("ROLE_LEVEL_EXP_CHANGE");
                                             }
