@@ -102,12 +102,12 @@ namespace HotFix_Common
 
         private void updateFrameCallback(object data)
         {
-            AMFObject head_result = (AMFObject)data;
-            if (head_result.ContainsKey("frame"))
+            AMFObject frame_result = (AMFObject)data;
+            if (frame_result.ContainsKey("frame"))
             {
                 // The frame changes only when the reply carries "frame". FRAME_CHANGE is sent
                 // either way.
-                Data.info.Frame = int.Parse(head_result["frame"].ToString());
+                Data.info.Frame = int.Parse(frame_result["frame"].ToString());
             }
             SendNotification(FRAME_CHANGE);
         }
