@@ -377,7 +377,7 @@ namespace HotFix_View
                     RewardItem item = new RewardItem(reward);
 
                     GameObject gameObject = transform.gameObject;
-                    SimpleLoader.LoadSpriteAsync(ABManager.ImagesItems, item.icon, (object)gameObject, delegate (Sprite sprite) {
+                    SimpleLoader.LoadSpriteAsync(ABManager.ImagesItems, item.icon, gameObject, delegate (Sprite sprite) {
                         Image component2 = gameObject.transform.Find("imgItem").GetComponent<Image>();
                         component2.sprite = sprite;
                         component2.SetNativeSize();
