@@ -294,8 +294,7 @@ namespace HotFix_View
         void Show()
         {
             //体力
-            int Hp = proxy.Info.Hp;
-            lblTL.text = Hp.ToString();
+            lblTL.text = proxy.Info.Hp.ToString();
 
             lblTimeOver.text = UpdateTimeOverMethod();
         }

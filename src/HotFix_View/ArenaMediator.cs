@@ -357,8 +357,7 @@ namespace HotFix_View
             GameObject rewardPnl = _root.transform.Find("leftBg/rewardPnl").gameObject;
             if (proxy.Data.SumVipReward != "")
             {
-                Text text = GameUtility.GetChildComponent<Text>(_root, "lblTips");
-                text.gameObject.SetActive(false);
+                GameUtility.GetChildComponent<Text>(_root, "lblTips").gameObject.SetActive(false);
                 SumVipRewardBtn.enabled = true;
                 SumVipRewardBtn.GetComponent<Image>().material = null;
                 // Entries are comma-separated, and each goes to slot rewardN by position. Entries
