@@ -48,7 +48,7 @@ namespace HotFix_View
                 {
                     // The value is left in PlayerPrefs before the shop scene loads additively on
                     // top of this one.
-                    PlayerPrefs.SetInt("OpenShopSceneType", 3);
+                    PlayerPrefs.SetInt("OpenShopSceneType", (int)rechargeType.RECHARGE_TYPE_RMB);
                     SimpleLoader.LoadSceneAsync("ShopScene", null, LoadSceneMode.Additive, false);
                     return;
                 }

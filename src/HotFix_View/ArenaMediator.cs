@@ -100,7 +100,7 @@ namespace HotFix_View
                     {
                         AlertRequest.Instance.show(AlertRequest.ButtonType.TWO, () =>
                         {// 点击确定回调
-                            PlayerPrefs.SetInt("OpenShopSceneType", 1);
+                            PlayerPrefs.SetInt("OpenShopSceneType", (int)ShopType.Buy);
                             SimpleLoader.LoadSceneAsync("ShopScene", null, LoadSceneMode.Additive);
                         },
                         LocaleManager.GetStringById(LocaleManager.SYSTEM, "Alert", "MoneyCardBuy"),
