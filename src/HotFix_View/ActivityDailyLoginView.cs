@@ -66,14 +66,14 @@ namespace HotFix_View
                 itemBtn.transform.GetComponent<Button>().enabled = false;
                 itemBtn.transform.Find("imgSelect").GetComponent<Image>().gameObject.SetActive(false);
                 itemBtn.transform.Find("imgLock").GetComponent<Image>().gameObject.SetActive(false);
-                bool bPlayerPrefs = false;
+                bool bClaimed = false;
                 // A day is claimed when its Sort is at most RoleReward.Sort, e.g. Sort 3 marks
                 // days 1–3 as done.
                 if (RoleReward.Sort >= ard.Sort)
                 {
                     itemBtn.transform.Find("imgOk").GetComponent<Image>().gameObject.SetActive(true);
                     itemBtn.transform.Find("imgLock").GetComponent<Image>().gameObject.SetActive(true);
-                    bPlayerPrefs = true;
+                    bClaimed = true;
                 }
                 else
                 {
@@ -108,7 +108,7 @@ namespace HotFix_View
                             }
                         }, ".png");
                         r_item.transform.Find("lblAmount").GetComponent<TextMeshProUGUI>().text = rewardItem.Amount.ToString();
-                        if (bPlayerPrefs)
+                        if (bClaimed)
                         {
                             r_item.transform.Find("imgItem/animation").gameObject.SetActive(false);
                         }
@@ -122,7 +122,7 @@ namespace HotFix_View
                         r_item.gameObject.SetActive(false);
                     }
                 }
-                if (bPlayerPrefs && i == 6)//最后一个忽略动画
+                if (bClaimed && i == 6)//最后一个忽略动画
                 {
                     itemBtn.transform.Find("bgAnimation").gameObject.SetActive(false);
                 }

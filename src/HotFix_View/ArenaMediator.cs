@@ -485,8 +485,8 @@ namespace HotFix_View
             {
                 case ArenaMediatorState.Idle:
                     // 从 战斗匹配 场景返回
-                    var broadCastMediator = Facade.RetrieveMediator(BattleWaitMediator.NAME) as BattleWaitMediator;
-                    if (broadCastMediator != null)
+                    var waitMediator = Facade.RetrieveMediator(BattleWaitMediator.NAME) as BattleWaitMediator;
+                    if (waitMediator != null)
                     {
                         GameUtility.UnloadScene("BattleWaitScene");
                     }

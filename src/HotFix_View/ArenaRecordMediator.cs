@@ -57,20 +57,20 @@ namespace HotFix_View
             // GetNowTime is counted in seconds from 1970-01-01, shifted to local time.
             DateTime dtStart = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
             DateTime Now = dtStart.AddSeconds(ConfigDataUtils.Instance().GetNowTime());
-            DateTime NextMonth;
+            DateTime seasonEnd;
             // The season ends on the 15th. From the 15th on, the target is the 15th of next month;
             // before it, the 15th of this month. Example: 20 March targets 15 April.
             if (Now.Day >= 15)
             {
-                NextMonth = Now.AddMonths(1);
-                NextMonth = Convert.ToDateTime(NextMonth.ToString("yyyy-MM") + "-15");//赛季结束时间竞技场的下次赛季开始时间
+                seasonEnd = Now.AddMonths(1);
+                seasonEnd = Convert.ToDateTime(seasonEnd.ToString("yyyy-MM") + "-15");//赛季结束时间竞技场的下次赛季开始时间
 
             }
             else
             {
-                NextMonth = Convert.ToDateTime(Now.ToString("yyyy-MM") + "-15");//赛季结束时间竞技场的下次赛季开始时间
+                seasonEnd = Convert.ToDateTime(Now.ToString("yyyy-MM") + "-15");//赛季结束时间竞技场的下次赛季开始时间
             }
-            TimeSpan ts = NextMonth - Now;
+            TimeSpan ts = seasonEnd - Now;
 
             Text lbl_lblTime = _root.GetChildComponent<UnityEngine.UI.Text>("lblTime");
             // The +1 counts the partial day, so 2 days 3 hours left shows "3".
