@@ -193,21 +193,21 @@ namespace HotFix_View
             entry.eventID = EventTriggerType.PointerExit;
             entry.callback = new EventTrigger.TriggerEvent();
             // The stamina tips show only while the pointer is over the stamina panel.
-            UnityEngine.Events.UnityAction<BaseEventData> callback5 = new UnityEngine.Events.UnityAction<BaseEventData>((data) =>
+            UnityEngine.Events.UnityAction<BaseEventData> hideHpTips = new UnityEngine.Events.UnityAction<BaseEventData>((data) =>
             {
                 HpTips.SetActive(false);
             });
-            entry.callback.AddListener(callback5);
+            entry.callback.AddListener(hideHpTips);
             trigger_zoom.triggers.Add(entry);
 
             EventTrigger.Entry entry1 = new EventTrigger.Entry();
             entry1.eventID = EventTriggerType.PointerEnter;
             entry1.callback = new EventTrigger.TriggerEvent();
-            UnityEngine.Events.UnityAction<BaseEventData> callback6 = new UnityEngine.Events.UnityAction<BaseEventData>((data) =>
+            UnityEngine.Events.UnityAction<BaseEventData> showHpTips = new UnityEngine.Events.UnityAction<BaseEventData>((data) =>
             {
                 HpTips.SetActive(true);
             });
-            entry1.callback.AddListener(callback6);
+            entry1.callback.AddListener(showHpTips);
             trigger_zoom.triggers.Add(entry1);
 
             List<List<int>> pos_y = new List<List<int>> {
@@ -507,7 +507,7 @@ namespace HotFix_View
                     else
                         race_name = LocaleManager.GetStringById(LocaleManager.SYSTEM, "SystemText", "Random");
 
-                    string[] str3 = new string[] { LocaleManager.GetStringById(LocaleManager.SYSTEM, "SystemText", "Random"),
+                    string[] raceNames = new string[] { LocaleManager.GetStringById(LocaleManager.SYSTEM, "SystemText", "Random"),
                         LocaleManager.GetStringById(LocaleManager.SYSTEM, "SystemText", "Race_1"),
                         LocaleManager.GetStringById(LocaleManager.SYSTEM, "SystemText", "Race_2"),
                         LocaleManager.GetStringById(LocaleManager.SYSTEM, "SystemText", "Race_3")};
@@ -516,9 +516,9 @@ namespace HotFix_View
                         Card card = new Card(Packet.CardType.CARDHERO, 1, boss_id);
 
                         if (LocaleManager.GetCurrentLocale() == "zh-cn")
-                            race_name = "【" + str3[(int)card._base.cardRace] + "】";
+                            race_name = "【" + raceNames[(int)card._base.cardRace] + "】";
                         else
-                            race_name = str3[(int)card._base.cardRace];
+                            race_name = raceNames[(int)card._base.cardRace];
                     }
                     switch (select_tower_catalog)
                     {
@@ -861,8 +861,8 @@ namespace HotFix_View
 
                         // The content width is 425 units per level, taken from the last tower's
                         // level. For example, a last level of 20 gives 8500.
-                        AdventureSysDetail temp = mapList[mapList.Count - 1].AdSys;
-                        _mapScroll.transform.Find("Viewport/levelPnl").GetComponent<RectTransform>().sizeDelta = new Vector2(temp.Level * 425, _mapScroll.transform.Find("Viewport/levelPnl").GetComponent<RectTransform>().sizeDelta.y);
+                        AdventureSysDetail lastAdSys = mapList[mapList.Count - 1].AdSys;
+                        _mapScroll.transform.Find("Viewport/levelPnl").GetComponent<RectTransform>().sizeDelta = new Vector2(lastAdSys.Level * 425, _mapScroll.transform.Find("Viewport/levelPnl").GetComponent<RectTransform>().sizeDelta.y);
 
                         LayoutRebuilder.ForceRebuildLayoutImmediate(rectTransform);
 

@@ -150,24 +150,24 @@ namespace HotFix_View
         private void UpdateShowRace()
         {
             string val = XMLManage.Instance.getVal("SELECT_RACE_ARENA");
-            object[] array = ConfigDataUtils.Instance().GetVal("race_open_req_arena_ladder") as object[];
-            if (array == null) {
+            object[] reqLadders = ConfigDataUtils.Instance().GetVal("race_open_req_arena_ladder") as object[];
+            if (reqLadders == null) {
                 // With no config, all three races need ladder 0, so all are unlocked. The array is
                 // read at indexes 0 to 2.
-                array = new object[] { 0, 0, 0 };
+                reqLadders = new object[] { 0, 0, 0 };
             }
             if (val != "") {
                 // The saved value is Troop_id - 1, so adding 1 gives the 1-based race. A saved
                 // race whose ladder requirement exceeds BestLadder falls back to race 1.
                 this.select_race = int.Parse(val) + 1;
-                if (proxy.Data.BestLadder < int.Parse(array[this.select_race - 1].ToString())) {
+                if (proxy.Data.BestLadder < int.Parse(reqLadders[this.select_race - 1].ToString())) {
                     this.select_race = 1;
                 }
             }
             for (int i = 1; i <= 3; i++) {
                 Button btn = _root.transform.Find("itemList/arena_item_" + i).GetComponent<Button>();
                 btn.onClick.RemoveAllListeners();
-                int _req_ladder = int.Parse(array[i - 1].ToString());
+                int _req_ladder = int.Parse(reqLadders[i - 1].ToString());
                 if (proxy.Data.BestLadder >= _req_ladder) {
                     btn.onClick.AddListener(() => {
                         // The last character of "arena_item_N" gives N, so only single-digit
@@ -377,9 +377,9 @@ namespace HotFix_View
 
                     GameObject gameObject = transform.gameObject;
                     SimpleLoader.LoadSpriteAsync(ABManager.ImagesItems, item.icon, gameObject, delegate (Sprite sprite) {
-                        Image component2 = gameObject.transform.Find("imgItem").GetComponent<Image>();
-                        component2.sprite = sprite;
-                        component2.SetNativeSize();
+                        Image imgItem = gameObject.transform.Find("imgItem").GetComponent<Image>();
+                        imgItem.sprite = sprite;
+                        imgItem.SetNativeSize();
                     }, ".png");
 
                     gameObject.transform.Find("lblAmount").GetComponent<Text>().text = item.Amount.ToString();
