@@ -292,7 +292,7 @@ namespace HotFix_View
                         // Replay data arrives as a hex string in data["data"]. It is parsed into a
                         // GameInitPacket, and UDPManager is initialised with player id 0 before
                         // the battle scenes load.
-                        GameInitPacket m_gameInitPacket = GameInitPacket.Parser.ParseFrom(strToToHexByte(((System.Collections.Hashtable)data)["data"].ToString()));
+                        GameInitPacket m_gameInitPacket = GameInitPacket.Parser.ParseFrom(strToToHexByte(data["data"].ToString()));
                         UDPManager.Instance.Init(0, m_gameInitPacket);
                         SimpleLoader.LoadScene("BattleScene");
                         SimpleLoader.LoadSceneAsync("Battle1V1LoadScene");

@@ -152,7 +152,7 @@ namespace HotFix_View
         {
             Show();
             LevelUp.GetComponent<SkeletonGraphic>().AnimationState.Complete -= OnCompletes;
-            GetItemManager.Instance.show(((Hashtable) retval)["show_list"], null);
+            GetItemManager.Instance.show(retval["show_list"], null);
             bShowAnimation = false;
             LevelUp.gameObject.SetActive(false);
             bColose = true;

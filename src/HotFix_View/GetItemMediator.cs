@@ -65,7 +65,7 @@ namespace HotFix_View
                 for (int i = 0; i < list_.Count; i++)
                 {
                     ItemShowDetail _info = list_[i];
-                    GameObject itemObj = GameObject.Instantiate(item) as GameObject;
+                    GameObject itemObj = GameObject.Instantiate(item);
 
                     SimpleLoader.LoadSpriteAsync(ABManager.ImagesItems, _info.Url, itemObj, (sprite) =>
                     {
