@@ -62,12 +62,10 @@ namespace HotFix_View {
             var now = Convert.ToInt64((DateTime.UtcNow - new System.DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds);
             int nShowTime = (int)(now - m_lStartStamp);
 
-            int nCurrentTime = nShowTime;
-
             // For example, 125 elapsed seconds gives 2 minutes, and the seconds label shows "05".
-            int increaseTimeBatch = (int)Math.Floor((nCurrentTime / ((float)60)));
+            int increaseTimeBatch = (int)Math.Floor((nShowTime / ((float)60)));
 
-            m_txtTimeS.text = string.Format("{0:D2}", nCurrentTime - increaseTimeBatch * 60);
+            m_txtTimeS.text = string.Format("{0:D2}", nShowTime - increaseTimeBatch * 60);
             m_txtTimeM.text = string.Format("{0:D}", increaseTimeBatch);
 
             // b_SendError limits the timeout report to once per mediator, although ShowTime runs

@@ -516,8 +516,7 @@ namespace HotFix_View
 			{
 				case NotiConst.CARD_LEVEL_UP_SUCCESS:
 					// The body's string form must parse as the card id.
-					int n = int.Parse(notification.Body.ToString());
-					UpdateCardViewById(n);
+					UpdateCardViewById(int.Parse(notification.Body.ToString()));
 					break;
 
 				case NotiConst.CARD_FENJIE_SUCCESS:
