@@ -63,10 +63,10 @@ namespace HotFix_View {
             int nShowTime = (int)(now - m_lStartStamp);
 
             // For example, 125 elapsed seconds gives 2 minutes, and the seconds label shows "05".
-            int increaseTimeBatch = (int)Math.Floor((nShowTime / ((float)60)));
+            int minutes = (int)Math.Floor((nShowTime / ((float)60)));
 
-            m_txtTimeS.text = string.Format("{0:D2}", nShowTime - increaseTimeBatch * 60);
-            m_txtTimeM.text = string.Format("{0:D}", increaseTimeBatch);
+            m_txtTimeS.text = string.Format("{0:D2}", nShowTime - minutes * 60);
+            m_txtTimeM.text = string.Format("{0:D}", minutes);
 
             // b_SendError limits the timeout report to once per mediator, although ShowTime runs
             // on every Update call.

@@ -49,7 +49,7 @@ namespace HotFix_View
 					{
 						btn.onClick.AddListener(() =>
 						{
-							int n2 = int.Parse(btn.name.Substring(btn.name.Length - 1));
+							int idx = int.Parse(btn.name.Substring(btn.name.Length - 1));
 							// The chosen troop id is stored under "select_troop_id" before
 							// TroopScene is loaded additively.
 							PlayerPrefs.SetInt("select_troop_id", t_info.Troop_id);

@@ -150,8 +150,8 @@ namespace HotFix_View
                 _root.GetChildComponent<Image>("btnLevelUp/imgIcon").gameObject.SetActive(true);
 
 
-                JObject obj = (JObject)req_data[curr_level];
-                _root.GetChildComponent<TextMeshProUGUI>("btnLevelUp/lblVal").text = obj.Value<int>("money").ToString();
+                JObject level_req = (JObject)req_data[curr_level];
+                _root.GetChildComponent<TextMeshProUGUI>("btnLevelUp/lblVal").text = level_req.Value<int>("money").ToString();
 
                 _root.GetChildComponent<TextMeshProUGUI>("btnLevelUp/lblVal").gameObject.SetActive(true);
                 _root.GetChildComponent<TextMeshProUGUI>("btnLevelUp/imgText").gameObject.SetActive(true);

@@ -128,7 +128,7 @@ namespace HotFix_View
                 c.bHave = false;
             }
 
-            RoleProxy proxy3 = (RoleProxy) Facade.RetrieveProxy("RoleProxy");
+            RoleProxy roleProxy = (RoleProxy) Facade.RetrieveProxy("RoleProxy");
             
             
             // card_chip_info rows are indexed by energy minus one. In a row, index 3 is shown as

@@ -136,11 +136,11 @@ namespace HotFix_View
 					{
 						// The race comes from the last character of the button name, so names must
 						// end in a single digit.
-						RaceType n2 = (RaceType)int.Parse(btn.name.Substring(btn.name.Length - 1));
+						RaceType race = (RaceType)int.Parse(btn.name.Substring(btn.name.Length - 1));
 						// Clicking the race already selected does nothing.
-						if (select_card_race_ != n2)
+						if (select_card_race_ != race)
 						{
-							select_card_race_ = n2;
+							select_card_race_ = race;
 							if (select_card_type_btn_ != null)
 							{
 								GameUtility.GetChildComponent<Image>(_root, "typePnl/" + select_card_type_btn_.name + "/imgSelect").gameObject.SetActive(false);
@@ -326,10 +326,10 @@ namespace HotFix_View
 			List<Card> tmpList = new List<Card>();
 			for (int i = 0; i < CardManager.Instance.list.Count; i++)
 			{
-				int n1 = CardManager.Instance.list[i].cardId;
+				int cardId = CardManager.Instance.list[i].cardId;
 				// Cards without a proxy entry get a new Card(0, 0, id).
-				Card card = new Card(0, 0, n1);
-				Card card_tmp = proxy.info.GetCardById(n1);
+				Card card = new Card(0, 0, cardId);
+				Card card_tmp = proxy.info.GetCardById(cardId);
 				if (card_tmp != null)
 				{
 					card = card_tmp;
@@ -469,8 +469,8 @@ namespace HotFix_View
 		{
 			for (int i = 0; i < cardPnlList.Count; i++)
 			{
-				GameObject obj = cardPnlList[i];
-				if (obj.name == "card_id_" + card_id)
+				GameObject cardPnl = cardPnlList[i];
+				if (cardPnl.name == "card_id_" + card_id)
 				{
 					Card card = new Card(0, 0, card_id);
 					Card card_tmp = proxy.info.GetCardById(card_id);
@@ -478,24 +478,24 @@ namespace HotFix_View
 					{
 						card = card_tmp;
 					}
-					obj.transform.Find("lblName").GetComponent<Text>().text = card._base.cardName + " x" + card.Amount;
-					SimpleLoader.LoadSpriteAsync(ABManager.ImagesUi, "card_level_di_" + card.Level, obj, delegate (Sprite sprite)
+					cardPnl.transform.Find("lblName").GetComponent<Text>().text = card._base.cardName + " x" + card.Amount;
+					SimpleLoader.LoadSpriteAsync(ABManager.ImagesUi, "card_level_di_" + card.Level, cardPnl, delegate (Sprite sprite)
 					{
-						obj.transform.Find("imgLevel").GetComponent<Image>().sprite = sprite;
+						cardPnl.transform.Find("imgLevel").GetComponent<Image>().sprite = sprite;
 					}, ".png");
 					if (card.Amount <= 0)
 					{
-						SetGray(obj);
+						SetGray(cardPnl);
 					}
                     else
                     {
-						ClearGray(obj);
+						ClearGray(cardPnl);
 					}
 
 					// Tips are only ever hidden here, never shown.
 					if(card.inTroopAmount>0 && card.Level>=card._base.cardLevelList.Count)
 					{
-						obj.transform.Find("imgTips").gameObject.SetActive(false);
+						cardPnl.transform.Find("imgTips").gameObject.SetActive(false);
 					}
                 }
 			}
