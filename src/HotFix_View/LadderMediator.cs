@@ -190,10 +190,10 @@ namespace HotFix_View {
                             // The sprite can arrive after this row is destroyed by a tab switch. A
                             // destroyed GameObject compares equal to null, so the row is skipped.
                             if (go != null) {
-                                Image full_int = go.transform.Find("imgIcon").GetComponent<Image>();
-                                full_int.sprite = sprite;
-                                full_int.gameObject.SetActive(true);
-                                full_int.SetNativeSize();
+                                Image icon = go.transform.Find("imgIcon").GetComponent<Image>();
+                                icon.sprite = sprite;
+                                icon.gameObject.SetActive(true);
+                                icon.SetNativeSize();
                             }
                         }, ".png");
                     }
@@ -262,10 +262,10 @@ namespace HotFix_View {
                     if (map_ladder_idx < 4) {
                         SimpleLoader.LoadSpriteAsync(ABManager.ImagesUi, "ladder_icon_" + map_ladder_idx, go, (Sprite sprite) => {
                             if (go != null) {
-                                Image full_int = go.transform.Find("imgIcon").GetComponent<Image>();
-                                full_int.sprite = sprite;
-                                full_int.gameObject.SetActive(true);
-                                full_int.SetNativeSize();
+                                Image icon = go.transform.Find("imgIcon").GetComponent<Image>();
+                                icon.sprite = sprite;
+                                icon.gameObject.SetActive(true);
+                                icon.SetNativeSize();
                             }
                         }, ".png");
                         go.transform.Find("lblLadder").gameObject.SetActive(false);
@@ -286,9 +286,9 @@ namespace HotFix_View {
                     LadderAdUtils.Set(go.transform.Find("imgLadder"), p.ArenaLadder, p.Ad_idx, p.Ranking);
                     SimpleLoader.LoadSpriteAsync(ABManager.LocaleImages, "t_" + p.ArenaLadder, go, (Sprite sprite) => {
                         if (go != null) {
-                            Image full_int = go.transform.Find("imgLadder/imgLadderTitle").GetComponent<Image>();
-                            full_int.sprite = sprite;
-                            full_int.SetNativeSize();
+                            Image title = go.transform.Find("imgLadder/imgLadderTitle").GetComponent<Image>();
+                            title.sprite = sprite;
+                            title.SetNativeSize();
                         }
                     }, ".png");
 
