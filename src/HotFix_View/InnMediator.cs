@@ -238,8 +238,8 @@ namespace HotFix_View
 				InnItemPnl.Find("lblName").GetComponent<Text>().text = model.GetName();
 				// The third space-separated field of Loots is the displayed amount. Fewer than
 				// three fields throws.
-				string num = model.Loots.Split(' ')[2];
-				InnItemPnl.Find("lblAmount").GetComponent<TextMeshProUGUI>().text = num;
+				string amount = model.Loots.Split(' ')[2];
+				InnItemPnl.Find("lblAmount").GetComponent<TextMeshProUGUI>().text = amount;
 			}
 			ShowBtn();
 
@@ -249,7 +249,7 @@ namespace HotFix_View
 		{
 
 			string[] l = r_proxy.Data.Luck_draw_times.Split(' ');;
-			object[] luck_draw_times = ConfigDataUtils.Instance().GetVal("lottery_req") as object[];
+			object[] draw_costs = ConfigDataUtils.Instance().GetVal("lottery_req") as object[];
 
 			string[] arrPath = new string[] { "btnPnl/btnBuy1", "btnPnl/btnBuy5" };
 			// While no single draw has been used, the free button takes the place of the paid
@@ -271,7 +271,7 @@ namespace HotFix_View
 				int total = int.Parse(ConfigDataUtils.Instance().GetVal("lottery_daily_times").ToString());
 				tips.GetChildComponent<Text>("lblTips").text = LocaleManager.GetStringById(LocaleManager.SYSTEM, "Shop", "Tips_BuyTimes") + (total - int.Parse(l[i - 1])).ToString();
 				// lottery_req holds the single-draw cost first and the five-draw cost second.
-				tips.GetChildComponent<TextMeshProUGUI>("lblStone").text = luck_draw_times[i - 1].ToString();
+				tips.GetChildComponent<TextMeshProUGUI>("lblStone").text = draw_costs[i - 1].ToString();
 
 			}
 
