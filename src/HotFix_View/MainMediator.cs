@@ -238,13 +238,13 @@ namespace HotFix_View
                 {
                     // With no quest detail for id 2 the required level stays 0, and the button is
                     // never locked.
-                    int key = 0;
+                    int limitLv = 0;
                     QuestDetail detail = q_proxy.info.GetQuestDetailById(2);
                     if (detail != null)
                     {
-                        key = detail.Level;
+                        limitLv = detail.Level;
                     }
-                    if (proxy.Data.info.Level < key)
+                    if (proxy.Data.info.Level < limitLv)
                     {
                         BtnAddLockUtils.AddLock(btnDLD);
                     }
@@ -254,8 +254,8 @@ namespace HotFix_View
                 if (btnAdventure)
                 {
                     // open_challenge_level must be an integer config value, or int.Parse throws.
-                    int key = int.Parse((ConfigDataUtils.Instance().GetVal("open_challenge_level")).ToString());
-                    if (proxy.Data.info.Level < key)
+                    int limitLv = int.Parse((ConfigDataUtils.Instance().GetVal("open_challenge_level")).ToString());
+                    if (proxy.Data.info.Level < limitLv)
                     {
                         BtnAddLockUtils.AddLock(btnAdventure);
                     }
