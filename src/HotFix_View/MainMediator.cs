@@ -502,8 +502,7 @@ namespace HotFix_View
                 Vector2 vector2 = _btnSelectBg.GetComponent<RectTransform>().anchoredPosition;
                 m_coroutine = CoroutineManager.DoCoroutine(UpdateSelectBtnBg());
 
-                string path2 = path_list[select_idx];
-                a_proxy.switchScene(path2);
+                a_proxy.switchScene(path_list[select_idx]);
                 if (showView != null)
                 {
                     showView.SetActive(false);
