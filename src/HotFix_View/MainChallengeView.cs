@@ -49,14 +49,14 @@ namespace HotFix_View
             a_proxy = (ActivityProxy)Facade.RetrieveProxy("ActivityRewardProxy");
             account_proxy = (AccountProxy)Facade.RetrieveProxy("AccountProxy");
 #if UNITY_IOS || UNITY_ANDROID
-            GameObject obj = root.transform.Find("btnPnl").gameObject;
+            GameObject btnPnl = root.transform.Find("btnPnl").gameObject;
             float canvasWidth = root.GetComponent<RectTransform>().rect.width;
-            float btnPnlWidth = obj.GetComponent<RectTransform>().rect.width;
+            float btnPnlWidth = btnPnl.GetComponent<RectTransform>().rect.width;
             float right = canvasWidth - 658;
             if (right < btnPnlWidth)
             {
                 float scale = right / btnPnlWidth;
-                obj.transform.localScale = new Vector2(scale, scale);
+                btnPnl.transform.localScale = new Vector2(scale, scale);
             }
 #endif
             btn3V3 = GameUtility.GetChildComponent<UnityEngine.UI.Button>(root, "btnPnl/imgDLDBtn");
