@@ -332,8 +332,8 @@ namespace HotFix_View
 				pnlIndictor.localPosition = SingletonAutoMono<NavHelpUtils>.getInstance().Builder.clickPosition.postion;
 				IndicatorAnimation indicatorAnimation = pnlIndictor.GetComponent<IndicatorAnimation>();
 				if (indicatorAnimation != null)
-					indicatorAnimation.SetSize((float)SingletonAutoMono<NavHelpUtils>.getInstance().Builder.clickPosition.width,
-						(float)SingletonAutoMono<NavHelpUtils>.getInstance().Builder.clickPosition.height);
+					indicatorAnimation.SetSize(SingletonAutoMono<NavHelpUtils>.getInstance().Builder.clickPosition.width,
+						SingletonAutoMono<NavHelpUtils>.getInstance().Builder.clickPosition.height);
 			}
             else
             {

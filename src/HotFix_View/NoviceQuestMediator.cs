@@ -180,7 +180,7 @@ namespace HotFix_View
                             }
                             GameUtility.UnloadScene("NoviceQuestScene");
                         } else {
-                            AlertRequest.Instance.show(AlertRequest.ButtonType.Once, null, string.Format(LocaleManager.GetStringById(LocaleManager.SYSTEM, "Alert", "PlayerLevelOpen"), (int)tmp_open_level), "", "");
+                            AlertRequest.Instance.show(AlertRequest.ButtonType.Once, null, string.Format(LocaleManager.GetStringById(LocaleManager.SYSTEM, "Alert", "PlayerLevelOpen"), tmp_open_level), "", "");
                         }
                     }
                 });

@@ -66,7 +66,7 @@ namespace HotFix_View
                     PlayerHeadUtils.Set(dataPnl, _role["head"].ToString(), _role["frame"].ToString(), 0);
                     // bVip is parsed as an integer. Any non-zero value picks the VIP name color.
                     int _vip = int.Parse(_role["bVip"].ToString());
-                    GameUtility.GetChildComponent<Text>(dataPnl, "lblName").color = (Color)ConfigDataUtils.Instance().GetVipNameColor(_vip != 0);
+                    GameUtility.GetChildComponent<Text>(dataPnl, "lblName").color = ConfigDataUtils.Instance().GetVipNameColor(_vip != 0);
                     GameUtility.GetChildComponent<Text>(dataPnl, "lblName").text = _role["char_name"].ToString();
                     GameUtility.GetChildComponent<TextMeshProUGUI>(dataPnl, "advPnl/lblAd").text = _role["max_level"].ToString();
 

@@ -134,7 +134,7 @@ namespace HotFix_View
             {
                 QuestDetail qd = item_list[i];
                 // qd is declared inside the loop, so each button closure keeps its own quest.
-                GameObject qd_item = GameObject.Instantiate(item) as GameObject;
+                GameObject qd_item = GameObject.Instantiate(item);
                 GameObject pnlAction = qd_item.transform.Find("ActionPnl").gameObject;
 
                 SimpleLoader.LoadSpriteAsync(ABManager.ImagesUi, qd.Icon, pnlAction, sprite =>
@@ -194,7 +194,7 @@ namespace HotFix_View
 
                     for (int r = 0; r < rewardArr.Length; r++)
                     {
-                        GameObject r_item = GameObject.Instantiate(reward_item) as GameObject;
+                        GameObject r_item = GameObject.Instantiate(reward_item);
 
                         RewardItem rewardItem = new RewardItem(rewardArr[r]);
 

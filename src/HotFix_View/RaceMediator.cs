@@ -257,7 +257,7 @@ namespace HotFix_View
         /// </summary>
         private void UpdateHeroAttribute(RaceDetail raceInfo, Card card)
         {
-            if ((float) card._unit_basc.unitAtkSpeed == 0)
+            if (card._unit_basc.unitAtkSpeed == 0)
             {
                 GameUtility.GetChildComponent<Text>(attPanel, "attSpeedPnl/lblVal").text = "-";
             }

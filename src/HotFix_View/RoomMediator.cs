@@ -151,7 +151,7 @@ namespace HotFix_View
             {
                 for (var i = 0; i < m_nPlayerAmount; i++)
                 {
-                    GameObject instanciatedPlayerPanel = UnityEngine.Object.Instantiate(playerItem) as GameObject;
+                    GameObject instanciatedPlayerPanel = UnityEngine.Object.Instantiate(playerItem);
                     PlayerView pv = new PlayerView(instanciatedPlayerPanel);
                     // Passing false keeps the prefab's local layout under the new parent.
                     instanciatedPlayerPanel.GetComponent<Transform>().SetParent(pnlPlayers.GetComponent<Transform>(), false); ;
