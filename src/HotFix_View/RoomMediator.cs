@@ -155,7 +155,7 @@ namespace HotFix_View
                     PlayerView pv = new PlayerView(instanciatedPlayerPanel);
                     // Passing false keeps the prefab's local layout under the new parent.
                     instanciatedPlayerPanel.GetComponent<Transform>().SetParent(pnlPlayers.GetComponent<Transform>(), false); ;
-                    pv.OnKickClick += new PlayerView.KickPlayerDelegate(OnBtnKickClick);
+                    pv.OnKickClick += OnBtnKickClick;
                     m_listPlayerView.Add(pv);
                 }
                 root.AddComponent<CanvasFixedWidth>();
