@@ -147,7 +147,7 @@ namespace HotFix_View
                                 XMLManage.Instance.Change(ArenaProxy.SELECT_RACE_ARENA, "1");
                                 break;
                             case 4:
-                                PlayerPrefs.SetInt("OpenShopSceneType", 4);
+                                PlayerPrefs.SetInt("OpenShopSceneType", (int)ShopType.Inn);
                                 break;
                             case 5:
                                 XMLManage.Instance.Change(ArenaProxy.SELECT_RACE_ARENA, "2");

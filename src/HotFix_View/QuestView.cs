@@ -158,9 +158,9 @@ namespace HotFix_View
                     if (qd.Window != null && qd.Window != "")
                     {
                         if (qd.Id == 3)
-                            PlayerPrefs.SetInt("OpenShopSceneType", 4);
+                            PlayerPrefs.SetInt("OpenShopSceneType", (int)ShopType.Inn);
                         if (qd.Id == 7)
-                            PlayerPrefs.SetInt("OpenShopSceneType", 1);
+                            PlayerPrefs.SetInt("OpenShopSceneType", (int)ShopType.Buy);
                         // W_Style 1 opens the target over the current scene; any other value
                         // replaces the current scene.
                         if (qd.W_Style == 1)
