@@ -280,8 +280,7 @@ namespace HotFix_View
         }
         public override void HandleNotification(INotification notification)
         {
-            var name = notification.Name;
-            switch (name)
+            switch (notification.Name)
             {
                 case QuestProxy.QUEST_COMPLETE_NOVICE_SUCCESS:
                     // After a claim, rebuild while quests remain to show; otherwise close.

@@ -115,9 +115,8 @@ namespace HotFix_View
 
         public override void HandleNotification(INotification notification)
         {
-            string name = notification.Name;
             // Other notifications are ignored.
-            if (name == "ARENA_GET_SEASON_RECORD_SUCCESS")
+            if (notification.Name == "ARENA_GET_SEASON_RECORD_SUCCESS")
             {
                 AMFObject obj = notification.Body as AMFObject;
                 Show(obj);

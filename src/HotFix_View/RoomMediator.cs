@@ -414,8 +414,7 @@ namespace HotFix_View
             {
                 return;
             }
-            HotFix_Common.RoomHelper.RoomMediatorState state = m_roomHelper.State;
-            switch (state)
+            switch (m_roomHelper.State)
             {
                 case HotFix_Common.RoomHelper.RoomMediatorState.Idle:
                     m_btnGO.enabled = true;
