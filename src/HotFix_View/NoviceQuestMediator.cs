@@ -264,11 +264,11 @@ namespace HotFix_View
             // Example: Number 7, Require 5 gives a ratio of 1.4, which Scrollbar.size clamps to 1,
             // and the label reads "5/5".
             var tmp_val = (float)item.Number / (float)item.Require;
-            var tmp_divisor = item.Number;
+            var tmp_number = item.Number;
             if (item.Number > item.Require) {
-                tmp_divisor = item.Require;
+                tmp_number = item.Require;
             }
-            _action.transform.Find("Scrollbar/lblVal").GetComponent<Text>().text = tmp_divisor.ToString() + "/" + item.Require.ToString();
+            _action.transform.Find("Scrollbar/lblVal").GetComponent<Text>().text = tmp_number.ToString() + "/" + item.Require.ToString();
             GameUtility.GetChildComponent<Scrollbar>(_action, "Scrollbar").size = tmp_val;
         }
 

@@ -50,18 +50,18 @@ namespace HotFix_View
         }
 
 
-        private void Show(AMFObject obj)
+        private void Show(AMFObject record)
         {
             // Without an "arena" key nothing is filled and the panel stays hidden.
-            if (obj.ContainsKey("arena"))
+            if (record.ContainsKey("arena"))
             {
                 //更新段位信息
-                ArenaDetail _arena = new ArenaDetail(obj["arena"] as AMFObject);
+                ArenaDetail _arena = new ArenaDetail(record["arena"] as AMFObject);
 
                 //更新玩家信息
-                if (obj.ContainsKey("role"))
+                if (record.ContainsKey("role"))
                 {
-                    AMFObject _role = obj["role"] as AMFObject;
+                    AMFObject _role = record["role"] as AMFObject;
                     
                     PlayerHeadUtils.Set(dataPnl, _role["head"].ToString(), _role["frame"].ToString(), 0);
                     // bVip is parsed as an integer. Any non-zero value picks the VIP name color.
@@ -89,7 +89,7 @@ namespace HotFix_View
                 //最佳赛季
                 UpdateLadderPnl(dataPnl.transform.Find("bestPnl").gameObject, _arena.BestLadder, _arena.BestStars, _arena.BestRanking, _arena.NowSeason.Ad_idx);
                 //boss阵容
-                GameUtility.GetChildComponent<TextMeshProUGUI>(dataPnl, "bossPnl/lblRace").text = obj["race"].ToString();
+                GameUtility.GetChildComponent<TextMeshProUGUI>(dataPnl, "bossPnl/lblRace").text = record["race"].ToString();
                 dataPnl.SetActive(true);
             }
         }
@@ -118,8 +118,8 @@ namespace HotFix_View
             // Other notifications are ignored.
             if (notification.Name == "ARENA_GET_SEASON_RECORD_SUCCESS")
             {
-                AMFObject obj = notification.Body as AMFObject;
-                Show(obj);
+                AMFObject record = notification.Body as AMFObject;
+                Show(record);
             }
 
         }

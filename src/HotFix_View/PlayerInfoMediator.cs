@@ -521,7 +521,7 @@ public class PlayerInfoMediator : Mediator
         SingletonAutoMono<ABManager>.getInstance().LoadPrefabAsync(ABManager.PrefabCommon, "playerInfo_head_item", delegate (GameObject item) {
 
             GameObject content = new GameObject();
-            RectTransform is_rect = content.AddComponent<RectTransform>();
+            RectTransform content_rect = content.AddComponent<RectTransform>();
           
             int itemIndex = 0;
             for (int i = 0; i < rows; ++i)
@@ -614,11 +614,11 @@ public class PlayerInfoMediator : Mediator
             float content_sizeDelta_y = rows * (_head_v4[1] * 0.5f + _head_v4[3]) + _head_v4[1] * 0.5f;
 
             ScrollRect scroll = headPnl.transform.Find("itemList").GetComponent<ScrollRect>();
-            is_rect.sizeDelta = new Vector2((_head_v4[0] + _head_v4[2]) * max_head_, content_sizeDelta_y);
+            content_rect.sizeDelta = new Vector2((_head_v4[0] + _head_v4[2]) * max_head_, content_sizeDelta_y);
         
             //左上角锚点
-            is_rect.anchorMin = new Vector2(0, 1);
-            is_rect.anchorMax = new Vector2(0, 1);
+            content_rect.anchorMin = new Vector2(0, 1);
+            content_rect.anchorMax = new Vector2(0, 1);
             content.transform.SetParent(parent.GetComponent<Transform>(), false);
             scroll.content.sizeDelta = new Vector2(parent.GetComponent<RectTransform>().sizeDelta.x, content_sizeDelta_y);
         });

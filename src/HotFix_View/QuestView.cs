@@ -281,14 +281,14 @@ namespace HotFix_View
 
             // The label clamps to Require while the ratio does not, e.g. 7 of 5 shows "5/5" with
             // ratio 1.4. Unity's Scrollbar clamps size to 0..1.
-            float single = (float)qd.Number / (float)qd.Require;
-            int num = qd.Number;
+            float ratio = (float)qd.Number / (float)qd.Require;
+            int shownNumber = qd.Number;
             if (qd.Number > qd.Require)
             {
-                num = qd.Require;
+                shownNumber = qd.Require;
             }
-            pnlAction.transform.Find("Scrollbar/lblVal").GetComponent<Text>().text = num.ToString() + "/" + qd.Require.ToString();
-            GameUtility.GetChildComponent<Scrollbar>(pnlAction, "Scrollbar").size = single;
+            pnlAction.transform.Find("Scrollbar/lblVal").GetComponent<Text>().text = shownNumber.ToString() + "/" + qd.Require.ToString();
+            GameUtility.GetChildComponent<Scrollbar>(pnlAction, "Scrollbar").size = ratio;
         }
 
         public override IList<string> ListNotificationInterests()
@@ -311,10 +311,10 @@ namespace HotFix_View
                 // Only the quest named in the reply is redrawn, using the shared row index.
                 case NotificationConst.QUEST_COMPLETE_DAILY_SUCCESS:
                     {
-                        AMF.AMFObject obj = notification.Body as AMF.AMFObject;
-                        if (obj != null && obj.ContainsKey("id"))
+                        AMF.AMFObject reply = notification.Body as AMF.AMFObject;
+                        if (reply != null && reply.ContainsKey("id"))
                         {
-                            int retId = int.Parse(obj["id"].ToString());
+                            int retId = int.Parse(reply["id"].ToString());
                             for (int i = 0; i < item_list.Count; i++)
                             {
                                 QuestDetail qd = item_list[i];

@@ -296,13 +296,13 @@ namespace HotFix_View
             
             
             levelskillPnl.text = UpdateCardDesc();
-            var rect1 = levelskillPnl.GetComponent<RectTransform>();
+            var rectTransform = levelskillPnl.GetComponent<RectTransform>();
             
             var rect = levelskillPnl.GetComponent<RectTransform>().rect;
                     
             // The text must be assigned first. The height is then fitted to preferredHeight, and
             // the width is kept.
-            rect1.sizeDelta = new Vector2(rect.width, levelskillPnl.preferredHeight);
+            rectTransform.sizeDelta = new Vector2(rect.width, levelskillPnl.preferredHeight);
             
             Image imgSkillRace = GameUtility.GetChildComponent<Image>(_root, "imgRace");
             SimpleLoader.LoadSpriteAsync(ABManager.ImagesUi, "race_level_" + raceInfo.Id + "_select", imgSkillRace, delegate(Sprite sprite)
