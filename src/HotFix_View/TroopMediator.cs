@@ -518,23 +518,23 @@ namespace HotFix_View
 
             for (int i = 0; i < 5; i++)
             {
-                int num = energy_list[i];
+                int count = energy_list[i];
                 GameObject go = countPnl.transform.Find("energyPnl" + (i + 1)).gameObject;
                 GameUtility.GetChildComponent<TextMeshProUGUI>(go, "TroopCountScrollbar/Slider01_Icon2/Text").text =
-                    num.ToString();
+                    count.ToString();
                 // Each bar is the share of all cards in the deck. Lerp clamps it to 0..1. An empty
                 // deck counts as one card, so its bars and average show 0.
-                float percent = num / (float) Mathf.Max(all_card, 1);
+                float percent = count / (float) Mathf.Max(all_card, 1);
                 GameUtility.GetChildComponent<Slider>(go, "TroopCountScrollbar").value = Mathf.Lerp(0, 1, percent);
             }
 
             for (int i = 0; i < 3; i++)
             {
-                int num = type_list[i];
+                int count = type_list[i];
                 GameObject go = countPnl.transform.Find("typePnl" + (i + 1)).gameObject;
                 GameUtility.GetChildComponent<TextMeshProUGUI>(go, "TroopCountScrollbar/Slider01_Icon2/Text").text =
-                    num.ToString();
-                float percent = num / (float) Mathf.Max(all_card, 1);
+                    count.ToString();
+                float percent = count / (float) Mathf.Max(all_card, 1);
                 GameUtility.GetChildComponent<Slider>(go, "TroopCountScrollbar").value = Mathf.Lerp(0, 1, percent);
             }
 
