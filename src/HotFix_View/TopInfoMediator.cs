@@ -86,9 +86,9 @@ namespace HotFix_View
             var tfName = _root.transform.Find("TopLetfPanel/lblName");
             if (tfName)
             {
-                var text = tfName.GetComponent<Text>();
+                var lblName = tfName.GetComponent<Text>();
 
-                text.text = proxy.Data.info.Name;
+                lblName.text = proxy.Data.info.Name;
                 var ic = GameUtility.GetChildComponent<Image>(root, "InfoPlane/TopLetfPanel/imgCertification");
                 //ios状态不显示实名认证
                 if (SDKManager.Instance.GetPlatformId() == SDKBase.Platform.IOS)
@@ -129,7 +129,7 @@ namespace HotFix_View
 
                 if(!change)
                 {
-                    StringUtils.getTotalLength(text);
+                    StringUtils.getTotalLength(lblName);
                     change = true;
                 }
             }
