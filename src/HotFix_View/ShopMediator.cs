@@ -160,8 +160,8 @@ namespace HotFix_View
             });
             // Box 1 is the month card, and field 2 of its sell string is the price shown on its
             // button.
-            var vips = proxy.info.getShopItemByBox(1).Basic["sell"].Value<string>().Split(' ');
-            monthCardButton.transform.Find("lblVal").GetComponent<Text>().text = vips[2];
+            var sell = proxy.info.getShopItemByBox(1).Basic["sell"].Value<string>().Split(' ');
+            monthCardButton.transform.Find("lblVal").GetComponent<Text>().text = sell[2];
             pnl_list.Add(hotPnl);
             pnl_list.Add(tehuiPnl);
             pnl_list.Add(rechargePnl);
@@ -546,8 +546,8 @@ namespace HotFix_View
 
             // The sell string is split on spaces. Field 1 is the currency type (1 gold, 2 stone, 3
             // money) and field 2 is the shown price. Any other type leaves the icon name empty.
-            var vips = s.Basic.Value<string>("sell").Split(' ');
-            int val = int.Parse(vips[1]);
+            var sell = s.Basic.Value<string>("sell").Split(' ');
+            int val = int.Parse(sell[1]);
             string name = "";
             if (val == 1)
             {
@@ -571,7 +571,7 @@ namespace HotFix_View
                 }
             }, ".png");
 
-            a.transform.Find("goldPanel").GetComponent<BtnIconTextChange>().updateIconText(vips[2]);
+            a.transform.Find("goldPanel").GetComponent<BtnIconTextChange>().updateIconText(sell[2]);
 
             // Refreshes pass false so each view keeps a single purchase listener.
             if (addBut)
