@@ -309,7 +309,7 @@ namespace HotFix_View
                     // month card, only needs its remaining-days text.
                     switch (catalog)
                     {
-                        case 1:
+                        case (int)SHOP_TYPE.MonthCard:
                             GameUtility.GetChildComponent<Text>(hotPnl, "lblVip").text = UpdateHotTextMethod();
                             break;
                         case 2:
@@ -548,15 +548,15 @@ namespace HotFix_View
             var sell = s.Basic.Value<string>("sell").Split(' ');
             int val = int.Parse(sell[1]);
             string name = "";
-            if (val == 1)
+            if (val == (int)RewardOtherType.gold)
             {
                 name = "Icon_Gold";
             }
-            else if (val == 2)
+            else if (val == (int)RewardOtherType.stone)
             {
                 name = "Icon_Stone";
             }
-            else if (val == 3)
+            else if (val == (int)RewardOtherType.money)
             {
                 name = "Icon_Money";
             }
