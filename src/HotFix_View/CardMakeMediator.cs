@@ -128,7 +128,7 @@ namespace HotFix_View
                 c.bHave = false;
             }
 
-            RoleProxy proxy3 = (RoleProxy) Facade.RetrieveProxy("RoleProxy");
+            RoleProxy roleProxy = (RoleProxy) Facade.RetrieveProxy("RoleProxy");
             
             
             // card_chip_info rows are indexed by energy minus one. In a row, index 3 is shown as
@@ -152,7 +152,7 @@ namespace HotFix_View
         {
             Show();
             LevelUp.GetComponent<SkeletonGraphic>().AnimationState.Complete -= OnCompletes;
-            GetItemManager.Instance.show(((Hashtable) retval)["show_list"], null);
+            GetItemManager.Instance.show(retval["show_list"], null);
             bShowAnimation = false;
             LevelUp.gameObject.SetActive(false);
             bColose = true;

@@ -147,7 +147,7 @@ namespace HotFix_View
                                 XMLManage.Instance.Change(ArenaProxy.SELECT_RACE_ARENA, "1");
                                 break;
                             case 4:
-                                PlayerPrefs.SetInt("OpenShopSceneType", 4);
+                                PlayerPrefs.SetInt("OpenShopSceneType", (int)ShopType.Inn);
                                 break;
                             case 5:
                                 XMLManage.Instance.Change(ArenaProxy.SELECT_RACE_ARENA, "2");
@@ -180,7 +180,7 @@ namespace HotFix_View
                             }
                             GameUtility.UnloadScene("NoviceQuestScene");
                         } else {
-                            AlertRequest.Instance.show(AlertRequest.ButtonType.Once, null, string.Format(LocaleManager.GetStringById(LocaleManager.SYSTEM, "Alert", "PlayerLevelOpen"), (int)tmp_open_level), "", "");
+                            AlertRequest.Instance.show(AlertRequest.ButtonType.Once, null, string.Format(LocaleManager.GetStringById(LocaleManager.SYSTEM, "Alert", "PlayerLevelOpen"), tmp_open_level), "", "");
                         }
                     }
                 });
@@ -264,11 +264,11 @@ namespace HotFix_View
             // Example: Number 7, Require 5 gives a ratio of 1.4, which Scrollbar.size clamps to 1,
             // and the label reads "5/5".
             var tmp_val = (float)item.Number / (float)item.Require;
-            var tmp_divisor = item.Number;
+            var tmp_number = item.Number;
             if (item.Number > item.Require) {
-                tmp_divisor = item.Require;
+                tmp_number = item.Require;
             }
-            _action.transform.Find("Scrollbar/lblVal").GetComponent<Text>().text = tmp_divisor.ToString() + "/" + item.Require.ToString();
+            _action.transform.Find("Scrollbar/lblVal").GetComponent<Text>().text = tmp_number.ToString() + "/" + item.Require.ToString();
             GameUtility.GetChildComponent<Scrollbar>(_action, "Scrollbar").size = tmp_val;
         }
 
@@ -280,8 +280,7 @@ namespace HotFix_View
         }
         public override void HandleNotification(INotification notification)
         {
-            var name = notification.Name;
-            switch (name)
+            switch (notification.Name)
             {
                 case QuestProxy.QUEST_COMPLETE_NOVICE_SUCCESS:
                     // After a claim, rebuild while quests remain to show; otherwise close.

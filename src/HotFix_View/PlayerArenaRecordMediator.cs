@@ -50,23 +50,23 @@ namespace HotFix_View
         }
 
 
-        private void Show(AMFObject obj)
+        private void Show(AMFObject record)
         {
             // Without an "arena" key nothing is filled and the panel stays hidden.
-            if (obj.ContainsKey("arena"))
+            if (record.ContainsKey("arena"))
             {
                 //更新段位信息
-                ArenaDetail _arena = new ArenaDetail(obj["arena"] as AMFObject);
+                ArenaDetail _arena = new ArenaDetail(record["arena"] as AMFObject);
 
                 //更新玩家信息
-                if (obj.ContainsKey("role"))
+                if (record.ContainsKey("role"))
                 {
-                    AMFObject _role = obj["role"] as AMFObject;
+                    AMFObject _role = record["role"] as AMFObject;
                     
                     PlayerHeadUtils.Set(dataPnl, _role["head"].ToString(), _role["frame"].ToString(), 0);
                     // bVip is parsed as an integer. Any non-zero value picks the VIP name color.
                     int _vip = int.Parse(_role["bVip"].ToString());
-                    GameUtility.GetChildComponent<Text>(dataPnl, "lblName").color = (Color)ConfigDataUtils.Instance().GetVipNameColor(_vip != 0);
+                    GameUtility.GetChildComponent<Text>(dataPnl, "lblName").color = ConfigDataUtils.Instance().GetVipNameColor(_vip != 0);
                     GameUtility.GetChildComponent<Text>(dataPnl, "lblName").text = _role["char_name"].ToString();
                     GameUtility.GetChildComponent<TextMeshProUGUI>(dataPnl, "advPnl/lblAd").text = _role["max_level"].ToString();
 
@@ -89,7 +89,7 @@ namespace HotFix_View
                 //最佳赛季
                 UpdateLadderPnl(dataPnl.transform.Find("bestPnl").gameObject, _arena.BestLadder, _arena.BestStars, _arena.BestRanking, _arena.NowSeason.Ad_idx);
                 //boss阵容
-                GameUtility.GetChildComponent<TextMeshProUGUI>(dataPnl, "bossPnl/lblRace").text = obj["race"].ToString();
+                GameUtility.GetChildComponent<TextMeshProUGUI>(dataPnl, "bossPnl/lblRace").text = record["race"].ToString();
                 dataPnl.SetActive(true);
             }
         }
@@ -115,12 +115,11 @@ namespace HotFix_View
 
         public override void HandleNotification(INotification notification)
         {
-            string name = notification.Name;
             // Other notifications are ignored.
-            if (name == "ARENA_GET_SEASON_RECORD_SUCCESS")
+            if (notification.Name == "ARENA_GET_SEASON_RECORD_SUCCESS")
             {
-                AMFObject obj = notification.Body as AMFObject;
-                Show(obj);
+                AMFObject record = notification.Body as AMFObject;
+                Show(record);
             }
 
         }

@@ -151,11 +151,11 @@ namespace HotFix_View
             {
                 for (var i = 0; i < m_nPlayerAmount; i++)
                 {
-                    GameObject instanciatedPlayerPanel = UnityEngine.Object.Instantiate(playerItem) as GameObject;
+                    GameObject instanciatedPlayerPanel = UnityEngine.Object.Instantiate(playerItem);
                     PlayerView pv = new PlayerView(instanciatedPlayerPanel);
                     // Passing false keeps the prefab's local layout under the new parent.
                     instanciatedPlayerPanel.GetComponent<Transform>().SetParent(pnlPlayers.GetComponent<Transform>(), false); ;
-                    pv.OnKickClick += new PlayerView.KickPlayerDelegate(OnBtnKickClick);
+                    pv.OnKickClick += OnBtnKickClick;
                     m_listPlayerView.Add(pv);
                 }
                 root.AddComponent<CanvasFixedWidth>();
@@ -414,8 +414,7 @@ namespace HotFix_View
             {
                 return;
             }
-            HotFix_Common.RoomHelper.RoomMediatorState state = m_roomHelper.State;
-            switch (state)
+            switch (m_roomHelper.State)
             {
                 case HotFix_Common.RoomHelper.RoomMediatorState.Idle:
                     m_btnGO.enabled = true;
