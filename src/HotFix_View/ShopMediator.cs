@@ -182,6 +182,7 @@ namespace HotFix_View
                         break;
                 }
 
+                var rpnl = rechargePnl.transform.Find("rewardPnl").gameObject;
                 var reward = reward_list[index] as JObject;
                 var get = int.Parse(drec[index].ToString());
                 var requires = reward.Value<int>("require");

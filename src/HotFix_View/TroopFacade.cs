@@ -18,6 +18,7 @@ namespace HotFix_View
             {
                 this.RegisterProxy(new HotFix_Common.TroopProxy());
 
+                HotFix_Common.TroopProxy tProxy = (HotFix_Common.TroopProxy)this.RetrieveProxy("TroopProxy");
             }
 
             HotFix_Common.CardProxy cardProxy = this.RetrieveProxy("CardProxy") as HotFix_Common.CardProxy;
