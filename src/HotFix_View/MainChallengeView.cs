@@ -376,8 +376,7 @@ namespace HotFix_View
 
         public override void HandleNotification(INotification notification)
         {
-            var event_name = notification.Name;
-            switch (event_name)
+            switch (notification.Name)
             {
                 case "ACTIVITY_GET_PAY_SUCCESS":
                      {

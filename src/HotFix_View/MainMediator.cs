@@ -728,8 +728,7 @@ namespace HotFix_View
         /// </summary>
         public override void HandleNotification(INotification notification)
         {
-            string notificationName = notification.Name;
-            switch (notificationName)
+            switch (notification.Name)
             {
                 case "LevelChange":
 
