@@ -58,7 +58,7 @@ namespace HotFix_Common
             {
                 // Keys other than invites, mails and friends are ignored. A value of false or null
                 // means nothing new for that key.
-                foreach (DictionaryEntry d in obj as Hashtable)
+                foreach (DictionaryEntry d in obj)
                 {
                     if (d.Key.Equals("invites"))
                     {
