@@ -1,6 +1,5 @@
 using UnityEngine;
 using AMF;
-using System.Collections;
 
 namespace HotFix_Common
 {

@@ -1,5 +1,4 @@
 using AMF;
-using System.Collections;
 using UnityEngine;
 
 namespace HotFix_Common

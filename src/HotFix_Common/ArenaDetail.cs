@@ -1,5 +1,4 @@
 using AMF;
-using System.Collections;
 
 namespace HotFix_Common
 {

@@ -1,5 +1,4 @@
 using PureMVC.Patterns;
-using System.Collections;
 using System.Collections.Generic;
 using AMF;
 using Common.HotFix;

@@ -1,6 +1,5 @@
 using AMF;
 using Newtonsoft.Json.Linq;
-using System.Collections;
 
 namespace HotFix_Common
 {
